@@ -64,7 +64,7 @@ public class ControllerEmoteLookup : MonoBehaviour
         Instance = this;
     }
 
-    public Player PlayerInput { get; private set; }
+    public Rewired.Player PlayerInput { get; private set; }
 
     void Start()
     {

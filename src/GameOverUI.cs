@@ -85,7 +85,7 @@ public class GameOverUI : MonoBehaviour
     public void InitDisplay(bool levelWon)
     {
         _winText.text = levelWon ? string.Format(LocalizationManager.GetTranslation("GAME_LEVEL_COMPLETE"), GameUI.CurrentLevel) : LocalizationManager.GetTranslation("GAME_LEVEL_FAILED");
-        GameUI.Instance.EnableGameOverVisuals(enabled: true, playerWon: levelWon);
+        GameUI.Instance.EnableGameOverVisuals(on: true, success: levelWon);
 
         // Progress only moves forward: replaying an earlier level does not save or re-trigger
         // unlocks.

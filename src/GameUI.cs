@@ -227,7 +227,7 @@ public class GameUI : MonoBehaviour
         
         // The menu keyboard map uses the "Default" layout for the Default variant, and also for
         // Custom while in a menu; otherwise the variant name is the layout name.
-        var keyboardLayout = (PauseMenuUI.Instance.ActiveKeyboardVariant == PauseMenuUI.KeyboardVariant.Default)
+        var keyboardLayout = (PauseMenuUI.Instance.ActiveKeyboardVariant == PauseMenuUI.KeyboardVariant.QWERTY)
                             ||(PauseMenuUI.Instance.ActiveKeyboardVariant == PauseMenuUI.KeyboardVariant.Custom && isMenu)
                             ? "Default" : PauseMenuUI.Instance.ActiveKeyboardVariant.ToString();
         

@@ -854,7 +854,7 @@ public class Player : MonoBehaviour
     {
         if (type == Dirt.DirtType.blood)
             UpdateEnergy(_energyBloodChunk);
-        else if (type == Dirt.DirtType.thiefGib)
+        else if (type == Dirt.DirtType.gib)
             UpdateEnergy(_energyThiefGib);
 
         CleaningParticle.Play();

@@ -33,6 +33,7 @@ public class SplashScreen : MonoBehaviour {
         
         _splashCo = SplashScreenCo();
         StartCoroutine(_splashCo);
+        StartCoroutine(SplashScreenCancelCo());
 
         SplashCompleted = false;
 

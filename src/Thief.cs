@@ -995,9 +995,9 @@ public class Thief : MonoBehaviour
 
 
         if (isFemale)
-            hurtScreamFemale.PlayDelayed(GibRoot);
+            hurtScreamFemale.PlayDelayed(GibRoot, 0.3f);
         else
-            hurtScream.PlayDelayed(GibRoot);
+            hurtScream.PlayDelayed(GibRoot, 0.3f);
 
         FollowCamera.Instance.Shake(0.3f, 0.3f);
         StartCoroutine(RepoolParticles(fx));

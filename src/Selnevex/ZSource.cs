@@ -129,7 +129,7 @@ namespace Selnevex
 			Controller.Stop(true);
 		}
 
-		public virtual void UnPause(float playbackPosition)
+		public virtual void UnPause(float playbackPosition = 0)
 		{
 			// Moves the source back to the active pool before playing again.
 			UnPool();
@@ -143,7 +143,7 @@ namespace Selnevex
 		}
 
 
-		public virtual void UnPause2D(float playbackPosition)
+		public virtual void UnPause2D(float playbackPosition = 0)
 		{
 			UnPool();
 			if(playbackPosition < 0)

@@ -1,0 +1,1 @@
+namespace Example { public static partial class Scenes { public static void MainLevel() {} public static void Patrols() {} } }

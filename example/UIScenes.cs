@@ -1,0 +1,102 @@
+// The start program's front-end scenes, built in code: "SplashScreen" (logos, bundles) and "UI" (menus, HUD, audio, input).
+using Rewired.Demos;
+using Rewired.Integration.UnityUI;
+using Rewired.UI.ControlMapper;
+using Selnevex;
+using Stubs;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Rendering.PostProcessing;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using static Example.SceneKit;
+
+namespace Example
+{
+    public static partial class Scenes
+    {
+        public static void SplashScreen()
+        {
+            var canvas = Obj("SplashCanvas");
+            var splash = Add<global::SplashScreen>(canvas);
+            Fill(splash, ("_humbleLogo", 2), ("_teamPhoto", 2));
+
+            var bundles = Add<BundleManager>(Obj("BundleManager"));
+            Set(bundles, "_assetBundlesDisabled", false);
+        }
+
+        public static void UI()
+        {
+            var config = Asset<ZConfig>("ZConfig");
+            Set(Add<ZSetup>(Obj("ZSetup")), "Config", config);
+
+            var mixer = AudioHost.Mixer("MainMixer", ("MasterVolume", 0f), ("MusicVolume", 0f), ("Hiding", 22000f));
+            config.DefaultMixerGroup = AudioHost.Group(mixer, "Master");
+
+            var music = Add<MusicManager>(Obj("MusicManager"));
+            music.CleaningEnding = Sounds.Music("CleaningEnding", 4f);
+            music.DeathSting = Sounds.Sound("DeathSting", 2f);
+            music.ChargeSting = Sounds.Sound("ChargeSting", 1f);
+            music.MenuSong = Sounds.Music("MenuSong");
+            music.WinSong = Sounds.Music("WinSong");
+            music.GameplaySong = Sounds.Music("GameplaySong", 60f, ZSyncType.Bar);
+            music.RoomboSong = Sounds.Music("RoomboSong", 60f, ZSyncType.Match);
+            music.CleanUpSong = Sounds.Music("CleanUpSong");
+            music.ChaseSong = Sounds.Music("ChaseSong", 60f, ZSyncType.Match);
+            music.baseSnap = AudioHost.Snapshot(mixer, "Base");
+            music.KillSnap = AudioHost.Snapshot(mixer, "Kill");
+
+            // The whole front end hangs under GameUI, which keeps itself across level loads; its object comes
+            // last so that the menus it reaches in its Awake are awake before it.
+            var root = Obj("Canvas");
+            var scaler = Add<CanvasScaler>(root);
+
+            var events = Obj("EventSystem", root.transform);
+            Add<EventSystem>(events);
+            var inputModule = Add<RewiredStandaloneInputModule>(events);
+            Add<UIPointer>(Obj("UIPointer", root.transform));
+            var playerMouse = Obj("PlayerMouse", root.transform);
+
+            var emotes = Add<ControllerEmoteLookup>(Obj("ControllerEmoteLookup", root.transform));
+            foreach (var button in new[] { "ActionBottom1", "ActionBottom2", "ActionTop1", "ActionTop2", "LeftShoulder1", "LeftShoulder2", "RightShoulder1", "RightShoulder2", "Center1", "Center2", "LeftStickButton" })
+                Set(emotes, button, Many(4, i => RenderHost.Sprite(button + "_" + (ControllerEmoteLookup.ControllerType)i)));
+            emotes.LeftStick = RenderHost.Sprite("LeftStick");
+
+            var mainMenu = Add<MainMenuUI>(Obj("MainMenu", root.transform));
+            var gallery = Add<GalleryUI>(Obj("Gallery", root.transform));
+            Set(gallery, "_gallerySprites", Many(5, i => RenderHost.Sprite("Picture" + (i + 1))));
+            Fill(gallery);
+            Set(mainMenu, "_gallery", gallery);
+            Fill(mainMenu);
+            foreach (var button in mainMenu.GetComponentsInChildren<Button>(true)) Label("Label", button.transform);
+
+            var pause = Add<PauseMenuUI>(Obj("PauseMenu", root.transform));
+            pause.MainMenuRef = mainMenu;
+            pause.Mixer = mixer;
+            pause.Mapper = Add<ControlMapper>(Obj("ControlMapper", root.transform));
+            pause.SettingsItems = new[] { Add<SettingsItem>(Obj("ResolutionItem", pause.transform)) };
+            Set(pause, "_canvasScaler", scaler);
+            Fill(pause);
+
+            var inGame = Add<InGameUI>(Obj("InGameUI", root.transform));
+            Fill(inGame, ("_healthIcons", 3), ("_lootIcons", 6), ("_promptSets", 4), ("_promptLabels", 4));
+
+            var gameOver = Add<GameOverUI>(Obj("GameOver", root.transform));
+            Fill(gameOver, ("_buttons", 3));
+
+            var gameUI = Add<GameUI>(Obj("GameUI"));
+            root.transform.SetParent(gameUI.transform);
+            gameUI.LevelConfig = GameAssets.Levels;
+            Set(gameUI, "_inputModule", inputModule);
+            Set(gameUI, "_playerMouse", playerMouse);
+            Set(gameUI, "_mainMenu", mainMenu);
+            Set(gameUI, "_inGameMenu", inGame);
+            Set(gameUI, "_gameOverMenu", gameOver);
+            Set(gameUI, "_galleryMenu", gallery);
+            Set(gameUI, "_video", Add<VideoPlayer>(Obj("IntroVideo", root.transform)));
+            foreach (var visuals in new[] { "_mainMenuVisuals", "_gameOverSuccessVisuals", "_gameOverFailVisuals" })
+                Set(gameUI, visuals, Obj(visuals.TrimStart('_')));
+            Fill(gameUI);
+        }
+    }
+}
