@@ -3,16 +3,12 @@ namespace UnityEngine
 {
     public struct ContactPoint
     {
-        internal ContactPoint(Vector3 point, Vector3 normal)
+        internal ContactPoint(Vector3 point)
         {
             this.point = point;
-            this.normal = normal;
         }
 
         public Vector3 point { get; }
-
-        /// <summary>Points from the other collider towards the receiver.</summary>
-        public Vector3 normal { get; }
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ namespace UnityEngine
         /// (boxExtents) from origin along the unit direction up to maxDistance, against each
         /// collider's world box grown by the swept shape.
         /// Shapes overlapping a collider at the start are skipped, or, with includeStartOverlaps,
-        /// reported with distance 0, point zero and the normal against the direction (as Unity's *All casts).
+        /// reported with distance 0 and point zero (as Unity's *All casts).
         /// </summary>
         private static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, Vector3 boxExtents, float radius,
             float maxDistance, int layerMask, QueryTriggerInteraction triggers, bool includeStartOverlaps)
@@ -86,33 +86,27 @@ namespace UnityEngine
                 if (startsInside)
                 {
                     if (includeStartOverlaps)
-                        hits.Add(new RaycastHit(collider, Vector3.zero, -direction, 0f));
+                        hits.Add(new RaycastHit(collider, Vector3.zero, 0f));
                     continue;
                 }
 
                 Bounds grown = new Bounds(box.center, box.size + grow * 2f);
-                if (!EnterBox(origin, direction, grown, out float distance, out Vector3 normal)) continue;
+                if (!EnterBox(origin, direction, grown, out float distance)) continue;
                 if (distance > maxDistance) continue;
 
                 Vector3 shapeCentre = origin + direction * distance;
                 Vector3 point = radius == 0f && boxExtents == Vector3.zero ? shapeCentre : box.ClosestPoint(shapeCentre);
-                hits.Add(new RaycastHit(collider, point, normal, distance));
+                hits.Add(new RaycastHit(collider, point, distance));
             }
             return hits;
         }
 
-        /// <summary>
-        /// Slab test of a ray starting outside the box: the distance at which it enters, and the
-        /// outward normal of the face it enters through.
-        /// </summary>
-        private static bool EnterBox(Vector3 origin, Vector3 direction, Bounds box, out float distance, out Vector3 normal)
+        /// <summary>Slab test of a ray starting outside the box: the distance at which it enters.</summary>
+        private static bool EnterBox(Vector3 origin, Vector3 direction, Bounds box, out float distance)
         {
             distance = 0f;
-            normal = Vector3.zero;
             Vector3 lo = box.min, hi = box.max;
             float tEnter = float.NegativeInfinity, tExit = float.PositiveInfinity;
-            int enterAxis = -1;
-            float enterSign = 0f;
             for (int axis = 0; axis < 3; axis++)
             {
                 float o = Axis(origin, axis), d = Axis(direction, axis);
@@ -123,25 +117,13 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (low - o) / d, t2 = (high - o) / d;
-                float sign = -1f;
-                if (t1 > t2)
-                {
-                    (t1, t2) = (t2, t1);
-                    sign = 1f;
-                }
-                if (t1 > tEnter)
-                {
-                    tEnter = t1;
-                    enterAxis = axis;
-                    enterSign = sign;
-                }
+                if (t1 > t2) (t1, t2) = (t2, t1);
+                if (t1 > tEnter) tEnter = t1;
                 if (t2 < tExit) tExit = t2;
             }
-            if (enterAxis < 0 || tEnter > tExit || tEnter < 0f) return false;
+            // No axis to enter along (a zero direction) means the ray never reaches a box it starts outside.
+            if (float.IsNegativeInfinity(tEnter) || tEnter > tExit || tEnter < 0f) return false;
             distance = tEnter;
-            normal = enterAxis == 0 ? new Vector3(enterSign, 0f, 0f)
-                : enterAxis == 1 ? new Vector3(0f, enterSign, 0f)
-                : new Vector3(0f, 0f, enterSign);
             return true;
         }
 

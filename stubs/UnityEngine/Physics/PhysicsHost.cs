@@ -41,10 +41,9 @@ namespace Stubs
             Vector3 point = colliderA != null && colliderB != null
                 ? Physics.OverlapCentre(colliderA.WorldBounds(), colliderB.WorldBounds())
                 : (a.transform.position + b.transform.position) * 0.5f;
-            Vector3 normal = impulse.sqrMagnitude > 0f ? impulse.normalized : (a.transform.position - b.transform.position).normalized;
 
-            var toA = new Collision(colliderB, bodyB, relativeVelocity, impulse, new[] { new ContactPoint(point, normal) });
-            var toB = new Collision(colliderA, bodyA, -relativeVelocity, -impulse, new[] { new ContactPoint(point, -normal) });
+            var toA = new Collision(colliderB, bodyB, relativeVelocity, impulse, new[] { new ContactPoint(point) });
+            var toB = new Collision(colliderA, bodyA, -relativeVelocity, -impulse, new[] { new ContactPoint(point) });
             Deliver(a, bodyA, toA);
             Deliver(b, bodyB, toB);
         }

@@ -173,8 +173,8 @@ namespace UnityEngine
             Vector3 impulse = normal * (reducedMass * Math.Abs(Axis(relative, axis)));
 
             Vector3 point = OverlapCentre(boxA, boxB);
-            var toA = new Collision(b, bodyB, relative, impulse, new[] { new ContactPoint(point, normal) });
-            var toB = new Collision(a, bodyA, -relative, -impulse, new[] { new ContactPoint(point, -normal) });
+            var toA = new Collision(b, bodyB, relative, impulse, new[] { new ContactPoint(point) });
+            var toB = new Collision(a, bodyA, -relative, -impulse, new[] { new ContactPoint(point) });
             SendToColliderAndBody(a, "OnCollisionEnter", toA, bodyA);
             if (b != null) SendToColliderAndBody(b, "OnCollisionEnter", toB, bodyB);
         }

@@ -3,17 +3,16 @@ namespace UnityEngine
 {
     public struct RaycastHit
     {
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Collider collider, Vector3 point, float distance)
         {
             this.collider = collider;
             this.point = point;
-            this.normal = normal;
             this.distance = distance;
         }
 
         public Collider collider { get; }
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
+        /// <summary>How far along the cast the hit is (0 for a shape that started overlapping).</summary>
         public float distance { get; set; }
 
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;

@@ -5,13 +5,14 @@ namespace UnityEngine
 {
     public class Rigidbody : Component
     {
+        /// <summary>Unity's default spin damping (angularDrag); linear drag defaults to 0, so there is none.</summary>
+        private const float AngularDrag = 0.05f;
+
         private Vector3 _velocity;
         private Vector3 _angularVelocity;
         private bool _isKinematic;
         private bool _useGravity = true;
         private float _mass = 1f;
-        private float _drag;
-        private float _angularDrag = 0.05f;
         private float _maxAngularVelocity = 7f;
         private RigidbodyConstraints _constraints = RigidbodyConstraints.None;
 
@@ -54,19 +55,6 @@ namespace UnityEngine
             set => _mass = Math.Max(value, 1e-7f);
         }
 
-        /// <summary>Linear damping: each step velocity *= 1 / (1 + drag * dt).</summary>
-        public float drag
-        {
-            get => _drag;
-            set => _drag = value;
-        }
-
-        public float angularDrag
-        {
-            get => _angularDrag;
-            set => _angularDrag = value;
-        }
-
         public float maxAngularVelocity
         {
             get => _maxAngularVelocity;
@@ -106,7 +94,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One fixed step: apply pending forces, gravity and drag, then move and turn the transform.</summary>
+        /// <summary>One fixed step: apply pending forces, gravity and spin damping, then move and turn the transform.</summary>
         internal void Integrate(float dt, bool applyGravity, Vector3 gravity)
         {
             Vector3 dv = _pendingVelocityChange + _pendingAcceleration * dt;
@@ -118,8 +106,7 @@ namespace UnityEngine
             _velocity += dv;
             _angularVelocity += dw;
             if (applyGravity && _useGravity) _velocity += gravity * dt;
-            _velocity *= 1f / (1f + _drag * dt);
-            _angularVelocity *= 1f / (1f + _angularDrag * dt);
+            _angularVelocity *= 1f / (1f + AngularDrag * dt);
             if (_angularVelocity.magnitude > _maxAngularVelocity)
                 _angularVelocity = _angularVelocity.normalized * _maxAngularVelocity;
 
