@@ -1,12 +1,16 @@
 // The start program's play-throughs: the keys and buttons a player presses, run on the stand-in engine; shared with the tests.
 using System;
+using System.Collections.Generic;
 using Stubs;
 using UnityEngine.SceneManagement;
 
 namespace Example
 {
-    public static class Play
+    public static partial class Play
     {
+        /// <summary>The play-throughs the start program runs, in order.</summary>
+        public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu };
+
         /// <summary>Where the play-throughs print; the tests leave it silent.</summary>
         public static Action<string> Output = _ => { };
 

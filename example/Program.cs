@@ -12,8 +12,15 @@ namespace Example
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Play.Output = Console.WriteLine;
 
-            if (!Play.BootToMainMenu()) return 1;
-            return 0;
+            // Each play-through starts the game anew and prints what it did; a failed one sets the exit code.
+            bool ok = true;
+            foreach (var run in Play.Runs)
+            {
+                Console.WriteLine();
+                Console.WriteLine("== " + run.Method.Name);
+                ok &= run();
+            }
+            return ok ? 0 : 1;
         }
     }
 }
