@@ -9,7 +9,20 @@ namespace Example
     public static partial class Play
     {
         /// <summary>The play-throughs the start program runs, in order.</summary>
-        public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu };
+        public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu, SkipSplash, ChooseLevel, BrowseGallery, IntroCinematic };
+
+        /// <summary>The game's static state as a new process of the game starts with it.</summary>
+        static readonly (Type, string, object)[] NewProcessStatics =
+        {
+            (typeof(PunkPlayerPrefs), "_hasLoaded", false),
+            (typeof(BundleManager), "<Initialised>k__BackingField", false),
+            (typeof(GameUI), "LevelProgress", 1),
+            (typeof(GameUI), "CurrentLevel", 1),
+            (typeof(Selnevex.ZManager), "_pool", null),
+            (typeof(Selnevex.ZPoolManager), "Instance", null),
+            (typeof(GameSystem), "SpawnKnivesOnKill", false),
+            (typeof(FollowCamera), "playerDead", false),
+        };
 
         /// <summary>Where the play-throughs print; the tests leave it silent.</summary>
         public static Action<string> Output = _ => { };
@@ -20,23 +33,22 @@ namespace Example
         /// A fresh engine with the game's scenes registered, and the first scene loaded. A new start also clears
         /// what a new process of the game would not hold yet: the prefs read from the file, and the level statics.
         /// </summary>
-        public static void Boot(string scene = "SplashScreen")
+        public static void Boot(string scene = "SplashScreen", bool firstStart = false)
         {
             Engine.Reset();
-            Engine.SetField(typeof(PunkPlayerPrefs), "_hasLoaded", false);
+            if (firstStart) System.IO.File.Delete("punkplayerprefs.dat");
             Engine.GetField<System.Collections.IDictionary>(typeof(PunkPlayerPrefs), "Loaded").Clear();
-            GameUI.LevelProgress = 1;
-            GameUI.CurrentLevel = 1;
+            foreach (var (type, field, value) in NewProcessStatics) Engine.SetField(type, field, value);
             Engine.EchoLogs = false;
             Scenes.Register();
             SceneManager.LoadScene(scene);
+            Engine.Step();
         }
 
         /// <summary>Starts the game and waits out the splash until the main menu is shown.</summary>
         public static bool BootToMainMenu()
         {
-            Boot();
-            Engine.Step();
+            Boot(firstStart: true);
             Say("Splash screen loaded: " + string.Join(", ", Engine.LoadedScenes));
             bool done = Engine.RunUntil(() => global::SplashScreen.SplashCompleted && !Engine.LoadedScenes.Contains("SplashScreen"), 30f);
             Say($"Splash completed after {UnityEngine.Time.time:0.0} s: {done}; scenes now: {string.Join(", ", Engine.LoadedScenes)}");
@@ -53,6 +65,104 @@ namespace Example
                 var menu = Engine.Live<MainMenuUI>();
                 return menu.Count > 0 && menu[0].gameObject.activeInHierarchy;
             }
+        }
+    
+
+        /// <summary>A key pressed during the splash skips the rest of it.</summary>
+        public static bool SkipSplash()
+        {
+            Boot(firstStart: true);
+            Engine.RunSeconds(1f);
+            Engine.TapKey(UnityEngine.KeyCode.Space);
+            Engine.Step();
+            Engine.Step();
+            Say($"Key pressed at {UnityEngine.Time.time:0.0} s: splash completed {(global::SplashScreen.SplashCompleted)}, SeenSplash {PunkPlayerPrefs.GetInt("SeenSplash", 0)}");
+            bool menu = Engine.RunUntil(() => MainMenuVisible, 5f);
+            Say($"Main menu shown: {menu}; scenes: {string.Join(", ", Engine.LoadedScenes)}; errors: {Engine.ExceptionCount}");
+            return global::SplashScreen.SplashCompleted && menu;
+        }
+
+        static MainMenuUI Menu => Engine.Live<MainMenuUI>()[0];
+
+        /// <summary>Clicks a button of the main menu, found by its serialized field.</summary>
+        public static bool ClickMenu(string button)
+        {
+            bool clicked = UIHost.Click(Engine.GetField<UnityEngine.UI.Button>(Menu, button).gameObject);
+            Engine.Step();
+            return clicked;
+        }
+
+        public static string MenuLevelLabel => Engine.GetField<UnityEngine.UI.Text>(Menu, "_levelLabel").text;
+
+        /// <summary>With three levels reached, the level select steps between 1 and 3 and Start loads the chosen one.</summary>
+        public static bool ChooseLevel()
+        {
+            Boot(firstStart: true);
+            PunkPlayerPrefs.SetInt("LevelProgress", 3);
+            PunkPlayerPrefs.Save();
+            Boot();
+            if (!Engine.RunUntil(() => global::SplashScreen.SplashCompleted, 30f)) return false;
+            Say($"Progress loaded: {GameUI.LevelProgress}; continue shown: {Engine.GetField<UnityEngine.UI.Button>(Menu, "_continueButton").gameObject.activeSelf}; label: {MenuLevelLabel.Replace("\n", " / ")}");
+            for (int i = 0; i < 4; i++) ClickMenu("_nextLevelButton");
+            Say("After four clicks on next: " + MenuLevelLabel.Replace("\n", " / "));
+            ClickMenu("_previousLevelButton");
+            Say("After one click on previous: " + MenuLevelLabel.Replace("\n", " / "));
+            ClickMenu("_startButton");
+            Say($"Start pressed: level {GameUI.CurrentLevel}, menu {GameUI.Instance.CurrentMenuDisplay}");
+            bool loaded = Engine.RunUntil(() => Engine.LoadedScenes.Contains("MainLevel"), 5f);
+            Say($"MainLevel loaded: {loaded}; scenes: {string.Join(", ", Engine.LoadedScenes)}; errors: {Engine.ExceptionCount}");
+            return loaded && GameUI.CurrentLevel == 2;
+        }
+
+        public static GalleryUI Gallery => Engine.Live<GalleryUI>()[0];
+
+        public static string GalleryCounter => Engine.GetField<UnityEngine.UI.Text>(Gallery, "_galleryCounterText").text;
+
+        /// <summary>The gallery stays shut until it is unlocked, then pages with the tab actions and the stick.</summary>
+        public static bool BrowseGallery()
+        {
+            if (!BootToMainMenu()) return false;
+            bool lockedClick = ClickMenu("_galleryButton");
+            Say($"Gallery locked: button clickable {lockedClick}, gallery open {Gallery.gameObject.activeSelf}");
+            PunkPlayerPrefs.SetInt("GalleryUnlocked", 1);
+            MainMenuUI.InitMainMenuStatic();
+            ClickMenu("_galleryButton");
+            Say($"Gallery unlocked and opened: {Gallery.gameObject.activeSelf}, showing {GalleryCounter}");
+            RewiredInput.TapButton("TabRight");
+            Engine.Step();
+            RewiredInput.TapButton("Right");
+            Engine.Step();
+            Say("After TabRight and Right: " + GalleryCounter);
+            RewiredInput.SetAxis("UIHorizontal", -1f);
+            Engine.RunSeconds(0.5f);
+            RewiredInput.SetAxis("UIHorizontal", 0f);
+            Engine.Step();
+            RewiredInput.TapButton("TabLeft");
+            Engine.Step();
+            Say("After holding the stick left, then TabLeft: " + GalleryCounter);
+            RewiredInput.TapButton("Cancel");
+            Engine.Step();
+            Engine.Step();
+            Say($"Cancel closes it: open {Gallery.gameObject.activeSelf}; errors {Engine.ExceptionCount}");
+            return !lockedClick && !Gallery.gameObject.activeSelf;
+        }
+
+        /// <summary>Level 1 opens with the intro video; holding Cancel skips it and the level loads.</summary>
+        public static bool IntroCinematic()
+        {
+            if (!BootToMainMenu()) return false;
+            ClickMenu("_startButton");
+            Engine.RunSeconds(1f);
+            var video = Engine.Live<UnityEngine.Video.VideoPlayer>()[0];
+            Say($"Start pressed on level {GameUI.CurrentLevel}: menu {GameUI.Instance.CurrentMenuDisplay}, video playing {video.isPlaying} ({video.url})");
+            RewiredInput.SetButton("Cancel", true);
+            Engine.Step();
+            Engine.Step();
+            RewiredInput.SetButton("Cancel", false);
+            Say($"Cancel held: video playing {video.isPlaying}, menu {GameUI.Instance.CurrentMenuDisplay}");
+            bool loaded = Engine.RunUntil(() => Engine.LoadedScenes.Contains("MainLevel"), 5f);
+            Say($"MainLevel loaded after {UnityEngine.Time.time:0.0} s: {loaded}; errors: {Engine.ExceptionCount}");
+            return loaded;
         }
     }
 }

@@ -124,6 +124,8 @@ IEnumerator SplashScreenCancelCo() {
         UnloadSplash();
     }
     static void LoadUI() {
+        // A skip before the splash has started loading the UI scene loads it here.
+        if (GameUI.Instance == null) SceneManager.LoadSceneAsync("UI", LoadSceneMode.Additive);
     }
     static void UnloadSplash() {
         SceneManager.UnloadSceneAsync("SplashScreen");

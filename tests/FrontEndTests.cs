@@ -19,5 +19,41 @@ namespace Game.Tests
             Assert.Equal(GameUI.MenuDisplay.MainMenu, GameUI.Instance.CurrentMenuDisplay);
             Assert.Equal(0, Engine.ExceptionCount);
         }
+    
+        [Fact]
+        public void AKeyPressedDuringTheSplashSkipsItWithoutSavingSeenSplash()
+        {
+            Assert.True(Play.SkipSplash());
+            Assert.True(UnityEngine.Time.time < 3f);
+            Assert.Equal(0, PunkPlayerPrefs.GetInt("SeenSplash", 0));
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void LevelSelectIsBoundedByProgressAndStartsTheChosenLevel()
+        {
+            Assert.True(Play.ChooseLevel());
+            Assert.Equal(3, GameUI.LevelProgress);
+            Assert.Equal(2, GameUI.CurrentLevel);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void GalleryOpensOnlyWhenUnlockedAndPagesWithTheActions()
+        {
+            Assert.True(Play.BrowseGallery());
+            Assert.Equal("1/5", Play.GalleryCounter);
+            Assert.True(Engine.GetField<UnityEngine.UI.Button>(Engine.Live<MainMenuUI>()[0], "_galleryButton").interactable);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void CancelSkipsTheIntroVideoAndTheFirstLevelLoads()
+        {
+            Assert.True(Play.IntroCinematic());
+            Assert.Contains(VideoHost.Played, url => url.EndsWith("/roombo-video-streaming.mp4"));
+            Assert.True(UnityEngine.Time.time < 15f);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
     }
 }
