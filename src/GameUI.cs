@@ -225,7 +225,7 @@ public class GameUI : MonoBehaviour
         player.controllers.maps.LoadMap(ControllerType.Joystick, 0, isMenu ? "default" : "ingame", JoystickLayout());
         player.controllers.maps.LoadMap(ControllerType.Mouse, 0, isMenu ? "default" : "ingame", "Default");
         
-        // The menu keyboard map uses the "Default" layout for the Default variant, and also for
+        // The menu keyboard map uses the "Default" layout for the default QWERTY variant, and also for
         // Custom while in a menu; otherwise the variant name is the layout name.
         var keyboardLayout = (PauseMenuUI.Instance.ActiveKeyboardVariant == PauseMenuUI.KeyboardVariant.QWERTY)
                             ||(PauseMenuUI.Instance.ActiveKeyboardVariant == PauseMenuUI.KeyboardVariant.Custom && isMenu)
