@@ -9,7 +9,7 @@ namespace Example
 
         static LevelConfig _levels;
 
-        /// <summary>Nine levels: thieves per level and the rooms they may rob (level 1 uses every room).</summary>
+        /// <summary>Nine levels: thieves per level (no more than the rooms listed) and the rooms they may rob (level 1 uses every room).</summary>
         public static LevelConfig Levels
         {
             get
@@ -19,7 +19,7 @@ namespace Example
                 foreach (var room in RoomNames) keys.RoomIds.Add(new RoomKeys.RoomId { Key = room.ToLower(), Name = room });
                 _levels = SceneKit.Asset<LevelConfig>("LevelConfig");
                 _levels.RoomKeys = keys;
-                int[] thieves = { 2, 3, 3, 4, 4, 5, 4, 4, 5 };
+                int[] thieves = { 2, 3, 3, 3, 3, 3, 3, 3, 3 };
                 for (int i = 0; i < thieves.Length; i++)
                 {
                     var level = new LevelConfig.Level { Thieves = thieves[i], UseRooms = new List<bool>() };

@@ -9,7 +9,8 @@ namespace Example
     public static partial class Play
     {
         /// <summary>The play-throughs the start program runs, in order.</summary>
-        public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu, SkipSplash, ChooseLevel, BrowseGallery, IntroCinematic };
+        public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu, SkipSplash, ChooseLevel, BrowseGallery, IntroCinematic, Achievements,
+            AudioSounds, MusicLayers, MusicOnDeath, UIAndImpactSounds };
 
         /// <summary>The game's static state as a new process of the game starts with it.</summary>
         static readonly (Type, string, object)[] NewProcessStatics =
@@ -22,6 +23,9 @@ namespace Example
             (typeof(Selnevex.ZPoolManager), "Instance", null),
             (typeof(GameSystem), "SpawnKnivesOnKill", false),
             (typeof(FollowCamera), "playerDead", false),
+            (typeof(AchievementManager), "_instance", null),
+            (typeof(AchievementManager), "_trackAchievements", true),
+            (typeof(SetupAchievements), "_achievementListSet", false),
         };
 
         /// <summary>Where the play-throughs print; the tests leave it silent.</summary>
@@ -39,6 +43,8 @@ namespace Example
             if (firstStart) System.IO.File.Delete("punkplayerprefs.dat");
             Engine.GetField<System.Collections.IDictionary>(typeof(PunkPlayerPrefs), "Loaded").Clear();
             foreach (var (type, field, value) in NewProcessStatics) Engine.SetField(type, field, value);
+            NPCManager.Reset();
+            NPCManager.ThiefThreat.Clear();
             Engine.EchoLogs = false;
             Scenes.Register();
             SceneManager.LoadScene(scene);

@@ -27,6 +27,8 @@ namespace Example
 
         public static void UI()
         {
+            Set(Add<SetupAchievements>(Obj("SetupAchievements")), "_achievements", AchievementAssets.List());
+
             var config = Asset<ZConfig>("ZConfig");
             Set(Add<ZSetup>(Obj("ZSetup")), "Config", config);
 
@@ -35,6 +37,7 @@ namespace Example
 
             var music = Add<MusicManager>(Obj("MusicManager"));
             music.CleaningEnding = Sounds.Music("CleaningEnding", 4f);
+            music.CleaningEnding.AudioSettings.Loop = false;
             music.DeathSting = Sounds.Sound("DeathSting", 2f);
             music.ChargeSting = Sounds.Sound("ChargeSting", 1f);
             music.MenuSong = Sounds.Music("MenuSong");
@@ -68,7 +71,15 @@ namespace Example
             Fill(gallery);
             Set(mainMenu, "_gallery", gallery);
             Fill(mainMenu);
-            foreach (var button in mainMenu.GetComponentsInChildren<Button>(true)) Label("Label", button.transform);
+            var hover = Sounds.Sound("UIHover", 0.2f);
+            var click = Sounds.Sound("UIClick", 0.2f);
+            foreach (var button in mainMenu.GetComponentsInChildren<Button>(true))
+            {
+                Label("Label", button.transform);
+                var sounds = Add<UIAudio>(button.gameObject);
+                sounds.EnterSound = hover;
+                sounds.ClickSound = click;
+            }
 
             var pause = Add<PauseMenuUI>(Obj("PauseMenu", root.transform));
             pause.MainMenuRef = mainMenu;

@@ -37,7 +37,7 @@ public class AchievementManager
 
     public AchievementManager()
     {
-		_platform = null;
+		_platform = new SteamAchievementPlatform();
         if (_platform == null)
 		{
 			_trackAchievements = false;
@@ -122,10 +122,10 @@ public class AchievementManager
 
     private void CheckTrackingUpdate(Achievement.ID id)
     {
-        // Throttles platform pushes to one immediate push per 10 s; later ones are batched.
-        // Example: a push at t=3, then another at t=7, queues the second and sends it at about
-        // t=17.
-        if (Time.time - _lastUpdateTime > 10f)
+        // Throttles platform pushes to one immediate push per 10 s; later ones are batched, and
+        // while a batch waits, new updates join it. Example: a push at t=3, then another at t=7,
+        // queues the second and sends it at about t=17.
+        if (_trackingUpdateCoroutine == null && Time.time - _lastUpdateTime > 10f)
         {
             _platform.TrackAchievement(id, _currentAchievementProgress[id], GetMaxAchievementProgress(id));
             _lastUpdateTime = Time.time;

@@ -69,7 +69,7 @@ namespace Selnevex
             ZSource sourceToPlay = ZPoolManager.Instance.GetSource();
 
             if (sourceToPlay != null)
-                sourceToPlay.SetSourceAudioObject(input, volumeFactor, pitchFactor);
+                sourceToPlay.SetSourceAudioObject(input, volumeFactor, pitchFactor, input.Items[nextIndex]);
 
             return sourceToPlay;
         }
@@ -86,7 +86,8 @@ namespace Selnevex
             if (input == null)
                 return null;
 
-            if (input.Clip == null)
+            UnityEngine.AudioClip clip = input.Clip;
+            if (clip == null)
             {
                 ZUtils.NoClipMessage(input.name);
 
@@ -98,7 +99,7 @@ namespace Selnevex
             ZSource sourceToPlay = ZPoolManager.Instance.GetMusicSource();
 
             if (sourceToPlay != null)
-                sourceToPlay.SetSourceAudioObject(input, input.Volume, input.Pitch);
+                sourceToPlay.SetSourceAudioObject(input, input.Volume, input.Pitch, clip);
 
             return sourceToPlay;
         }

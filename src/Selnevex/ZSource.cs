@@ -51,17 +51,18 @@ namespace Selnevex
 			return true;
 		}
 
-		public bool SetSourceAudioObject(ZAudio input, float volume, float pitch)
+		public bool SetSourceAudioObject(ZAudio input, float volume, float pitch, AudioClip clip = null)
 		{
 			AudioObject = input;
-			UpdateSourceAudioSettings(volume, pitch);
+			UpdateSourceAudioSettings(volume, pitch, clip);
 			return true;
 		}
 
-		public bool UpdateSourceAudioSettings(float volume, float pitch)
+		public bool UpdateSourceAudioSettings(float volume, float pitch, AudioClip clip = null)
 		{
-			// Reading Clip advances the asset's clip order.
-			Controller.Clip = AudioObject.Clip;
+			// Plays the clip ZCore already picked; only without one is Clip read, which advances the
+			// asset's clip order.
+			Controller.Clip = clip != null ? clip : AudioObject.Clip;
 
 			Controller.Volume = volume;
 			Controller.Loop = AudioObject.AudioSettings.Loop;
