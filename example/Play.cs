@@ -10,7 +10,8 @@ namespace Example
     {
         /// <summary>The play-throughs the start program runs, in order.</summary>
         public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu, SkipSplash, ChooseLevel, BrowseGallery, IntroCinematic, Achievements,
-            AudioSounds, MusicLayers, MusicOnDeath, UIAndImpactSounds };
+            AudioSounds, MusicLayers, MusicOnDeath, UIAndImpactSounds,
+            PauseMenu, Settings, KeyboardLayouts, ControllerGlyphs, Languages };
 
         /// <summary>The game's static state as a new process of the game starts with it.</summary>
         static readonly (Type, string, object)[] NewProcessStatics =

@@ -87,10 +87,48 @@ namespace Example
             pause.Mapper = Add<ControlMapper>(Obj("ControlMapper", root.transform));
             pause.SettingsItems = new[] { Add<SettingsItem>(Obj("ResolutionItem", pause.transform)) };
             Set(pause, "_canvasScaler", scaler);
+            // The pause page's and the settings page's buttons, with the clicks the scene wires to the menu.
+            pause.PauseMenuContainer = Obj("PauseMenuContainer", pause.transform);
+            pause.SettingsContainer = Obj("SettingsContainer", pause.transform);
+            GameObject On(GameObject page, string name, UnityEngine.Events.UnityAction click)
+            {
+                var button = Button(name, page.transform);
+                button.onClick.AddListener(click);
+                return button.gameObject;
+            }
+            pause.ResumeButton = On(pause.PauseMenuContainer, "Resume", pause.Resume);
+            pause.SettingsButton = On(pause.PauseMenuContainer, "Settings", pause.Settings);
+            On(pause.PauseMenuContainer, "Replay", pause.ButtonReplay);
+            On(pause.PauseMenuContainer, "ReturnToMenu", pause.ButtonReturnToMenu);
+            On(pause.PauseMenuContainer, "Merch", pause.Merch);
+            pause.FirstSettingsItem = On(pause.SettingsContainer, "Resolution", () => pause.IncrementResolution(1));
+            On(pause.SettingsContainer, "Fullscreen", () => pause.IncrementFullscreen(1));
+            On(pause.SettingsContainer, "Quality", () => pause.IncrementQuality(1));
+            On(pause.SettingsContainer, "GIF", () => pause.IncrementGIFValue(1));
+            On(pause.SettingsContainer, "GlobalVolume", () => pause.IncrementGlobalVolume(-0.1f));
+            On(pause.SettingsContainer, "MusicVolume", () => pause.IncrementMusicVolume(-0.1f));
+            On(pause.SettingsContainer, "Controls", () => pause.IncrementControls(1));
+            On(pause.SettingsContainer, "Language", () => pause.IncrementLanguage(1));
+            On(pause.SettingsContainer, "Reset", pause.ResetSettings);
+            On(pause.SettingsContainer, "Close", pause.CloseSettings);
+            pause.CustomMapperButton = On(pause.SettingsContainer, "CustomMapper", pause.OpenMapper);
+            On(pause.Mapper.gameObject, "Done", () => { pause.Mapper.Close(true); pause.CloseMapper(); });
+            // Controller glyphs: the settings page's back button, and the HUD's sprint prompt.
+            ControllerEmote Glyph(Transform parent, ControllerEmoteLookup.ControllerButton button, string action)
+            {
+                var glyph = Add<ControllerEmote>(Obj(action + "Glyph", parent));
+                glyph.Button = button;
+                glyph.ActionName = action;
+                glyph.ControllerIcon = Picture("Icon", glyph.transform);
+                glyph.KeyboardEmote = Obj("Key", glyph.transform);
+                return Set(glyph, "_keyboardTextOverride", Label("KeyText", glyph.KeyboardEmote.transform));
+            }
+            Glyph(pause.SettingsContainer.transform, ControllerEmoteLookup.ControllerButton.ActionBottom2, "Cancel");
             Fill(pause);
 
             var inGame = Add<InGameUI>(Obj("InGameUI", root.transform));
             Fill(inGame, ("_healthIcons", 3), ("_lootIcons", 6), ("_promptSets", 4), ("_promptLabels", 4));
+            Glyph(Get<Text>(inGame, "_sprintLabel").transform, ControllerEmoteLookup.ControllerButton.LeftShoulder1, "Sprint");
 
             var gameOver = Add<GameOverUI>(Obj("GameOver", root.transform));
             Fill(gameOver, ("_buttons", 3));

@@ -83,7 +83,7 @@ public static class PunkPlayerPrefs
                 }
             }
         }
-        catch (ArgumentOutOfRangeException e)
+        catch (ArgumentException e)
         {
             Debug.LogError(e);
         }
