@@ -1,6 +1,7 @@
 // The start program's play-throughs: the keys and buttons a player presses, run on the stand-in engine; shared with the tests.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Stubs;
 using UnityEngine.SceneManagement;
 
@@ -11,7 +12,8 @@ namespace Example
         /// <summary>The play-throughs the start program runs, in order.</summary>
         public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu, SkipSplash, ChooseLevel, BrowseGallery, IntroCinematic, Achievements,
             AudioSounds, MusicLayers, MusicOnDeath, UIAndImpactSounds,
-            PauseMenu, Settings, KeyboardLayouts, ControllerGlyphs, Languages };
+            PauseMenu, Settings, KeyboardLayouts, ControllerGlyphs, Languages,
+            LevelStart, SpecialLevels, LoseAndReplay };
 
         /// <summary>The game's static state as a new process of the game starts with it.</summary>
         static readonly (Type, string, object)[] NewProcessStatics =
@@ -170,6 +172,87 @@ namespace Example
             bool loaded = Engine.RunUntil(() => Engine.LoadedScenes.Contains("MainLevel"), 5f);
             Say($"MainLevel loaded after {UnityEngine.Time.time:0.0} s: {loaded}; errors: {Engine.ExceptionCount}");
             return loaded;
+        }
+    
+
+        /// <summary>
+        /// Starts a level as a player does: the progress file lets the level be chosen, the menu's level select
+        /// steps to it, Start loads it (level 1 through its intro video, skipped with Cancel).
+        /// </summary>
+        public static bool StartLevel(int level)
+        {
+            Boot(firstStart: true);
+            PunkPlayerPrefs.SetInt("LevelProgress", level);
+            PunkPlayerPrefs.Save();
+            Boot();
+            if (!Engine.RunUntil(() => MainMenuVisible && global::SplashScreen.SplashCompleted, 30f)) return false;
+            for (int i = 0; i < 9; i++) ClickMenu("_previousLevelButton");
+            for (int i = 1; i < level; i++) ClickMenu("_nextLevelButton");
+            ClickMenu("_startButton");
+            if (level == 1)
+            {
+                Engine.RunSeconds(0.5f);
+                RewiredInput.SetButton("Cancel", true);
+                Engine.Step();
+                RewiredInput.SetButton("Cancel", false);
+            }
+            return Engine.RunUntil(() => GameSystem.Instance != null && Engine.LoadedScenes.Contains("Patrols"), 5f);
+        }
+
+        static string SceneList => string.Join(", ", Engine.LoadedScenes);
+
+        /// <summary>A level loads behind the loading screen, the rooms register, the windows break, the thieves come.</summary>
+        public static bool LevelStart() => LevelStart(2);
+
+        public static bool LevelStart(int level)
+        {
+            if (!StartLevel(level)) return false;
+            var game = GameSystem.Instance;
+            float start = UnityEngine.Time.time;
+            Engine.Step();
+            Say($"Level {GameUI.CurrentLevel} loaded: scenes {SceneList}; menu {GameUI.Instance.CurrentMenuDisplay}; rooms on the thieves' routes {NPCManager.routes.Count}, valuables {game.ValuablesInitial}, thieves to come {game.MinEnemies}");
+            Say($"Knives container active: {game.BonusKnivesContainer.activeSelf}");
+            int breaks = 0;
+            Engine.RunUntil(() => (breaks = AudioHost.Played.Count(p => p.clip.StartsWith("BreakIn"))) > 0, 6f);
+            Say($"At {UnityEngine.Time.time - start:0.0} s the first window is broken into (break-in sounds {breaks})");
+            bool spawned = Engine.RunUntil(() => game.InitialThieves == game.MinEnemies, 25f);
+            Say($"Thieves spawned: {game.InitialThieves} of {game.MinEnemies} (live {NPCManager.liveNPCs.Count}); errors {Engine.ExceptionCount}");
+            foreach (var thief in NPCManager.liveNPCs)
+                Say($"  {thief.name} at {thief.transform.position}: scale {thief.transform.localScale.x:0.0}, visible {thief.Rend.enabled}, health {thief.Health}, speed {thief.Agent.speed:0.0}");
+            return spawned && Engine.ExceptionCount == 0;
+        }
+
+        /// <summary>The special levels: 7 brings the knives, 8 invisible thieves, 9 small fast ones.</summary>
+        public static bool SpecialLevels() => LevelStart(7) & LevelStart(8) & LevelStart(9);
+    
+
+        static GameOverUI GameOverMenu => Engine.Live<GameOverUI>()[0];
+
+        /// <summary>Clicks a button of the game-over screen: 0 next level, 1 replay, 2 main menu.</summary>
+        public static bool ClickGameOver(int button)
+        {
+            bool clicked = UIHost.Click(Engine.GetField<UnityEngine.UI.Button[]>(GameOverMenu, "_buttons")[button].gameObject);
+            Engine.Step();
+            return clicked;
+        }
+
+        /// <summary>Left alone, the thieves take every valuable; the game-over screen's Replay reloads the level anew.</summary>
+        public static bool LoseAndReplay()
+        {
+            if (!StartLevel(2)) return false;
+            float start = UnityEngine.Time.time;
+            bool over = Engine.RunUntil(() => GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver, 300f);
+            Say($"Round over at {UnityEngine.Time.time - start:0} s: {over}; valuables taken {GameSystem.Instance.ValuablesTaken} of {GameSystem.Instance.ValuablesInitial}; next level offered {Engine.GetField<UnityEngine.GameObject>(GameOverMenu, "_nextLevelButton").activeSelf}");
+            var oldSystem = GameSystem.Instance;
+            var replay = Engine.GetField<UnityEngine.UI.Button[]>(GameOverMenu, "_buttons")[1];
+            bool shown = Engine.RunUntil(() => replay.interactable && replay.gameObject.activeInHierarchy, 20f);
+            Say($"Score shown, buttons ready: {shown}; {Engine.GetField<UnityEngine.UI.Text>(GameOverMenu, "_winText").text}, rank {Engine.GetField<UnityEngine.UI.Text>(GameOverMenu, "_rankText").text}");
+            ClickGameOver(1);
+            Say($"Replay clicked: menu {GameUI.Instance.CurrentMenuDisplay}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}");
+            bool reloaded = Engine.RunUntil(() => GameSystem.Instance != oldSystem && GameSystem.Instance != null && Engine.LoadedScenes.Contains("Patrols"), 5f);
+            Engine.Step();
+            Say($"Level {GameUI.CurrentLevel} reloaded: {reloaded}; scenes {SceneList}; valuables {GameSystem.Instance.ValuablesInitial}, taken {GameSystem.Instance.ValuablesTaken}, routes {NPCManager.routes.Count}; errors {Engine.ExceptionCount}");
+            return over && reloaded && Engine.ExceptionCount == 0;
         }
     }
 }

@@ -131,7 +131,15 @@ namespace Example
             Glyph(Get<Text>(inGame, "_sprintLabel").transform, ControllerEmoteLookup.ControllerButton.LeftShoulder1, "Sprint");
 
             var gameOver = Add<GameOverUI>(Obj("GameOver", root.transform));
-            Fill(gameOver, ("_buttons", 3));
+            var next = Button("NextLevel", gameOver.transform);
+            var replay = Button("Replay", gameOver.transform);
+            var toMenu = Button("MainMenu", gameOver.transform);
+            next.onClick.AddListener(gameOver.ButtonLoadNextLevel);
+            replay.onClick.AddListener(gameOver.ButtonReplayLevel);
+            toMenu.onClick.AddListener(gameOver.ButtonLoadMainMenu);
+            Set(gameOver, "_nextLevelButton", next.gameObject);
+            Set(gameOver, "_buttons", new[] { next, replay, toMenu });
+            Fill(gameOver);
 
             var gameUI = Add<GameUI>(Obj("GameUI"));
             root.transform.SetParent(gameUI.transform);

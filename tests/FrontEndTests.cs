@@ -55,5 +55,38 @@ namespace Game.Tests
             Assert.True(UnityEngine.Time.time < 15f);
             Assert.Equal(0, Engine.ExceptionCount);
         }
+    
+        [Fact]
+        public void ALevelRegistersItsRoomsBreaksInAndSpawnsItsThieves()
+        {
+            Assert.True(Play.LevelStart(2));
+            Assert.Contains("Patrols", Engine.LoadedScenes);
+            Assert.Equal(GameUI.MenuDisplay.InGame, GameUI.Instance.CurrentMenuDisplay);
+            Assert.Equal(3, GameSystem.Instance.ValuablesInitial);
+            Assert.Equal(3, GameSystem.Instance.InitialThieves);
+            Assert.Contains(AudioHost.Played, p => p.clip.StartsWith("BreakIn"));
+        }
+
+        [Fact]
+        public void LevelsSevenEightAndNineBringKnivesInvisibleAndSmallFastThieves()
+        {
+            Assert.True(Play.LevelStart(7));
+            Assert.True(GameSystem.Instance.BonusKnivesContainer.activeSelf);
+            Assert.All(NPCManager.liveNPCs, t => Assert.True(t.Rend.enabled));
+            Assert.True(Play.LevelStart(8));
+            Assert.False(GameSystem.Instance.BonusKnivesContainer.activeSelf);
+            Assert.All(NPCManager.liveNPCs, t => Assert.True(!t.Rend.enabled && t.Health == 1));
+            Assert.True(Play.LevelStart(9));
+            Assert.All(NPCManager.liveNPCs, t => Assert.Equal(0.5f, t.transform.localScale.x));
+        }
+    
+        [Fact]
+        public void ALostRoundOffersNoNextLevelAndReplayReloadsTheLevelAnew()
+        {
+            Assert.True(Play.LoseAndReplay());
+            Assert.Equal(2, GameUI.CurrentLevel);
+            Assert.Empty(NPCManager.liveNPCs);
+            Assert.Equal(0, GameSystem.Instance.ValuablesTaken);
+        }
     }
 }
