@@ -13,7 +13,8 @@ namespace Example
         public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu, SkipSplash, ChooseLevel, BrowseGallery, IntroCinematic, Achievements,
             AudioSounds, MusicLayers, MusicOnDeath, UIAndImpactSounds,
             PauseMenu, Settings, KeyboardLayouts, ControllerGlyphs, Languages,
-            LevelStart, SpecialLevels, LoseAndReplay };
+            LevelStart, SpecialLevels, LoseAndReplay, StraightIntoLevel,
+            RecordGif, GifOff };
 
         /// <summary>The game's static state as a new process of the game starts with it.</summary>
         static readonly (Type, string, object)[] NewProcessStatics =
@@ -253,6 +254,20 @@ namespace Example
             Engine.Step();
             Say($"Level {GameUI.CurrentLevel} reloaded: {reloaded}; scenes {SceneList}; valuables {GameSystem.Instance.ValuablesInitial}, taken {GameSystem.Instance.ValuablesTaken}, routes {NPCManager.routes.Count}; errors {Engine.ExceptionCount}");
             return over && reloaded && Engine.ExceptionCount == 0;
+        }
+    
+
+        /// <summary>
+        /// Started straight into the level scene, GameSystem brings in the patrols and the UI scene itself. Those load
+        /// on the next frame, after the level's Start calls have looked for the UI and not found it, so this start
+        /// reports errors, as the game does (jobs.md A5).
+        /// </summary>
+        public static bool StraightIntoLevel()
+        {
+            Boot("MainLevel", firstStart: true);
+            Engine.Step();
+            Say($"Started in MainLevel: scenes {SceneList}; GameUI there {GameUI.Instance != null}; errors {Engine.ExceptionCount}");
+            return Engine.LoadedScenes.Contains("UI") && Engine.LoadedScenes.Contains("Patrols") && GameUI.Instance != null;
         }
     }
 }

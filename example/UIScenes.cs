@@ -153,6 +153,14 @@ namespace Example
             Set(gameUI, "_video", Add<VideoPlayer>(Obj("IntroVideo", root.transform)));
             foreach (var visuals in new[] { "_mainMenuVisuals", "_gameOverSuccessVisuals", "_gameOverFailVisuals" })
                 Set(gameUI, visuals, Obj(visuals.TrimStart('_')));
+            // The GIF panel, with its open-folder and back buttons inside it.
+            gameUI.GifUIContainer = Obj("GifUI", root.transform);
+            var openFolder = Button("OpenGifFolder", gameUI.GifUIContainer.transform);
+            openFolder.onClick.AddListener(gameUI.ButtonOpenGifFolder);
+            gameUI.OpenFolderButton = openFolder.gameObject;
+            var gifBack = Button("GifBack", gameUI.GifUIContainer.transform);
+            gifBack.onClick.AddListener(() => gameUI.EnableGifUI(false));
+            gameUI.GifBackButton = gifBack.gameObject;
             Fill(gameUI);
         }
     }

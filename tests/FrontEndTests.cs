@@ -88,5 +88,12 @@ namespace Game.Tests
             Assert.Empty(NPCManager.liveNPCs);
             Assert.Equal(0, GameSystem.Instance.ValuablesTaken);
         }
+    
+        [Fact]
+        public void StartedStraightIntoTheLevelItLoadsThePatrolsAndTheUI()
+        {
+            Assert.True(Play.StraightIntoLevel());
+            Assert.Equal("MainLevel", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
     }
 }

@@ -97,14 +97,15 @@ namespace Moments
             int id = ++lastWorkerId, count = frames.Count, w = width, h = height, f = fps, loop = repeat;
             frames.Clear();
             string folder = SaveFolder;
+            // As in Moments, the encoding worker starts once the main thread has prepared the frames.
             mainThreadCalls.Enqueue(() =>
             {
                 state = RecorderState.Paused;
                 OnPreProcessingDone?.Invoke();
+                var worker = new Thread(() => Encode(id, count, w, h, f, loop, folder)) { IsBackground = true, Name = "GIF encoder " + id };
+                lock (Workers) Workers.Add(worker);
+                worker.Start();
             });
-            var worker = new Thread(() => Encode(id, count, w, h, f, loop, folder)) { IsBackground = true, Name = "GIF encoder " + id };
-            lock (Workers) Workers.Add(worker);
-            worker.Start();
         }
 
         void Encode(int id, int count, int w, int h, int framesPerSecond, int loop, string folder)
@@ -119,7 +120,7 @@ namespace Moments
                     var meta = gif.Metadata.GetGifMetadata();
                     meta.RepeatCount = (ushort)(loop < 0 ? 1 : loop);   // 0 = forever, 1 = play once
                     gif.Frames.RootFrame.Metadata.GetGifMetadata().FrameDelay = delay;
-                    Progress(id, 1f / count);
+                    Progress(id, 0f);
                     for (int i = 1; i < count; i++)
                     {
                         using (var blank = new Image<Rgba32>(w, h, new Rgba32(0, 0, 0, 255)))
@@ -127,7 +128,7 @@ namespace Moments
                             var frame = gif.Frames.AddFrame(blank.Frames.RootFrame);
                             frame.Metadata.GetGifMetadata().FrameDelay = delay;
                         }
-                        Progress(id, (i + 1f) / count);
+                        Progress(id, (float)i / count);   // as Moments: frame index over count, below 1
                     }
                     gif.SaveAsGif(path);
                 }
@@ -143,7 +144,8 @@ namespace Moments
 
         void Tick()
         {
-            while (mainThreadCalls.TryDequeue(out var call))
+            // Only the calls queued before this frame's turn; the rest wait for the next frame.
+            for (int n = mainThreadCalls.Count; n > 0 && mainThreadCalls.TryDequeue(out var call); n--)
             {
                 try { call(); }
                 catch (Exception e) { Stubs.Engine.ReportException(e, "Recorder callback"); }
@@ -172,8 +174,8 @@ namespace Stubs
     /// <summary>Host side of the GIF recorder stand-in.</summary>
     public static class MomentsHost
     {
-        /// <summary>Blocks (wall-clock time) until every GIF being encoded is written; the recorder's callbacks then
-        /// reach the game on the next frame. False if the timeout passed first.</summary>
+        /// <summary>Blocks (wall-clock time) until every GIF encoder started so far (a frame after Save) has written its
+        /// file; the recorder's callbacks then reach the game on the next frame. False if the timeout passed first.</summary>
         public static bool WaitForSaves(int millisecondsTimeout = 60000)
         {
             var deadline = DateTime.UtcNow.AddMilliseconds(millisecondsTimeout);
