@@ -123,7 +123,7 @@ namespace Example
             return go;
         }
 
-        /// <summary>A throwable knife: sticks in a thief and blows it away; its hurt part switches on once held out.</summary>
+        /// <summary>A throwable knife: sticks in a thief and blows it away; its hurt part (lethal) switches on once held out.</summary>
         public static GameObject Knife(Transform parent, Vector3 position)
         {
             var go = LevelKit.Part("Knife", parent, position, 0, LevelKit.Mat("Knife", new Color(0.5f, 0.5f, 0.5f, 1f)));
@@ -132,6 +132,7 @@ namespace Example
             Add<Knife>(go);
             var hurt = LevelKit.Hurt<HurtOnCollision>(go, "KnockDown", HurtOnCollision.HurtSource.Knife, trap: false);
             Set(hurt, "_action", "Attach");
+            hurt.Instakill = true;
             hurt.enabled = false;
             var eatable = Add<CustomEatable>(go);
             eatable.Hurt = hurt;

@@ -272,7 +272,7 @@ namespace Example
                 window.remainder.SetActive(false);
                 var gibs = Obj("Gibs", frame.transform, false);
                 gibs.transform.position = LevelLayout.Window(r);
-                for (int i = 0; i < 3; i++) Box(Part("Shard" + i, gibs.transform, LevelLayout.Window(r) + Vector3.up * (i * 0.3f - 0.3f), 0, Mat("Glass")), Vector3.one * 0.2f);
+                for (int i = 0; i < 3; i++) Box(Part("Shard" + i, gibs.transform, LevelLayout.Window(r) + Vector3.up * (i * 0.3f - 0.3f), DebrisLayer, Mat("Glass")), Vector3.one * 0.2f);
                 Set(window, "Gibs", gibs);
                 window.breakSound = Sfx("GlassBreak");
                 window.LinkedLight = Add<Light>(Obj("WindowLight", frame.transform));

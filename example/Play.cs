@@ -14,7 +14,8 @@ namespace Example
             AudioSounds, MusicLayers, MusicOnDeath, UIAndImpactSounds,
             PauseMenu, Settings, KeyboardLayouts, ControllerGlyphs, Languages,
             LevelStart, SpecialLevels, LoseAndReplay, StraightIntoLevel,
-            RecordGif, GifOff };
+            RecordGif, GifOff, CleanUpAndWin, ValuablesLost, NextLevelThenMenu,
+            ThiefRound, ThiefChase, ThiefEscape, ThiefTraps };
 
         /// <summary>The game's static state as a new process of the game starts with it.</summary>
         static readonly (Type, string, object)[] NewProcessStatics =
@@ -245,8 +246,7 @@ namespace Example
             bool over = Engine.RunUntil(() => GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver, 300f);
             Say($"Round over at {UnityEngine.Time.time - start:0} s: {over}; valuables taken {GameSystem.Instance.ValuablesTaken} of {GameSystem.Instance.ValuablesInitial}; next level offered {Engine.GetField<UnityEngine.GameObject>(GameOverMenu, "_nextLevelButton").activeSelf}");
             var oldSystem = GameSystem.Instance;
-            var replay = Engine.GetField<UnityEngine.UI.Button[]>(GameOverMenu, "_buttons")[1];
-            bool shown = Engine.RunUntil(() => replay.interactable && replay.gameObject.activeInHierarchy, 20f);
+            bool shown = GameOverButtonsReady();
             Say($"Score shown, buttons ready: {shown}; {Engine.GetField<UnityEngine.UI.Text>(GameOverMenu, "_winText").text}, rank {Engine.GetField<UnityEngine.UI.Text>(GameOverMenu, "_rankText").text}");
             ClickGameOver(1);
             Say($"Replay clicked: menu {GameUI.Instance.CurrentMenuDisplay}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}");
@@ -268,6 +268,32 @@ namespace Example
             Engine.Step();
             Say($"Started in MainLevel: scenes {SceneList}; GameUI there {GameUI.Instance != null}; errors {Engine.ExceptionCount}");
             return Engine.LoadedScenes.Contains("UI") && Engine.LoadedScenes.Contains("Patrols") && GameUI.Instance != null;
+        }
+    
+
+        /// <summary>Waits until the game-over screen's buttons can be clicked (the score lines revealed).</summary>
+        static bool GameOverButtonsReady()
+        {
+            var replay = Engine.GetField<UnityEngine.UI.Button[]>(GameOverMenu, "_buttons")[1];
+            return Engine.RunUntil(() => replay.interactable && replay.gameObject.activeInHierarchy, 20f);
+        }
+
+        /// <summary>After a won round, Next level loads the following level; after a lost one, Main menu returns to the menu.</summary>
+        public static bool NextLevelThenMenu()
+        {
+            if (!CleanUpAndWin() || !GameOverButtonsReady()) return false;
+            var oldSystem = GameSystem.Instance;
+            ClickGameOver(0);
+            bool next = Engine.RunUntil(() => GameSystem.Instance != oldSystem && GameSystem.Instance != null && Engine.LoadedScenes.Contains("Patrols"), 5f);
+            Engine.Step();
+            Say($"Next level clicked: level {GameUI.CurrentLevel} loaded {next}; menu {GameUI.Instance.CurrentMenuDisplay}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}, valuables {GameSystem.Instance.ValuablesInitial}");
+            bool over = Engine.RunUntil(() => GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver, 300f);
+            Say($"Level {GameUI.CurrentLevel} lost: {over}; {Engine.GetField<UnityEngine.UI.Text>(GameOverMenu, "_winText").text}");
+            GameOverButtonsReady();
+            ClickGameOver(2);
+            bool menu = Engine.RunUntil(() => MainMenuVisible && !Engine.LoadedScenes.Contains("MainLevel"), 5f);
+            Say($"Main menu clicked: menu shown {menu}; scenes {SceneList}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}; level select {MenuLevelLabel.Replace("\n", " / ")}; errors {Engine.ExceptionCount}");
+            return next && over && menu && GameUI.CurrentLevel == 2 && Engine.ExceptionCount == 0;
         }
     }
 }

@@ -494,8 +494,8 @@ public class Thief : MonoBehaviour
     {
         Anims.SetBool("stunned", true);
         stunned = true;
-        // The int overload of Random.Range excludes the upper bound, so this always waits 3 s.
-        yield return new WaitForSeconds(UnityEngine.Random.Range(3, 4));
+        // Deaf and blind for 3 to 4 s.
+        yield return new WaitForSeconds(UnityEngine.Random.Range(3f, 4f));
         stunned = false;
         Anims.SetBool("stunned", false);
     }

@@ -95,5 +95,15 @@ namespace Game.Tests
             Assert.True(Play.StraightIntoLevel());
             Assert.Equal("MainLevel", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         }
+    
+        [Fact]
+        public void NextLevelFollowsAWinAndMainMenuLeavesTheLevelAndItsRegistries()
+        {
+            Assert.True(Play.NextLevelThenMenu());
+            Assert.DoesNotContain("MainLevel", Engine.LoadedScenes);
+            Assert.Equal(GameUI.MenuDisplay.MainMenu, GameUI.Instance.CurrentMenuDisplay);
+            Assert.Empty(NPCManager.routes);
+            Assert.Equal(2, GameUI.LevelProgress);
+        }
     }
 }
