@@ -178,22 +178,25 @@ namespace Example
     
 
         /// <summary>
-        /// Starts a level as a player does: the progress file lets the level be chosen, the menu's level select
-        /// steps to it, Start loads it (level 1 through its intro video, skipped with Cancel).
+        /// Starts a level as a player does: the progress file (with any other saved values given) lets the level be
+        /// chosen, and the menu's level select starts at the furthest level reached; Start loads it (level 1 through
+        /// its intro video, skipped with Cancel).
         /// </summary>
-        public static bool StartLevel(int level)
+        public static bool StartLevel(int level, params (string key, int value)[] saved)
         {
             Boot(firstStart: true);
-            PunkPlayerPrefs.SetInt("LevelProgress", level);
-            PunkPlayerPrefs.Save();
-            Boot();
+            if (level > 1 || saved.Length > 0)
+            {
+                foreach (var (key, value) in saved) PunkPlayerPrefs.SetInt(key, value);
+                if (level > 1) PunkPlayerPrefs.SetInt("LevelProgress", level);
+                PunkPlayerPrefs.Save();
+                Boot();
+            }
             if (!Engine.RunUntil(() => MainMenuVisible && global::SplashScreen.SplashCompleted, 30f)) return false;
-            for (int i = 0; i < 9; i++) ClickMenu("_previousLevelButton");
-            for (int i = 1; i < level; i++) ClickMenu("_nextLevelButton");
             ClickMenu("_startButton");
             if (level == 1)
             {
-                Engine.RunSeconds(0.5f);
+                Engine.RunSeconds(1f);
                 RewiredInput.SetButton("Cancel", true);
                 Engine.Step();
                 RewiredInput.SetButton("Cancel", false);

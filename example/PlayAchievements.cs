@@ -7,18 +7,6 @@ namespace Example
 {
     public static partial class Play
     {
-        /// <summary>Boots to the main menu (the UI scene passes the achievement list) and starts level 1, skipping the intro.</summary>
-        public static bool StartAchievementRound()
-        {
-            if (!BootToMainMenu()) return false;
-            ClickMenu("_startButton");
-            Engine.RunSeconds(1f);
-            RewiredInput.SetButton("Cancel", true);
-            Engine.Step();
-            RewiredInput.SetButton("Cancel", false);
-            return Engine.RunUntil(() => Engine.LoadedScenes.Contains("MainLevel"), 5f);
-        }
-
         /// <summary>
         /// The level's first thief is eaten as in play: once it is in, a trap's instakill (Thief.Instakill) leaves it
         /// without health, and the vacuum touching a limb makes the limb's KillBox call Thief.Explode(direction,
@@ -64,7 +52,7 @@ namespace Example
         public static bool Achievements()
         {
             _shown = 0;
-            bool started = StartAchievementRound();
+            bool started = StartLevel(1);
             Say($"Level {GameUI.CurrentLevel} started: {started}; Steam client connected: {Steamworks.SteamUserStats.GetAchievement("FirstBlood", out _)}");
 
             bool eaten = EatFirstThief();

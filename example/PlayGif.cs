@@ -31,17 +31,7 @@ namespace Example
         /// <summary>A first start with the GIF length saved in the prefs, into level 1 (intro skipped), then 4 s of play.</summary>
         public static bool IntoLevelWithGif(int seconds)
         {
-            Boot(firstStart: true);
-            PunkPlayerPrefs.SetInt("GIFValue", seconds);
-            PunkPlayerPrefs.Save();
-            Boot();
-            if (!Engine.RunUntil(() => MainMenuVisible, 30f)) return false;
-            ClickMenu("_startButton");
-            Engine.RunSeconds(1f);
-            RewiredInput.SetButton("Cancel", true);
-            Engine.Step();
-            RewiredInput.SetButton("Cancel", false);
-            bool started = Engine.RunUntil(() => global::Player.Instance != null && GameSystem.Instance != null, 10f);
+            bool started = StartLevel(1, ("GIFValue", seconds));
             Engine.RunSeconds(4f);
             Say($"In level {GameUI.CurrentLevel}, GIF length {Pause.GifLength} ({Pause.GIFValue.text}): recorder enabled {GifRecorder.enabled}, screen {Screen.width}x{Screen.height}");
             return started;

@@ -39,13 +39,7 @@ namespace Example
         /// <summary>From the main menu into level 1 (the intro skipped with Cancel), until the round's player drives.</summary>
         public static bool IntoLevel()
         {
-            if (!BootToMainMenu()) return false;
-            ClickMenu("_startButton");
-            Engine.RunSeconds(1f);
-            RewiredInput.SetButton("Cancel", true);
-            Engine.Step();
-            RewiredInput.SetButton("Cancel", false);
-            bool started = Engine.RunUntil(() => global::Player.Instance != null && GameSystem.Instance != null, 10f);
+            bool started = StartLevel(1);
             Engine.RunSeconds(1f);
             return started;
         }

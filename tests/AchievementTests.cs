@@ -13,14 +13,14 @@ namespace Game.Tests
         // Past 10 s of game time, so the first push is not held back by the throttle.
         static void StartRoundAfterTwelveSeconds()
         {
-            Assert.True(Play.StartAchievementRound());
+            Assert.True(Play.StartLevel(1));
             Engine.RunUntil(() => Time.time > 12f, 10f);
         }
 
         [Fact]
         public void FirstThiefEatenUnlocksFirstBloodOnSteam()
         {
-            Assert.True(Play.StartAchievementRound());
+            Assert.True(Play.StartLevel(1));
             Assert.True(Play.EatFirstThief());
             Assert.Equal(new[] { "FirstBlood" }, SteamHost.Unlocked);
             Assert.Equal(1, PunkPlayerPrefs.GetInt("FiftyKills", 0));
