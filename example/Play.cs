@@ -15,7 +15,8 @@ namespace Example
             PauseMenu, Settings, KeyboardLayouts, ControllerGlyphs, Languages,
             LevelStart, SpecialLevels, LoseAndReplay, StraightIntoLevel,
             RecordGif, GifOff, CleanUpAndWin, ValuablesLost, NextLevelThenMenu,
-            ThiefRound, ThiefChase, ThiefEscape, ThiefTraps };
+            ThiefRound, ThiefChase, ThiefEscape, ThiefTraps,
+            PlayerRound, PlayerDeath, HackMode, KitchenTraps, BathroomTraps, MoreTraps, KnifeAndSoap };
 
         /// <summary>The game's static state as a new process of the game starts with it.</summary>
         static readonly (Type, string, object)[] NewProcessStatics =

@@ -1,0 +1,202 @@
+// The player and the traps (jobs D1-D8, E1-E16): the vacuum driven with its Rewired actions in a level of the start program.
+using System.Linq;
+using Example;
+using Stubs;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlayerTests : GameTest
+    {
+        static Player Vacuum => Player.Instance;
+
+        static Thief Kicked(int level)
+        {
+            Assert.True(Play.IntoPlayerLevel(level));
+            Play.Press("Sprint");
+            var thief = Play.FirstLooting();
+            Assert.True(Play.GetKicked(thief));
+            return thief;
+        }
+
+        [Fact]
+        public void DriveTurnAndSprint()
+        {
+            Assert.True(Play.IntoPlayerLevel(2));
+            Play.Press("MoveForwardButton", 1f);
+            Assert.Equal(2.8f, Vacuum.transform.position.z, 1);
+            Play.Press("RotateRightButton", 0.45f);
+            Assert.Equal(90f, Vacuum.transform.eulerAngles.y, 0);
+            Play.Press("Sprint");
+            RewiredInput.SetAxis("Move Vertical", -1f);
+            Play.Run(0.2f);
+            Assert.True(Vacuum.isSprinting);
+            Assert.Equal(-2.5f, Vacuum._rigidbody.velocity.x, 1);
+            Assert.False(Engine.GetField<Component>(InGameUI.Instance, "_sprintLabel").gameObject.activeSelf);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void HonkSendsANearThiefToTheVacuum()
+        {
+            Assert.True(Play.IntoPlayerLevel(3));
+            Play.DriveTo(new Vector3(5, 0, 5));
+            var thief = Play.WaitForThief(Vacuum.transform.position, 4.9f);
+            Play.Press("Honk");
+            Assert.Equal(Thief.State.searching, thief._state);
+            Assert.Equal(Vacuum.transform.position.x, thief.SearchLocation.x, 1);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void SuckCyclesEatHoldOutDropAndShootThrows()
+        {
+            Assert.True(Play.IntoPlayerLevel(2));
+            var soap = Engine.Live<SoapBar>().First().gameObject;
+            Play.DriveTo(soap.transform.position, 0.6f);
+            Play.Press("Suck");
+            Play.Run(0.5f);
+            Assert.Same(soap, Vacuum.EatenObject);
+            Assert.False(soap.activeSelf);
+            Play.Press("Suck");
+            Assert.True(Vacuum.IsHoldingItemOut && soap.activeSelf);
+            Play.Press("Suck");
+            Assert.Null(Vacuum.EatenObject);
+            Play.Press("MoveForwardButton", 0.4f);
+            Play.Press("Suck");
+            Play.Run(0.5f);
+            Play.Press("Suck");
+            Play.Press("Shoot");
+            Assert.Null(Vacuum.EatenObject);
+            Assert.Equal(20f, soap.GetComponent<Rigidbody>().velocity.magnitude, 1);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void RamAtFullEnergyKnocksAThiefDownAndEmptiesTheEnergy()
+        {
+            Assert.True(Play.IntoPlayerLevel(3));
+            Play.DriveTo(new Vector3(5, 0, 5));
+            Play.FullEnergy();
+            var thief = Play.WaitForThief(Vacuum.transform.position, 4f, grounded: true);
+            Play.RamAt(thief);
+            Assert.True(thief.knockedDown);
+            Assert.Equal(0f, Vacuum._energyPercentage);
+            Assert.Equal(Player.MovementState.Idle, Vacuum.CurrentMoveState);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void EatingAThiefFillsTheMeterAndFullChargeStartsTheRoomboMusic()
+        {
+            Assert.True(Play.IntoPlayerLevel(3));
+            Play.Press("Sprint");
+            Play.DriveTo(new Vector3(5, 0, 5));
+            var fire = Play.Device<Fireplace>();
+            var thief = Play.TrapThief(fire, Engine.GetField<GameObject>(fire, "_hurtChild").transform.position, 0.8f, 2f);
+            Assert.True(Play.EatDownedThief(thief));
+            float energy = Vacuum._energyPercentage;
+            Assert.InRange(energy, 0.35f, 0.99f);
+            Assert.Equal(energy, Engine.GetField<UnityEngine.UI.Image>(InGameUI.Instance, "_energyMeter").fillAmount);
+            Assert.False(MusicManager.Instance.FullRoombo);
+            Play.FullEnergy();
+            Play.Run(0.1f);
+            Assert.True(MusicManager.Instance.FullRoombo);
+            Assert.True(Engine.GetField<Component>(InGameUI.Instance, "_ramLabel").gameObject.activeSelf);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void HidingUnderTheSofaLosesAnAlertThief()
+        {
+            var thief = Kicked(2);
+            Assert.Equal(Thief.State.fullyAlert, thief._state);
+            Assert.True(Play.Hide());
+            Assert.NotEqual(Thief.State.fullyAlert, thief._state);
+            Play.DriveTo(new Vector3(1.5f, 0, 2.5f), 0.2f);
+            Assert.False(Vacuum.isHiding);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void TheThirdKickKillsTheVacuumAndLosesTheRound()
+        {
+            Assert.True(Play.PlayerDeath());
+            Assert.Null(Player.Instance);
+            Assert.Equal(GameUI.MenuDisplay.GameOver, GameUI.Instance.CurrentMenuDisplay);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Contains(AudioHost.Played, p => p.clip == "DeathSting");
+            Assert.Contains(AudioHost.Played, p => p.clip == "VacuumDeath");
+        }
+
+        [Fact]
+        public void DockedAtTheStationHealthComesBack()
+        {
+            Kicked(2);
+            Assert.Equal(2, Vacuum.health);
+            Play.Dock();
+            Assert.Equal(3, Vacuum.health);
+            Assert.Equal(3, Engine.GetField<UnityEngine.UI.Image[]>(InGameUI.Instance, "_healthIcons").Count(i => i.enabled));
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void HackModeThePointerAndTheHackWheelTriggerDevices()
+        {
+            Assert.True(Play.HackMode());
+            Assert.Equal(2, GameSystem.Instance.TrapsActivated);
+            Assert.False(Play.Device<Fireplace>().HasUsesLeft);
+            Assert.False(Play.Device<Explosive>().HasUsesLeft);
+            Assert.Contains(AudioHost.Played, p => p.clip == "HackFireplace");
+        }
+
+        [Fact]
+        public void KitchenDevicesFreezeSteamSwingAndLaunchAtAThief()
+        {
+            Assert.True(Play.KitchenTraps());
+            Assert.Equal(4, GameSystem.Instance.TrapsActivated);
+            Assert.True(GameSystem.Instance.TrapsSuccessful >= 4);
+            Assert.DoesNotContain(Engine.Live<HackableWindow>(), w => w.transform.parent.name == "Window_Kitchen");
+            Assert.Contains("Ice", SteamHost.Unlocked);
+            Assert.Contains("Coffee", SteamHost.Unlocked);
+        }
+
+        [Fact]
+        public void LoungeDevicesDropTheFanFlareAndDistract()
+        {
+            Assert.True(Play.Traps(3,
+                new Play.TrapCase(new Vector3(5, 0, 5), Play.Device<CeilingFan>, () => LevelLayout.Node(1, 0), 1f),
+                new Play.TrapCase(new Vector3(5, 0, 5), Play.Device<Fireplace>, () => LevelLayout.Node(1, 1), 1f, 2f),
+                new Play.TrapCase(new Vector3(5, 0, 5), Play.Device<Distraction>, () => Play.Device<Distraction>().transform.position, 4f, 0.5f)));
+            Assert.Contains("Fan", SteamHost.Unlocked);
+            Assert.Contains("Fireplace", SteamHost.Unlocked);
+            Assert.Contains(NPCManager.liveNPCs, t => t.stunned || t.SearchingForDistraction);
+        }
+
+        [Fact]
+        public void BathroomDevicesFloodAndShowerAThief()
+        {
+            Assert.True(Play.BathroomTraps());
+            Assert.Equal(2, GameSystem.Instance.TrapsActivated);
+            Assert.Contains("Shower", SteamHost.Unlocked);
+            Assert.Contains(NPCManager.liveNPCs, t => t.route.RoomKey == "bathroom" && t.knockedDown);
+        }
+
+        [Fact]
+        public void SprinklerAirConditionerAndExplosiveCatchThieves()
+        {
+            Assert.True(Play.MoreTraps());
+            Assert.Equal(3, GameSystem.Instance.TrapsActivated);
+            Assert.Contains(NPCManager.knockedOutNPCs, t => t.route.RoomKey == "lounge");
+            Assert.Contains("Ice", SteamHost.Unlocked);
+        }
+
+        [Fact]
+        public void AThrownKnifeSticksAndTheSoapBarLeavesFourPatches()
+        {
+            Assert.True(Play.KnifeAndSoap());
+            Assert.Equal(4, Engine.Live<HurtOnTrigger>().Count(h => h.name.StartsWith("SoapPatch(")));
+        }
+    }
+}
