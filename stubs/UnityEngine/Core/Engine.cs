@@ -177,6 +177,7 @@ namespace Stubs
             DebugBuild = false;
             ExceptionCount = 0;
             LastException = null;
+            printedExceptions.Clear();
             foreach (var hook in ResetHooks.ToArray()) Guard(hook, "reset hook");
         }
 
@@ -349,11 +350,14 @@ namespace Stubs
             try { return o.name; } catch { return "?"; }
         }
 
+        // Exceptions already printed, by where they were thrown: like a console's collapse, a repeat is counted, not printed.
+        static readonly HashSet<string> printedExceptions = new HashSet<string>();
+
         internal static void ReportException(Exception e, string context)
         {
             ExceptionCount++;
             LastException = e;
-            Debug.LogException(e, context);
+            if (printedExceptions.Add(context + e.GetType() + e.TargetSite)) Debug.LogException(e, context);
         }
 
         internal static void Log(string kind, string text)
