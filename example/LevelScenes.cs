@@ -97,6 +97,24 @@ namespace Example
             station.transform.rotation = Quaternion.Euler(0, 90, 0);
             Add<ChargingStation>(station).rend = station.GetComponent<MeshRenderer>();
 
+            // The house's looks (J3): wall and frame colours, the colour palette, pictures with their UV offsets, a bobbing lamp.
+            var frames = Mat("PictureFrame");
+            var looks = Add<ColorManager>(Obj("Looks", house));
+            looks.materialList = new[] { core, frames };
+            looks.colorList = new[] { new Color(0.8f, 0.75f, 0.7f, 1f), new Color(0.4f, 0.2f, 0.1f, 1f) };
+            Add<UVColorPalette>(looks.gameObject).ColorPalette = new[] { Color.white, Color.red, Color.green, Color.blue, Color.yellow };
+            var pictures = Many(3, i => Part("Picture" + i, house, new Vector3(0.15f, 1.5f, -2f - i * 1.5f), 0, frames));
+            Add<PictureManager>(looks.gameObject).groups = new[]
+            {
+                new PictureManager.PictureGroup { x = 0.25f, Pictures = pictures[..2] },
+                new PictureManager.PictureGroup { x = 0.5f, y = 0.5f, Pictures = pictures[2..] },
+            };
+            var lamp = Obj("Lamp", house, new Vector3(-5f, 2.4f, -5f));
+            Add<Light>(lamp);
+            Add<LightMovement>(lamp).endPos = new Vector3(0, 2.2f, 0);
+            // A bookcase 3.2 m tall against the lounge's south wall (2.5 m): the vacuum-cam's check for a wall behind, at 3 m, meets it.
+            Box(Part("Bookcase", house, new Vector3(6f, 0, 0.3f), 0, Mat("Bookcase")), new Vector3(1f, 3.2f, 0.3f), center: new Vector3(0, 1.6f, 0));
+
             LevelPrefabs.Knife(house, new Vector3(1.5f, 0.05f, 2.7f));
             LevelPrefabs.SoapBar(house, new Vector3(2.5f, 0.05f, 2.7f), prefabs);
             foreach (var spot in new[] { new Vector3(2.6f, 0.044f, 1.6f), new Vector3(1.2f, 0.044f, 2f), new Vector3(3f, 0.044f, 2.4f) })
@@ -363,12 +381,17 @@ namespace Example
             barrel.RemovedOnDestroy = Piece("Cap", barrel, Node(1, 2) + new Vector3(0, 1f, 1.5f));
             barrel.Filter = barrel.GetComponent<MeshFilter>();
             barrel.ExplodedReplacementMesh = new Mesh { name = "ExplodedBarrel" };
+
+            // Each room's devices share a hue shift (J3).
+            ColorPaletteInstancing.RoomGroup Hue(float shift, params Component[] room) => new() { hueShift = shift, Rooms = System.Array.ConvertAll(room, c => c.gameObject) };
+            Add<ColorPaletteInstancing>(devices.gameObject).groups = new[] { Hue(0.1f, fridge, coffee), Hue(0.3f, fan, fireplace, radio, barrel), Hue(0.6f, aircon), Hue(0.8f, washer, shower, sprinkler) };
         }
 
         public static void Patrols()
         {
             var prefabs = Obj("PatrolPrefabs", null, false).transform;
             var breakIn = FxPrefab("BreakInFX", prefabs);
+            Add<Repooler>(breakIn);
             var lootMeshes = Many(3, i => new Mesh { name = "Loot" + i });
             for (int r = 0; r < LevelLayout.Names.Length; r++)
             {

@@ -75,10 +75,20 @@ namespace Example
             var click = Sounds.Sound("UIClick", 0.2f);
             foreach (var button in mainMenu.GetComponentsInChildren<Button>(true))
             {
-                Label("Label", button.transform);
+                var caption = Label("Label", button.transform);
                 var sounds = Add<UIAudio>(button.gameObject);
                 sounds.EnterSound = hover;
                 sounds.ClickSound = click;
+                var recolour = Add<ChangeColorOnSelect>(button.gameObject);
+                recolour.Targets = new MaskableGraphic[] { caption };
+                recolour.NewColor = Color.yellow;
+            }
+            // The controls hint under the main menu: each label shows its key and action.
+            foreach (var (key, action) in new[] { ("Space", "Honk"), ("Shift", "Sprint") })
+            {
+                var control = Fill(Add<ControlLabel>(Obj(action + "Control", mainMenu.transform)));
+                control.Key = key;
+                control.ControlText = action;
             }
 
             var pause = Add<PauseMenuUI>(Obj("PauseMenu", root.transform));

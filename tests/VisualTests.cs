@@ -1,0 +1,73 @@
+// Pooling, the cameras and the looks (I1, J1-J3): the values the game set while the start program's play-throughs ran.
+using System.Linq;
+using Example;
+using Stubs;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class VisualTests : GameTest
+    {
+        [Fact]
+        public void PooledObjectsAreReturnedHandedOutAgainAndPutBackOnLeaving()
+        {
+            Assert.True(Play.PoolReuse());
+            Assert.Equal(0, PoolController.ActiveBitsParent.childCount);
+            Assert.All(Play.PoolParking.Cast<Transform>().Where(t => t.name.StartsWith("BreakInFX") || t.name.StartsWith("HackFX")), t => Assert.False(t.gameObject.activeSelf));
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void TheCameraFollowsShakesClosesInOnHidingZoomsOnDeathAndFadesToTheCleaningLook()
+        {
+            Assert.True(Play.CameraFollow());
+            Assert.Equal(3.5f, FollowCamera.Instance.zoom);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.True(Play.CameraCleaningLook());
+            Assert.Equal(1f, FollowCamera.Instance.MasterVol.weight + FollowCamera.Instance.CleaningVol.weight, 4);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void TheVacuumCamLowersUnderFurnitureAndWidensWithAWallBehind()
+        {
+            Assert.True(Play.VacuumCam());
+            Assert.Equal(75f, Player.Instance.FPSCamera.fieldOfView, 1);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void TheEyesFollowThePlayersStateAndTheBandanaAimLineAndOverlayShowPowerRamAndHack()
+        {
+            Assert.True(Play.RobotLooks());
+            var eyes = Engine.Live<RoombaEyes>().First();
+            Assert.True(Color.red.Equals(eyes.eyeLight.color));
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void ThievesGetBodiesMetersSightTexturesAndPathLines()
+        {
+            Assert.True(Play.ThiefLooks());
+            Assert.All(NPCManager.liveNPCs, t => Assert.Equal(t.isFemale, t.GetComponentInChildren<ThiefGenerator>().PonyTail.activeSelf));
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void TheHouseGetsItsColoursPaletteRoomHuesPictureOffsetsAndABobbingLamp()
+        {
+            Assert.True(Play.HouseLooks());
+            Assert.Equal(0.8f, Play.Device<Shower>().hueShift);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void MenuCaptionsLightUpUnderThePointerAndControlLabelsShowTheirKeys()
+        {
+            Assert.True(Play.MenuLooks());
+            Assert.Equal("Sprint", Engine.Live<ControlLabel>()[1].ControlTextLabel.text);
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+    }
+}
