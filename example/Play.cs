@@ -233,12 +233,10 @@ namespace Example
         public static bool SpecialLevels() => LevelStart(7) & LevelStart(8) & LevelStart(9);
     
 
-        static GameOverUI GameOverMenu => Engine.Live<GameOverUI>()[0];
-
         /// <summary>Clicks a button of the game-over screen: 0 next level, 1 replay, 2 main menu.</summary>
         public static bool ClickGameOver(int button)
         {
-            bool clicked = UIHost.Click(Engine.GetField<UnityEngine.UI.Button[]>(GameOverMenu, "_buttons")[button].gameObject);
+            bool clicked = UIHost.Click(Engine.GetField<UnityEngine.UI.Button[]>(EndScreen, "_buttons")[button].gameObject);
             Engine.Step();
             return clicked;
         }
@@ -249,10 +247,10 @@ namespace Example
             if (!StartLevel(2)) return false;
             float start = UnityEngine.Time.time;
             bool over = Engine.RunUntil(() => GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver, 300f);
-            Say($"Round over at {UnityEngine.Time.time - start:0} s: {over}; valuables taken {GameSystem.Instance.ValuablesTaken} of {GameSystem.Instance.ValuablesInitial}; next level offered {Engine.GetField<UnityEngine.GameObject>(GameOverMenu, "_nextLevelButton").activeSelf}");
+            Say($"Round over at {UnityEngine.Time.time - start:0} s: {over}; valuables taken {GameSystem.Instance.ValuablesTaken} of {GameSystem.Instance.ValuablesInitial}; next level offered {Engine.GetField<UnityEngine.GameObject>(EndScreen, "_nextLevelButton").activeSelf}");
             var oldSystem = GameSystem.Instance;
             bool shown = GameOverButtonsReady();
-            Say($"Score shown, buttons ready: {shown}; {Engine.GetField<UnityEngine.UI.Text>(GameOverMenu, "_winText").text}, rank {Engine.GetField<UnityEngine.UI.Text>(GameOverMenu, "_rankText").text}");
+            Say($"Score shown, buttons ready: {shown}; {ScreenText("_winText")}, rank {ScreenText("_rankText")}");
             ClickGameOver(1);
             Say($"Replay clicked: menu {GameUI.Instance.CurrentMenuDisplay}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}");
             bool reloaded = Engine.RunUntil(() => GameSystem.Instance != oldSystem && GameSystem.Instance != null && Engine.LoadedScenes.Contains("Patrols"), 5f);
@@ -279,7 +277,7 @@ namespace Example
         /// <summary>Waits until the game-over screen's buttons can be clicked (the score lines revealed).</summary>
         static bool GameOverButtonsReady()
         {
-            var replay = Engine.GetField<UnityEngine.UI.Button[]>(GameOverMenu, "_buttons")[1];
+            var replay = Engine.GetField<UnityEngine.UI.Button[]>(EndScreen, "_buttons")[1];
             return Engine.RunUntil(() => replay.interactable && replay.gameObject.activeInHierarchy, 20f);
         }
 
@@ -293,7 +291,7 @@ namespace Example
             Engine.Step();
             Say($"Next level clicked: level {GameUI.CurrentLevel} loaded {next}; menu {GameUI.Instance.CurrentMenuDisplay}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}, valuables {GameSystem.Instance.ValuablesInitial}");
             bool over = Engine.RunUntil(() => GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver, 300f);
-            Say($"Level {GameUI.CurrentLevel} lost: {over}; {Engine.GetField<UnityEngine.UI.Text>(GameOverMenu, "_winText").text}");
+            Say($"Level {GameUI.CurrentLevel} lost: {over}; {ScreenText("_winText")}");
             GameOverButtonsReady();
             ClickGameOver(2);
             bool menu = Engine.RunUntil(() => MainMenuVisible && !Engine.LoadedScenes.Contains("MainLevel"), 5f);
