@@ -10,7 +10,7 @@ namespace Example
     public static partial class Play
     {
         /// <summary>The play-throughs the start program runs, in order.</summary>
-        public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu, SkipSplash, ChooseLevel, BrowseGallery, IntroCinematic, Achievements,
+        public static readonly List<Func<bool>> Runs = new List<Func<bool>> { BootToMainMenu, SkipSplash, SkipSplashWhileLoading, ChooseLevel, BrowseGallery, IntroCinematic, Achievements,
             AudioSounds, MusicLayers, MusicOnDeath, UIAndImpactSounds,
             PauseMenu, Settings, KeyboardLayouts, ControllerGlyphs, Languages,
             LevelStart, SpecialLevels, LoseAndReplay, StraightIntoLevel,
@@ -86,13 +86,29 @@ namespace Example
         {
             Boot(firstStart: true);
             Engine.RunSeconds(1f);
+            return SkipSplashNow();
+        }
+
+        /// <summary>A key pressed as the loading icon starts to fade in, while the splash's own load of the UI scene is under way, skips it too.</summary>
+        public static bool SkipSplashWhileLoading()
+        {
+            Boot(firstStart: true);
+            var icon = Engine.GetField<UnityEngine.UI.Image>(Engine.Live<global::SplashScreen>()[0], "_loadingIcon");
+            Engine.RunUntil(() => icon.color.a < 1f, 5f);
+            return SkipSplashNow();
+        }
+
+        static bool SkipSplashNow()
+        {
             Engine.TapKey(UnityEngine.KeyCode.Space);
             Engine.Step();
             Engine.Step();
             Say($"Key pressed at {UnityEngine.Time.time:0.0} s: splash completed {(global::SplashScreen.SplashCompleted)}, SeenSplash {PunkPlayerPrefs.GetInt("SeenSplash", 0)}");
             bool menu = Engine.RunUntil(() => MainMenuVisible, 5f);
             Say($"Main menu shown: {menu}; scenes: {string.Join(", ", Engine.LoadedScenes)}; errors: {Engine.ExceptionCount}");
-            return global::SplashScreen.SplashCompleted && menu;
+            bool started = ClickMenu("_startButton") && Engine.RunUntil(() => GameUI.Instance.CurrentMenuDisplay != GameUI.MenuDisplay.MainMenu, 1f);
+            Say($"Start clicked: menu {GameUI.Instance.CurrentMenuDisplay}; UI scenes {Engine.LoadedScenes.Count(s => s == "UI")}; errors: {Engine.ExceptionCount}");
+            return global::SplashScreen.SplashCompleted && menu && started;
         }
 
         static MainMenuUI Menu => Engine.Live<MainMenuUI>()[0];
@@ -296,7 +312,9 @@ namespace Example
             ClickGameOver(2);
             bool menu = Engine.RunUntil(() => MainMenuVisible && !Engine.LoadedScenes.Contains("MainLevel"), 5f);
             Say($"Main menu clicked: menu shown {menu}; scenes {SceneList}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}; level select {MenuLevelLabel.Replace("\n", " / ")}; errors {Engine.ExceptionCount}");
-            return next && over && menu && GameUI.CurrentLevel == 2 && Engine.ExceptionCount == 0;
+            ClickMenu("_previousLevelButton");
+            Say($"Previous level, the one won with {PunkPlayerPrefs.GetInt("BestRank_Level1", 0)}: level select {MenuLevelLabel.Replace("\n", " / ")}");
+            return next && over && menu && GameUI.CurrentLevel == 2 && MenuLevelLabel == "Level 1" && Engine.ExceptionCount == 0;
         }
     }
 }

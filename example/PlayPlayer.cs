@@ -300,7 +300,7 @@ namespace Example
         }
 
         /// <summary>D7 on level 2: three kicks; the death zoom, the vacuum's end, the death sting, the lost round. (Then
-        /// FollowCamera, BloodMaster and Thief updates throw each frame on the missing Player.Instance, as written.)</summary>
+        /// BloodMaster and Thief updates throw each frame on the missing Player.Instance, as written.)</summary>
         public static bool PlayerDeath()
         {
             bool started = IntoPlayerLevel(2);

@@ -141,7 +141,12 @@ namespace Example
                 return Time.timeScale == 1f;
             }, 3f, 0.25f);
             Say($"The last kick, the death zoom: {string.Join(", ", zooms)}; moved {V(cam.transform.position - at)} toward the vacuum's last place; game over {GameSystem.Instance.GameOver}");
-            bool zoomed = Mathf.Abs(cam.zoom - 3.5f) < 0.01f && zooms.Count > 3;
+            var proxy = Engine.GetField<Transform>(cam, "FollowTarget");
+            var deathShakes = new System.Collections.Generic.List<float>();
+            Engine.RunUntil(() => { deathShakes.Add(CamFromTarget(proxy.position).magnitude); return cam.shakeDur <= 0f; }, 1f);
+            Engine.Step();
+            Say($"Then it shakes, off by {string.Join(", ", deathShakes.Where((_, i) => i % 3 == 0).Select(d => d.ToString("0.00")))}; at rest {CamFromTarget(proxy.position).magnitude:0.00} from zoom {cam.zoom:0.0} on the vacuum's last place");
+            bool zoomed = Mathf.Abs(cam.zoom - 3.5f) < 0.01f && zooms.Count > 3 && deathShakes.Max() > 0.05f && CamFromTarget(proxy.position).magnitude < 0.01f;
             Say($"Errors before the death {errors}");
             return started && follows && shook && hid && zoomed && errors == 0;
         }

@@ -91,7 +91,7 @@ public class FollowCamera : MonoBehaviour
         // component is dropped to keep height fixed.
         shake = (Random.insideUnitSphere * currentMag) * shakeDur;
         shake.y = 0;
-        bool isHiding = Player.Instance.isHiding;
+        bool isHiding = !playerDead && Player.Instance.isHiding;
         bool isCleaning = GameSystem.Instance.IsFinalCleaningPhase;
 
         MasterVol.weight = Mathf.Lerp(MasterVol.weight, isCleaning ? 0 : 1, Time.deltaTime * 1f);

@@ -112,17 +112,7 @@ public class MainMenuUI : MonoBehaviour
 
     private void RefreshLevelLabel()
     {
-        string label = string.Format(LocalizationManager.GetTranslation("MENU_LEVEL"), _selectedLevel);
-
-        // GameOverUI stores the score of the latest result for each level, and 0 after a loss, so
-        // a level with no winning score shows no score line.
-        int bestScore = PunkPlayerPrefs.GetInt("BestRank_Level" + _selectedLevel, 0);
-        if (bestScore > 0)
-        {
-            label += "\n" + string.Format(LocalizationManager.GetTranslation("MENU_BEST_SCORE"), bestScore);
-        }
-
-        _levelLabel.text = label;
+        _levelLabel.text = string.Format(LocalizationManager.GetTranslation("MENU_LEVEL"), _selectedLevel);
     }
 
     private void ButtonStartGame()

@@ -14,6 +14,7 @@ public class SplashScreen : MonoBehaviour {
     [SerializeField]
     Image _blackBg;
     IEnumerator _splashCo;
+    bool _uiLoadRequested;
 
     public static bool SplashCompleted;
 
@@ -92,6 +93,7 @@ IEnumerator SplashScreenCancelCo() {
         string uiScene = "UI";
         // The UI scene is loaded additively, so this splash stays alive and can fade out over it.
         AsyncOperation asyncLoad = SceneManager.LoadSceneAsync(uiScene, LoadSceneMode.Additive);
+        _uiLoadRequested = true;
         _loadingIcon.transform.eulerAngles = Vector3.zero;
 
         // This spins at half the speed Update uses, so the two add up while loading.
@@ -123,9 +125,9 @@ IEnumerator SplashScreenCancelCo() {
         // The splash scene is unloaded only at the end of the full sequence.
         UnloadSplash();
     }
-    static void LoadUI() {
+    void LoadUI() {
         // A skip before the splash has started loading the UI scene loads it here.
-        if (GameUI.Instance == null) SceneManager.LoadSceneAsync("UI", LoadSceneMode.Additive);
+        if (GameUI.Instance == null && !_uiLoadRequested) SceneManager.LoadSceneAsync("UI", LoadSceneMode.Additive);
     }
     static void UnloadSplash() {
         SceneManager.UnloadSceneAsync("SplashScreen");

@@ -30,6 +30,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AKeyPressedWhileTheSplashLoadsTheUISkipsItWithOneUIScene()
+        {
+            Assert.True(Play.SkipSplashWhileLoading());
+            Assert.Single(Engine.LoadedScenes, "UI");
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
         public void LevelSelectIsBoundedByProgressAndStartsTheChosenLevel()
         {
             Assert.True(Play.ChooseLevel());
