@@ -157,39 +157,71 @@ namespace Example
 
         static string Controls => $"{Pause.ControlsValue.text} ({Pause.ControlsDescription.text})";
 
-        /// <summary>Closes settings and resumes play, printing the keyboard map play runs with; then back into settings.</summary>
-        static void PlayWithLayout()
+        /// <summary>Holds a key in play for half a second; how far the vacuum drove forward.</summary>
+        static float DriveWith(KeyCode key)
+        {
+            var vacuum = global::Player.Instance.transform;
+            Vector3 start = vacuum.position, forward = vacuum.forward;
+            Engine.PressKey(key);
+            Engine.RunSeconds(0.5f);
+            Engine.ReleaseKey(key);
+            Engine.RunSeconds(0.2f);
+            float driven = Vector3.Dot(vacuum.position - start, forward);
+            Say($"  {key} held: the vacuum drove {driven:0.00} m forward");
+            return driven;
+        }
+
+        /// <summary>Closes settings and resumes play; the forward key drives and the other key does not; then back into settings.</summary>
+        static bool PlayWithLayout(KeyCode forward, KeyCode other)
         {
             ClickPause("Close");
             ClickPause("Resume");
-            Say($"  in play: {(KeyboardMaps == "" ? "no keyboard map" : KeyboardMaps)}; user data loads {RewiredInput.UserDataLoads}");
+            Say($"  in play: {(KeyboardMaps == "" ? "no keyboard map" : KeyboardMaps)}");
+            bool ok = Mathf.Abs(DriveWith(other)) < 0.01f & DriveWith(forward) > 0.2f;
             Tap("Pause");
             ClickPause("Settings");
+            return ok;
         }
 
         /// <summary>
         /// In a level's settings the keyboard layout cycles QWERTY, AZERTY, DVORAK, Custom: menus load the layout's
-        /// "default" keyboard map, play its "ingame" one; Custom opens the remapper and plays with the saved user maps.
+        /// "default" keyboard map, play its "ingame" one, whose keys drive the vacuum. Custom opens the remapper, binds
+        /// forward and sprint to other keys, saves them with Done, and a level started anew plays with them.
         /// </summary>
         public static bool KeyboardLayouts()
         {
             if (!IntoLevel()) return false;
             Tap("Pause");
             ClickPause("Settings");
-            for (int i = 0; i < 4; i++)
+            var forward = new[] { KeyCode.W, KeyCode.Z, KeyCode.Comma };
+            bool ok = true;
+            for (int i = 0; i < 3; i++)
             {
                 if (i > 0) ClickPause("Controls");
                 Say($"{Controls}: menu {KeyboardMaps}; remapper button {Pause.CustomMapperButton.activeSelf}");
-                if (i == 1 || i == 3) PlayWithLayout();
+                ok &= PlayWithLayout(forward[i], i == 0 ? KeyCode.Z : KeyCode.W);
             }
+            ClickPause("Controls");
+            Say($"{Controls}: menu {KeyboardMaps}; remapper button {Pause.CustomMapperButton.activeSelf}");
             int calls = RewiredInput.MapCalls.Count;
             ClickPause("CustomMapper");
-            Say($"Remapper opened: {RewiredInput.MapperOpen}; user data loads {RewiredInput.UserDataLoads}; map calls {string.Join(", ", RewiredInput.MapCalls.Skip(calls))}");
+            Say($"Remapper opened: {RewiredInput.MapperOpen}; map calls {string.Join(", ", RewiredInput.MapCalls.Skip(calls))}");
+            ok &= RewiredInput.BindKey("MoveForwardButton", KeyCode.T) & RewiredInput.BindKey("Sprint", KeyCode.Tab);
+            calls = RewiredInput.MapCalls.Count;
             ClickPause("Done");
-            Say($"Remapper closed: open {RewiredInput.MapperOpen}, user data saves {RewiredInput.UserDataSaves}; menu {KeyboardMaps}");
+            Say($"Forward bound to T, sprint to Tab, Done: open {RewiredInput.MapperOpen}; map calls {string.Join(", ", RewiredInput.MapCalls.Skip(calls))}; menu {KeyboardMaps}");
+            ClickPause("Close");
+            var round = GameSystem.Instance;
+            ClickPause("Replay");
+            ok &= Engine.RunUntil(() => GameSystem.Instance != null && GameSystem.Instance != round && global::Player.Instance != null, 10f);
+            Engine.RunSeconds(1f);
+            Say($"Level started anew: {KeyboardMaps}; glyphs: sprint {GlyphShown(Glyph("Sprint"))}, cancel {GlyphShown(Glyph("Cancel"))}");
+            ok &= Mathf.Abs(DriveWith(KeyCode.W)) < 0.01f & DriveWith(KeyCode.T) > 0.2f && GlyphShown(Glyph("Sprint")) == "key TAB";
+            Tap("Pause");
+            ClickPause("Settings");
             ClickPause("Controls");
             Say($"{Controls}: menu {KeyboardMaps}; remapper button {Pause.CustomMapperButton.activeSelf}; errors {Engine.ExceptionCount}");
-            return Engine.ExceptionCount == 0;
+            return ok && Engine.ExceptionCount == 0;
         }
 
         static ControllerEmote Glyph(string action) => Engine.Live<ControllerEmote>().First(e => e.ActionName == action);

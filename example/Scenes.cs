@@ -1,4 +1,4 @@
-// The start program's scene list: the four scenes the game loads by name, each built by a method of this class.
+// The start program's scene list: the four scenes the game loads by name, each built by a method of this class, and the input data.
 using Stubs;
 
 namespace Example
@@ -11,6 +11,7 @@ namespace Example
             Engine.RegisterScene("UI", UI);
             Engine.RegisterScene("MainLevel", MainLevel);
             Engine.RegisterScene("Patrols", Patrols);
+            KeyMaps.Register();
         }
     }
 }

@@ -61,13 +61,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void KeyboardLayoutsLoadTheirMapsAndCustomUsesTheRemapper()
+        public void KeyboardLayoutsDriveWithTheirKeysAndCustomPlaysTheSavedRemap()
         {
             Assert.True(Play.KeyboardLayouts());
             Assert.Contains("LoadMap(Keyboard, 0, ingame, AZERTY)", RewiredInput.MapCalls);
             Assert.Contains("LoadMap(Keyboard, 0, Default, DVORAK)", RewiredInput.MapCalls);
-            Assert.Equal((2, 1, false), (RewiredInput.UserDataLoads, RewiredInput.UserDataSaves, RewiredInput.MapperOpen));
             Assert.Equal("Move with WASD", Play.Pause.ControlsDescription.text);
+
+            // QWERTY's menu map came from the input data; back on Custom, play loads the saved remap from the store.
+            var maps = Rewired.ReInput.players.GetPlayer(0).controllers.maps;
+            Assert.Equal(KeyCode.W, maps.GetFirstElementMapWithAction("MoveForwardButton", true).keyCode);
+            for (int i = 0; i < 3; i++) Play.ClickPause("Controls");
+            Play.ClickPause("Close");
+            Play.ClickPause("Resume");
+            Assert.Equal("Keyboard 0 ingame/Default", string.Join("; ", RewiredInput.Maps.Where(m => m.Type == Rewired.ControllerType.Keyboard)));
+            Assert.Equal(KeyCode.T, maps.GetFirstElementMapWithAction("MoveForwardButton", true).keyCode);
+            Assert.False(RewiredInput.MapperOpen);
             Assert.Equal(0, Engine.ExceptionCount);
         }
 

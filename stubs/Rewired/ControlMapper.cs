@@ -1,9 +1,10 @@
-// Stand-in for the Rewired input plug-in's control remapping screen: only its open/closed state.
+// Stand-in for the Rewired input plug-in's control remapping screen: its open/closed state; the host rebinds keys while it is open.
 using UnityEngine;
 
 namespace Rewired.UI.ControlMapper
 {
-    /// <summary>The remapping screen. Nothing is shown; the host closes it with Close, as the player would.</summary>
+    /// <summary>The remapping screen. Nothing is shown; while it is open the host binds keys (Stubs.RewiredInput.BindKey)
+    /// and closes it with Close, as the player would.</summary>
     public class ControlMapper : MonoBehaviour
     {
         bool open;

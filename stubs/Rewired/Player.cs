@@ -1,4 +1,4 @@
-// Stand-in for the Rewired input plug-in's player: actions by name (set by the host) and the player's controller maps.
+// Stand-in for the Rewired input plug-in's player: actions from its keyboard maps' keys or set by name by the host, and its controller maps.
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -7,9 +7,10 @@ using UnityEngine;
 namespace Rewired
 {
     /// <summary>
-    /// Buttons and axes come from the host (Stubs.RewiredInput) by action name, whatever maps are loaded. The maps
-    /// (controller type and id, category, layout, enabled) are kept so the game's calls can be seen, and decide which
-    /// key GetFirstElementMapWithAction names. Category and layout names compare without case.
+    /// An action is active while a key held (UnityEngine.Input) is bound to it in an enabled keyboard map of the player,
+    /// or while the host sets it by name (Stubs.RewiredInput, as a pad would). Maps (controller type and id, category,
+    /// layout, enabled, bindings) copy their bindings from the input data when they load. Category and layout names
+    /// compare without case.
     /// </summary>
     public class Player
     {
@@ -23,10 +24,19 @@ namespace Rewired
 
         public ControllerHelper controllers { get; }
 
-        public bool GetButton(string actionName) => RewiredInput.IsActive(actionName);
-        public bool GetButtonDown(string actionName) => RewiredInput.IsActive(actionName) && !RewiredInput.WasActive(actionName);
-        public bool GetButtonUp(string actionName) => !RewiredInput.IsActive(actionName) && RewiredInput.WasActive(actionName);
-        public float GetAxis(string actionName) => RewiredInput.Value(actionName);
+        public bool GetButton(string actionName) => Active(actionName);
+        public bool GetButtonDown(string actionName) => Active(actionName) && !WasActive(actionName);
+        public bool GetButtonUp(string actionName) => !Active(actionName) && WasActive(actionName);
+
+        /// <summary>The host's axis value, else 1 while the action's button is held or a key drives it.</summary>
+        public float GetAxis(string actionName)
+        {
+            float value = RewiredInput.Value(actionName);
+            return value == 0f && controllers.maps.KeyActions().Contains(actionName) ? 1f : value;
+        }
+
+        bool Active(string action) => RewiredInput.IsActive(action) || controllers.maps.KeyActions().Contains(action);
+        bool WasActive(string action) => RewiredInput.WasActive(action) || RewiredInput.KeyActionsLastFrame.Contains(action);
 
         public sealed class ControllerHelper
         {
@@ -91,8 +101,8 @@ namespace Rewired
                 }
 
                 /// <summary>
-                /// The first keyboard (then mouse) element bound to the action in a loaded map, from the host's key table
-                /// for that map's layout; null when no such map is loaded (or enabled, with skipDisabledMaps).
+                /// The first keyboard (then mouse) element bound to the action in a loaded map; null when no loaded map
+                /// (or no enabled one, with skipDisabledMaps) binds it.
                 /// </summary>
                 public ActionElementMap GetFirstElementMapWithAction(string actionName, bool skipDisabledMaps)
                 {
@@ -100,10 +110,21 @@ namespace Rewired
                         foreach (var map in Loaded)
                         {
                             if (map.Type != type || (skipDisabledMaps && !map.Enabled)) continue;
-                            var key = RewiredInput.KeyFor(map.Layout, actionName);
-                            if (key != null && RewiredInput.DeviceOf(key.keyCode) == type) return key;
+                            var element = map.Elements.Find(e => e.ActionName == actionName);
+                            if (element != null) return element;
                         }
                     return null;
+                }
+
+                /// <summary>The actions that the keys held drive through the enabled keyboard maps.</summary>
+                internal List<string> KeyActions()
+                {
+                    var actions = new List<string>();
+                    foreach (var map in Loaded)
+                        if (map.Type == ControllerType.Keyboard && map.Enabled)
+                            foreach (var element in map.Elements)
+                                if (Input.GetKey(element.keyCode)) actions.Add(element.ActionName);
+                    return actions;
                 }
 
                 internal void LoadDefaultsFor(Controller controller)
@@ -112,15 +133,30 @@ namespace Rewired
                         Add(controller, category, layout, enabled);
                 }
 
+                /// <summary>Puts saved maps back, each replacing the loaded one of its controller, category and layout.</summary>
+                internal void Restore(List<RewiredMap> saved)
+                {
+                    foreach (var map in saved)
+                    {
+                        if (!Controllers(map.Type).Exists(c => c.id == map.ControllerId)) continue;
+                        Remove(map.Type, map.ControllerId, map.Category, map.Layout);
+                        Loaded.Add(map.Copy());
+                    }
+                }
+
                 internal void RemoveMapsOf(Controller controller) =>
                     Loaded.RemoveAll(m => m.Type == controller.type && m.ControllerId == controller.id);
 
                 void Add(Controller controller, string category, string layout, bool enabled)
                 {
-                    Loaded.RemoveAll(m => m.Type == controller.type && m.ControllerId == controller.id &&
-                                          Same(m.Category, category) && Same(m.Layout, layout));
-                    Loaded.Add(new RewiredMap(controller.type, controller.id, category, layout, enabled));
+                    Remove(controller.type, controller.id, category, layout);
+                    Loaded.Add(new RewiredMap(controller.type, controller.id, category, layout, enabled,
+                                              RewiredInput.Bindings(controller.type, category, layout)));
                 }
+
+                void Remove(ControllerType type, int controllerId, string category, string layout) =>
+                    Loaded.RemoveAll(m => m.Type == type && m.ControllerId == controllerId &&
+                                          Same(m.Category, category) && Same(m.Layout, layout));
 
                 static List<Controller> Controllers(ControllerType type)
                 {

@@ -50,14 +50,19 @@ namespace Rewired
     /// <summary>One input element bound to an action, e.g. the key "W" for "MoveForwardButton".</summary>
     public class ActionElementMap
     {
-        internal ActionElementMap(string elementIdentifierName, KeyCode keyCode)
+        internal ActionElementMap(string actionName, KeyCode keyCode)
         {
-            this.elementIdentifierName = elementIdentifierName;
+            ActionName = actionName;
             this.keyCode = keyCode;
         }
 
-        public string elementIdentifierName { get; }
+        internal string ActionName { get; }
         public KeyCode keyCode { get; }
+
+        /// <summary>The key's name: its character for a printable key (",", "W"), else its words ("Left Shift").</summary>
+        public string elementIdentifierName => keyCode > KeyCode.Space && keyCode < KeyCode.Delete
+            ? ((char)keyCode).ToString().ToUpperInvariant()
+            : System.Text.RegularExpressions.Regex.Replace(keyCode.ToString(), "(?<=[a-z])(?=[A-Z0-9])", " ");
     }
 
     public static class ReInput
@@ -75,6 +80,7 @@ namespace Rewired
         }
 
         static PlayerHelper playerHelper;
+        internal static Player Player0 => playerHelper?.Player0;
         internal static readonly Controller Keyboard = new Device(0, ControllerType.Keyboard, "Keyboard");
         internal static readonly Controller Mouse = new Device(0, ControllerType.Mouse, "Mouse");
         internal static readonly List<Controller> Joysticks = new List<Controller>();

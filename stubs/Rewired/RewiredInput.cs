@@ -1,4 +1,4 @@
-// Host side of the Rewired input stand-in (not part of the plug-in): sets actions and joysticks, shows what the game did with maps.
+// Host side of the Rewired input stand-in (not part of the plug-in): sets actions, joysticks and the input data's maps, rebinds keys, shows what the game did with maps.
 using System;
 using System.Collections.Generic;
 using Rewired;
@@ -7,12 +7,12 @@ using UnityEngine;
 
 namespace Stubs
 {
-    /// <summary>A controller map the game loaded for player 0.</summary>
+    /// <summary>A controller map the game loaded for player 0, with its bindings.</summary>
     public sealed class RewiredMap
     {
-        internal RewiredMap(ControllerType type, int controllerId, string category, string layout, bool enabled)
+        internal RewiredMap(ControllerType type, int controllerId, string category, string layout, bool enabled, List<ActionElementMap> elements)
         {
-            Type = type; ControllerId = controllerId; Category = category; Layout = layout; Enabled = enabled;
+            Type = type; ControllerId = controllerId; Category = category; Layout = layout; Enabled = enabled; Elements = elements;
         }
 
         public ControllerType Type { get; }
@@ -20,14 +20,18 @@ namespace Stubs
         public string Category { get; }
         public string Layout { get; }
         public bool Enabled { get; internal set; }
+        internal List<ActionElementMap> Elements { get; }
+
+        internal RewiredMap Copy() => new RewiredMap(Type, ControllerId, Category, Layout, Enabled, new List<ActionElementMap>(Elements));
 
         public override string ToString() => $"{Type} {ControllerId} {Category}/{Layout}{(Enabled ? "" : " (disabled)")}";
     }
 
     /// <summary>
-    /// Player 0's input as the game reads it through Rewired. A button pressed with SetButton or TapButton reads as
-    /// "down" during the next frame only, and "up" during the frame after its release (flags roll over at the end of
-    /// each frame). An axis set to a non-zero value also reads as a held button, and a held button reads as axis 1.
+    /// Player 0's input as the game reads it through Rewired: keys held drive actions through its enabled keyboard maps
+    /// (see Rewired.Player), and actions set here by name (as a pad would) add to them. A button pressed with SetButton
+    /// or TapButton reads as "down" during the next frame only, and "up" during the frame after its release (flags roll
+    /// over at the end of each frame). An axis set to a non-zero value also reads as a held button, and a held button reads as axis 1.
     /// Engine.Reset puts everything here back to its defaults.
     /// </summary>
     public static class RewiredInput
@@ -40,7 +44,7 @@ namespace Stubs
         }
 
         static readonly Dictionary<string, ActionState> actions = new Dictionary<string, ActionState>();
-        static readonly Dictionary<string, ActionElementMap> keys = new Dictionary<string, ActionElementMap>(StringComparer.OrdinalIgnoreCase);
+        static readonly Dictionary<string, (string action, KeyCode key)[]> mapData = new Dictionary<string, (string, KeyCode)[]>(StringComparer.OrdinalIgnoreCase);
         static readonly List<string> mapLog = new List<string>();
         static readonly List<Controller> connectOrder = new List<Controller>();
         static Vector2? pointerPosition;
@@ -97,7 +101,16 @@ namespace Stubs
         public static bool PointerHighlighted => UIPointer.Instance != null && UIPointer.Instance.Highlighted;
         public static bool HardwarePointerHidden => UIPointer.Instance != null && UIPointer.Instance.HardwarePointerHidden;
 
-        // ---- maps, keys, data store, mapper ----
+        // ---- input data, maps, data store, mapper ----
+
+        /// <summary>
+        /// The input data (Rewired's input manager asset, set by the scene data): the bindings of a controller map by
+        /// controller type, category and layout. Maps copy them when they load; a map with no data binds nothing.
+        /// </summary>
+        public static void SetMapData(ControllerType type, string category, string layout, params (string action, KeyCode key)[] bindings)
+        {
+            mapData[$"{type}/{category}/{layout}"] = bindings;
+        }
 
         /// <summary>Player 0's loaded maps, in load order.</summary>
         public static IReadOnlyList<RewiredMap> Maps => new List<RewiredMap>(ReInput.players.GetPlayer(0).controllers.maps.Loaded);
@@ -105,11 +118,9 @@ namespace Stubs
         /// <summary>Every map call the game made, in order, e.g. "LoadMap(Keyboard, 0, ingame, AZERTY)".</summary>
         public static IReadOnlyList<string> MapCalls => mapLog.AsReadOnly();
 
-        /// <summary>Maps a player starts with on each controller, and that LoadDefaultMaps restores.</summary>
+        /// <summary>Maps a player starts with on each controller, and that LoadDefaultMaps restores (set by the scene data).</summary>
         public static readonly List<(string category, string layout, bool enabled)> DefaultMaps = new List<(string, string, bool)>();
 
-        public static int UserDataLoads { get; internal set; }
-        public static int UserDataSaves { get; internal set; }
         public static int MapperResets { get; internal set; }
 
         /// <summary>True while a ControlMapper is open.</summary>
@@ -123,11 +134,22 @@ namespace Stubs
             }
         }
 
-        /// <summary>Binds an action to a key or mouse button in a keyboard layout ("Default" is used by layouts
-        /// with no entry of their own); GetFirstElementMapWithAction reports <paramref name="name"/>.</summary>
-        public static void MapKey(string action, KeyCode key, string name, string layout = "Default")
+        /// <summary>
+        /// As the player does on the open ControlMapper's screen: binds the action to another key in each of player 0's
+        /// loaded keyboard maps that bind it. False when the mapper is shut or no map binds the action.
+        /// </summary>
+        public static bool BindKey(string action, KeyCode key)
         {
-            keys[layout + "/" + action] = new ActionElementMap(name, key);
+            if (!MapperOpen) return false;
+            bool bound = false;
+            foreach (var map in Maps)
+            {
+                int i = map.Type == ControllerType.Keyboard ? map.Elements.FindIndex(e => e.ActionName == action) : -1;
+                if (i < 0) continue;
+                map.Elements[i] = new ActionElementMap(action, key);
+                bound = true;
+            }
+            return bound;
         }
 
         // ---- used by the stand-in ----
@@ -141,13 +163,16 @@ namespace Stubs
             return s.Axis != 0f ? s.Axis : s.Held ? 1f : 0f;
         }
 
-        internal static ActionElementMap KeyFor(string layout, string action)
-        {
-            return keys.TryGetValue(layout + "/" + action, out var key) || keys.TryGetValue("Default/" + action, out key) ? key : null;
-        }
+        /// <summary>The actions keys drove at the end of the last frame.</summary>
+        internal static List<string> KeyActionsLastFrame { get; private set; } = new List<string>();
 
-        internal static ControllerType DeviceOf(KeyCode key) =>
-            key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6 ? ControllerType.Mouse : ControllerType.Keyboard;
+        internal static List<ActionElementMap> Bindings(ControllerType type, string category, string layout)
+        {
+            var elements = new List<ActionElementMap>();
+            if (mapData.TryGetValue($"{type}/{category}/{layout}", out var bindings))
+                foreach (var (action, key) in bindings) elements.Add(new ActionElementMap(action, key));
+            return elements;
+        }
 
         internal static void Log(string call) => mapLog.Add(call);
 
@@ -162,9 +187,9 @@ namespace Stubs
 
         static RewiredInput()
         {
-            SetDefaults();
             Engine.EndFrame += () =>
             {
+                KeyActionsLastFrame = ReInput.Player0 != null ? ReInput.Player0.controllers.maps.KeyActions() : new List<string>();
                 foreach (var state in actions.Values)
                 {
                     state.WasActive = state.Active;
@@ -177,35 +202,13 @@ namespace Stubs
                 mapLog.Clear();
                 connectOrder.Clear();
                 pointerPosition = null;
-                UserDataLoads = UserDataSaves = MapperResets = 0;
+                MapperResets = 0;
+                mapData.Clear();
+                DefaultMaps.Clear();
+                KeyActionsLastFrame.Clear();
                 UIPointer.ClearInstance();
                 ReInput.Reset();
-                SetDefaults();
             });
-        }
-
-        static void SetDefaults()
-        {
-            DefaultMaps.Clear();
-            DefaultMaps.Add(("default", "Default", true));
-            keys.Clear();
-            MapKey("MoveForwardButton", KeyCode.W, "W");
-            MapKey("MoveBackwardButton", KeyCode.S, "S");
-            MapKey("RotateLeftButton", KeyCode.A, "A");
-            MapKey("RotateRightButton", KeyCode.D, "D");
-            MapKey("Sprint", KeyCode.LeftShift, "Left Shift");
-            MapKey("Charge", KeyCode.Space, "Space");
-            MapKey("Suck", KeyCode.Mouse0, "Left Mouse Button");
-            MapKey("Shoot", KeyCode.Mouse1, "Right Mouse Button");
-            MapKey("ConfirmHack", KeyCode.Mouse0, "Left Mouse Button");
-            MapKey("Hack", KeyCode.E, "E");
-            MapKey("Honk", KeyCode.H, "H");
-            MapKey("Cancel", KeyCode.Escape, "Escape");
-            MapKey("MoveForwardButton", KeyCode.Z, "Z", "AZERTY");
-            MapKey("RotateLeftButton", KeyCode.Q, "Q", "AZERTY");
-            MapKey("MoveForwardButton", KeyCode.Comma, ",", "DVORAK");
-            MapKey("MoveBackwardButton", KeyCode.O, "O", "DVORAK");
-            MapKey("RotateRightButton", KeyCode.E, "E", "DVORAK");
         }
     }
 }
