@@ -89,6 +89,7 @@ namespace UnityEngine
                     {
                         if (g.destroyed || !g.activeInTree) break;
                         if (c is MonoBehaviour mb && !mb.destroyed) Engine.Wake(mb);
+                        else if (!c.destroyed) c.OnStubActive(true);
                     }
             return root;
         }

@@ -34,6 +34,10 @@ namespace UnityEngine
 
         // Hook for stand-in components: called when the component is destroyed (after OnDestroy messages).
         internal virtual void OnStubDestroy() { }
+
+        // Hook for stand-in components: called when the object turns active in the hierarchy once the scene build is
+        // done (loaded, instantiated or added active, SetActive(true) on it or a parent), and when it turns inactive.
+        internal virtual void OnStubActive(bool active) { }
     }
 
     public class Behaviour : Component

@@ -115,6 +115,7 @@ namespace Stubs
             try { c.OnStubAwake(); }
             catch (Exception e) { ReportException(e, type.Name + ".OnStubAwake"); }
             if (c is MonoBehaviour mb && go.activeInTree && buildDepth == 0) Wake(mb);
+            else if (go.activeInTree && buildDepth == 0) c.OnStubActive(true);
             return c;
         }
 
@@ -154,6 +155,7 @@ namespace Stubs
                 foreach (var c in g.components.ToArray())
                 {
                     if (g.activeInTree != now || g.destroyed) break;
+                    if (!(c is MonoBehaviour) && !c.destroyed && (!now || buildDepth == 0)) c.OnStubActive(now);
                     if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
                     if (now) { if (buildDepth == 0) Wake(mb); }
                     else Sleep(mb);
@@ -224,6 +226,7 @@ namespace Stubs
                 {
                     if (go.destroyed || !go.activeInTree) break;
                     if (c is MonoBehaviour mb && !mb.destroyed) Wake(mb);
+                    else if (!c.destroyed) c.OnStubActive(true);
                 }
             }
         }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.ParticleSystem (Unity engine particles): plays for its duration in game time (or until stopped when looping); no particles are simulated.
+// Stand-in for UnityEngine.ParticleSystem (Unity engine particles): plays for its duration in game time (or until stopped when looping), from
+// the start each time its object turns active when set to play on awake; no particles are simulated.
 using System.Linq;
 
 namespace UnityEngine
@@ -11,7 +12,9 @@ namespace UnityEngine
 
         float _duration = 5f;
         bool _loop = true;
+        bool _playOnAwake = true;
         bool _playing;
+        bool _active;
         float _time;
 
         /// <summary>Length of one emission cycle in seconds.</summary>
@@ -27,16 +30,31 @@ namespace UnityEngine
         public void Play()
         {
             foreach (var system in GetComponentsInChildren<ParticleSystem>())
-            {
-                if (!system._playing)
-                    system._time = 0f;
-                system._playing = true;
-            }
+                system.Begin();
+        }
+
+        void Begin()
+        {
+            if (!_playing)
+                _time = 0f;
+            _playing = true;
             if (!_ticking)
             {
                 _ticking = true;
                 Stubs.Engine.FrameTick += Tick;
             }
+        }
+
+        internal override void OnStubAwake() => _active = false;
+
+        // As in Unity, a system stops with its object, and one set to play on awake plays each time its object turns active.
+        internal override void OnStubActive(bool active)
+        {
+            if (!active)
+                Stop(false, ParticleSystemStopBehavior.StopEmittingAndClear);
+            else if (!_active && _playOnAwake)
+                Begin();
+            _active = active;
         }
 
         public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
@@ -84,6 +102,12 @@ namespace UnityEngine
             {
                 get => _system._duration;
                 set => _system._duration = value;
+            }
+
+            public bool playOnAwake
+            {
+                get => _system._playOnAwake;
+                set => _system._playOnAwake = value;
             }
         }
     }
