@@ -51,16 +51,20 @@ namespace Example
             return body;
         }
 
-        public static ParticleSystem Fx(string name, Transform parent, bool loop = false, float duration = 1f)
+        /// <summary>An effect; the ones the game plays itself are not set to play on awake.</summary>
+        public static ParticleSystem Fx(string name, Transform parent, bool loop = false, float duration = 1f, bool playOnAwake = false)
         {
             var fx = Add<ParticleSystem>(Obj(name, parent));
             var main = fx.main;
             main.loop = loop;
             main.duration = duration;
+            main.playOnAwake = playOnAwake;
             return fx;
         }
 
-        public static GameObject FxPrefab(string name, Transform prefabs, float duration = 1f) => Fx(name, prefabs, false, duration).gameObject;
+        /// <summary>A pooled effect's prefab (built once): it plays whenever the pool hands it out.</summary>
+        public static GameObject FxPrefab(string name, float duration = 1f) =>
+            LevelPrefabs.Prefab(name, prefabs => Fx(name, prefabs, false, duration, true).gameObject);
 
         public static Selnevex.ZAudio Sfx(string name, bool loop = false) => Sounds.Sound(name, loop ? 2f : 0.5f, loop);
 
@@ -82,6 +86,23 @@ namespace Example
     /// <summary>The level's prefabs, kept under an inactive holder so that their clones come out active.</summary>
     public static class LevelPrefabs
     {
+        static Transform _holder;
+        static readonly Dictionary<string, GameObject> _built = new Dictionary<string, GameObject>();
+
+        /// <summary>A prefab by name, built once as assets are: the holder outlasts level loads, so pools keyed by the
+        /// prefab keep their parked objects for the next load; an engine reset destroys it, and it is built anew.</summary>
+        public static GameObject Prefab(string name, System.Func<Transform, GameObject> build)
+        {
+            if (_holder == null)
+            {
+                _built.Clear();
+                _holder = Obj("LevelPrefabs", null, false).transform;
+                Object.DontDestroyOnLoad(_holder.gameObject);
+            }
+            if (!_built.TryGetValue(name, out var prefab)) _built[name] = prefab = build(_holder);
+            return prefab;
+        }
+
         public static GameObject Line(string name, Transform prefabs)
         {
             var line = Add<LineRenderer>(Obj(name, prefabs));
@@ -140,7 +161,7 @@ namespace Example
             return go;
         }
 
-        public static GameObject SoapBar(Transform parent, Vector3 position, Transform prefabs)
+        public static GameObject SoapBar(Transform parent, Vector3 position)
         {
             var go = LevelKit.Part("SoapBar", parent, position, 0, LevelKit.Mat("Soap", new Color(0f, 1f, 1f, 1f)));
             LevelKit.Body(go, 0.3f);
@@ -149,14 +170,17 @@ namespace Example
             Set(eatable, "_idleAction", "Spin");
             var soap = Add<SoapBar>(go);
             soap.SpawnSound = LevelKit.Sfx("SoapSquirt");
-            var patch = LevelKit.Part("SoapPatch", prefabs, Vector3.zero, 0, LevelKit.Mat("SoapPatch", new Color(0f, 1f, 1f, 1f)));
-            LevelKit.Body(patch, 0.1f);
-            LevelKit.Box(patch, new Vector3(0.6f, 0.05f, 0.6f), trigger: true);
-            var slip = LevelKit.Hurt<HurtOnTrigger>(patch, "SlipOver", HurtOnCollision.HurtSource.Soap, trap: false);
-            Set(slip, "_onCompleteAction", "Destroy");
-            Set(slip, "_onCompleteTarget", "Component");
-            Set(slip, "_onCompleteDelay", 3f);
-            soap.SlipperySurfacePrefab = patch;
+            soap.SlipperySurfacePrefab = Prefab("SoapPatch", prefabs =>
+            {
+                var patch = LevelKit.Part("SoapPatch", prefabs, Vector3.zero, 0, LevelKit.Mat("SoapPatch", new Color(0f, 1f, 1f, 1f)));
+                LevelKit.Body(patch, 0.1f);
+                LevelKit.Box(patch, new Vector3(0.6f, 0.05f, 0.6f), trigger: true);
+                var slip = LevelKit.Hurt<HurtOnTrigger>(patch, "SlipOver", HurtOnCollision.HurtSource.Soap, trap: false);
+                Set(slip, "_onCompleteAction", "Destroy");
+                Set(slip, "_onCompleteTarget", "Component");
+                Set(slip, "_onCompleteDelay", 3f);
+                return patch;
+            });
             return go;
         }
 
@@ -282,7 +306,7 @@ namespace Example
             thief.hurtScream = LevelKit.Sfx("ThiefScream");
             thief.hurtScreamFemale = LevelKit.Sfx("ThiefScreamFemale");
             thief.Anims = anims;
-            thief.BloodFX = LevelKit.FxPrefab("BloodSplash", prefabs);
+            thief.BloodFX = LevelKit.Fx("BloodSplash", prefabs, playOnAwake: true).gameObject;
             thief.ChilledParticle = LevelKit.Fx("Chilled", root.transform, loop: true);
             return root;
         }

@@ -39,7 +39,6 @@ namespace Example
                 if (layer != PlayerLayer) PhysicsHost.IgnoreLayerCollision(HideLayer, layer);
 
             var systemObject = Obj("GameSystem");
-            var prefabs = Obj("Prefabs", null, false).transform;
             var core = Mat("Core");
             core.SetTexture("_BloodTex", new Texture2D(4, 4, TextureFormat.ARGB32, false));
 
@@ -52,7 +51,7 @@ namespace Example
             Wall(0, -3, 0.2f, 14);
             Wall(0, 0, 20, 0.2f);
 
-            MainLevelVacuum(prefabs);
+            MainLevelVacuum();
 
             var hackables = Add<HackableManager>(Obj("HackableManager"));
             hackables.InactiveMaterial = Mat("HackInactive");
@@ -69,8 +68,9 @@ namespace Example
             blood.dirtCanvas = new RenderTexture(512, 512, 0) { name = "DirtCanvas" };
             blood.bloodTex = new Texture2D(512, 512, TextureFormat.ARGB32, false);
             blood.shader = RenderHost.ComputeShader("BloodSum", "SumMain");
+            LevelHost.Hook(blood);
 
-            MainLevelDevices(prefabs);
+            MainLevelDevices();
 
             for (int r = 0; r < LevelLayout.Names.Length; r++)
             {
@@ -116,7 +116,7 @@ namespace Example
             Box(Part("Bookcase", house, new Vector3(6f, 0, 0.3f), 0, Mat("Bookcase")), new Vector3(1f, 3.2f, 0.3f), center: new Vector3(0, 1.6f, 0));
 
             LevelPrefabs.Knife(house, new Vector3(1.5f, 0.05f, 2.7f));
-            LevelPrefabs.SoapBar(house, new Vector3(2.5f, 0.05f, 2.7f), prefabs);
+            LevelPrefabs.SoapBar(house, new Vector3(2.5f, 0.05f, 2.7f));
             foreach (var spot in new[] { new Vector3(2.6f, 0.044f, 1.6f), new Vector3(1.2f, 0.044f, 2f), new Vector3(3f, 0.044f, 2.4f) })
                 LevelPrefabs.Mud(house, spot);
 
@@ -125,17 +125,17 @@ namespace Example
 
             var system = Add<GameSystem>(systemObject);
             system.LevelConfig = GameAssets.Levels;
-            system.ThiefPrefab = LevelPrefabs.Thief(prefabs);
+            system.ThiefPrefab = LevelPrefabs.Prefab("Thief", LevelPrefabs.Thief);
             system.BreakingInSound = Sfx("BreakingIn");
             system.SoundMask = 1 << ThiefLayer;
-            system.soundVis = Fx("SoundWave", prefabs);
+            system.soundVis = LevelPrefabs.Prefab("SoundWave", prefabs => Fx("SoundWave", prefabs).gameObject).GetComponent<ParticleSystem>();
             system.BonusKnivesContainer = knives;
-            Set(system, "_knifePrefab", LevelPrefabs.Knife(prefabs, Vector3.zero));
+            Set(system, "_knifePrefab", LevelPrefabs.Prefab("Knife", prefabs => LevelPrefabs.Knife(prefabs, Vector3.zero)));
         }
 
         /// <summary>The vacuum (layer 9) with its eyes, bandana, aim line, hacking radius, effects and sounds, and the
         /// follow camera as its child (the camera detaches itself in Awake and follows its former parent).</summary>
-        static void MainLevelVacuum(Transform prefabs)
+        static void MainLevelVacuum()
         {
             var go = Part("Player", null, new Vector3(2, 0, 2), PlayerLayer, Mat("Roombo"));
             var rb = Body(go, 1f);
@@ -146,7 +146,7 @@ namespace Example
             var t = go.transform;
 
             var aim = Add<DirectionIndicator>(go);
-            aim.Line = LevelPrefabs.Line("AimLine", prefabs);
+            aim.Line = LevelPrefabs.Prefab("AimLine", prefabs => LevelPrefabs.Line("AimLine", prefabs));
             aim.Arrow = Add<SpriteRenderer>(Obj("Arrow", Obj("ArrowPivot", t).transform));
             aim.hitMask = (1 << 0) | (1 << ThiefLayer) | (1 << DeviceLayer);
             Set(aim, "_roomboCollider", shell);
@@ -237,18 +237,18 @@ namespace Example
             player.DeathSound = Sfx("VacuumDeath");
             player.CleanSound = Sfx("VacuumClean");
             player.movementSound = Sfx("VacuumMove", loop: true);
-            player.DamageParticles = FxPrefab("DamageFX", prefabs);
+            player.DamageParticles = FxPrefab("DamageFX");
             player.Gibs = gibs;
-            player.ThiefGib = FxPrefab("EatThiefFX", prefabs, 1.5f);
+            player.ThiefGib = FxPrefab("EatThiefFX", 1.5f);
             player.CleanUpFX = Fx("CleanUpFX", t);
         }
 
         /// <summary>One of each hackable device of jobs E3-E14, on layer 14 with a trigger as its hack helper, each
         /// with its hurt part where thieves walk (room nodes).</summary>
-        static void MainLevelDevices(Transform prefabs)
+        static void MainLevelDevices()
         {
             var devices = Obj("Devices").transform;
-            var hackFx = FxPrefab("HackFX", prefabs);
+            var hackFx = FxPrefab("HackFX");
             T Device<T>(string name, Vector3 position, Vector3 size, int uses = 1) where T : Hackable
             {
                 var go = Part(name, devices, position, DeviceLayer, Mat(name));
@@ -268,8 +268,16 @@ namespace Example
                 Box(zone, size, trigger: true, center: Vector3.up * size.y * 0.5f);
                 return zone;
             }
-            HurtOnTrigger HurtZone(string name, Component device, Vector3 position, Vector3 size, string type, HurtOnCollision.HurtSource source = HurtOnCollision.HurtSource.Generic) =>
-                Hurt<HurtOnTrigger>(Zone(name, device, position, size), type, source);
+            // A device's hurt zone switches itself off a while after its first hurt: one activation hurts each thief once,
+            // not once per limb that enters.
+            HurtOnTrigger Completes(HurtOnTrigger hurt, float delay)
+            {
+                Set(hurt, "_onCompleteAction", "Disable");
+                Set(hurt, "_onCompleteTarget", "GameObject");
+                return Set(hurt, "_onCompleteDelay", delay);
+            }
+            HurtOnTrigger HurtZone(string name, Component device, Vector3 position, Vector3 size, string type, float done, HurtOnCollision.HurtSource source = HurtOnCollision.HurtSource.Generic) =>
+                Completes(Hurt<HurtOnTrigger>(Zone(name, device, position, size), type, source), done);
             Vector3 Node(int room, int i) => LevelLayout.Node(room, i);
 
             for (int r = 0; r < LevelLayout.Names.Length; r++)
@@ -298,7 +306,8 @@ namespace Example
                 window.BreakMask = (1 << 0) | (1 << BodyLayer) | (1 << ThiefLayer);
             }
 
-            var door = Device<Door>("Door", new Vector3(0, 0, 5), new Vector3(0.4f, 2f, 2f));
+            // Two uses, the two its code handles: the first opens the door, the second closes it, and it reopens 5 s later.
+            var door = Device<Door>("Door", new Vector3(0, 0, 5), new Vector3(0.4f, 2f, 2f), 2);
             var leaf = Piece("Leaf", door, new Vector3(0, 0, 4));
             Box(leaf, new Vector3(0.1f, 2f, 1.8f), center: new Vector3(0, 1, 0.9f));
             Set(door, "_door", leaf);
@@ -319,7 +328,7 @@ namespace Example
             fan.nestedBody = Body(Piece("Motor", blades.GetComponent<Rigidbody>(), Node(1, 0) + Vector3.up * 2.7f), 1f, kinematic: true);
 
             var aircon = Device<AirConditioner>("AirConditioner", Node(2, 0) + new Vector3(0, 2.2f, -1.3f), new Vector3(1f, 0.5f, 0.5f));
-            Set(aircon, "_frostParticle", FxPrefab("FrostFX", prefabs, 5f));
+            Set(aircon, "_frostParticle", FxPrefab("FrostFX", 5f));
             Set(aircon, "_particlePos", Piece("ParticlePos", aircon, Node(2, 0) + new Vector3(0, 2f, -1f), false).transform);
             Set(aircon, "_flap", Piece("Flap", aircon, Node(2, 0) + new Vector3(0, 2.1f, -1.1f)));
             var frostZone = Zone("FrostZone", aircon, Node(2, 0), new Vector3(2f, 2f, 2f));
@@ -329,31 +338,34 @@ namespace Example
             var fridge = Device<Fridge>("Fridge", Node(0, 0) + new Vector3(0, 0, 1.3f), new Vector3(1f, 2f, 0.8f));
             fridge.LeftDoor = Piece("LeftDoor", fridge, Node(0, 0) + new Vector3(-0.4f, 0, 0.9f));
             fridge.RightDoor = Piece("RightDoor", fridge, Node(0, 0) + new Vector3(0.4f, 0, 0.9f));
-            var frostField = Obj("FrostField", prefabs);
-            Box(frostField, new Vector3(3f, 2f, 3f), trigger: true, center: Vector3.up);
-            Add<Frost>(frostField);
-            fridge.Frost = frostField;
+            fridge.Frost = LevelPrefabs.Prefab("FrostField", prefabs =>
+            {
+                var frostField = Obj("FrostField", prefabs);
+                Box(frostField, new Vector3(3f, 2f, 3f), trigger: true, center: Vector3.up);
+                Add<Frost>(frostField);
+                return frostField;
+            });
 
             var coffee = Device<CoffeeMachine>("CoffeeMachine", Node(0, 1) + new Vector3(0, 0.9f, -1.1f), new Vector3(0.4f, 0.4f, 0.4f));
-            Set(coffee, "_hurtChild", HurtZone("Steam", coffee, Node(0, 1), new Vector3(1.5f, 2f, 1.5f), "Stun", HurtOnCollision.HurtSource.CoffeeMachine).gameObject);
+            Set(coffee, "_hurtChild", HurtZone("Steam", coffee, Node(0, 1), new Vector3(1.5f, 2f, 1.5f), "Stun", 1.5f, HurtOnCollision.HurtSource.CoffeeMachine).gameObject);
 
             var fireplace = Device<Fireplace>("Fireplace", Node(1, 1) + new Vector3(0, 0, 1.5f), new Vector3(1.5f, 1.2f, 0.6f));
-            Set(fireplace, "_fireFlareParticle", FxPrefab("FlareFX", prefabs, 2f));
+            Set(fireplace, "_fireFlareParticle", FxPrefab("FlareFX", 2f));
             Set(fireplace, "_particlePos", Piece("ParticlePos", fireplace, Node(1, 1) + new Vector3(0, 0.5f, 1.1f), false).transform);
             Set(fireplace, "_particleDuration", 2f);
-            Set(fireplace, "_hurtChild", HurtZone("Flare", fireplace, Node(1, 1), new Vector3(2f, 2f, 2f), "KnockDown", HurtOnCollision.HurtSource.Fireplace).gameObject);
+            Set(fireplace, "_hurtChild", HurtZone("Flare", fireplace, Node(1, 1), new Vector3(2f, 2f, 2f), "KnockDown", 1f, HurtOnCollision.HurtSource.Fireplace).gameObject);
             Set(fireplace, "_standardFire", Fx("Fire", fireplace.transform, loop: true).gameObject);
             Set(fireplace, "_cooldownDuration", 5f);
 
             var washer = Device<WashingMachine>("WashingMachine", Node(3, 0) + new Vector3(-1.2f, 0, 0), new Vector3(0.8f, 1f, 0.8f), 2);
-            Set(washer, "_waterParticle", FxPrefab("WaterFX", prefabs, 3f));
+            Set(washer, "_waterParticle", FxPrefab("WaterFX", 3f));
             Set(washer, "_particlePos", Piece("ParticlePos", washer, Node(3, 0) + new Vector3(-0.8f, 0.4f, 0), false).transform);
             Set(washer, "_particleDuration", 3f);
             Set(washer, "_door", Piece("WasherDoor", washer, Node(3, 0) + new Vector3(-0.8f, 0.5f, 0)));
-            Set(washer, "_hurtChild", HurtZone("Flood", washer, Node(3, 0), new Vector3(2f, 0.3f, 2f), "SlipOver").gameObject);
+            Set(washer, "_hurtChild", HurtZone("Flood", washer, Node(3, 0), new Vector3(2f, 0.3f, 2f), "SlipOver", 1.5f).gameObject);
 
             var shower = Device<Shower>("Shower", Node(3, 1) + new Vector3(0, 0, -1.4f), new Vector3(1.2f, 2.2f, 1.2f));
-            Set(shower, "_showerParticle", FxPrefab("SteamFX", prefabs, 3f));
+            Set(shower, "_showerParticle", FxPrefab("SteamFX", 3f));
             Set(shower, "_particlePos", Piece("ParticlePos", shower, Node(3, 1) + new Vector3(0, 2.2f, -1.4f), false).transform);
             Set(shower, "_leftDoor", Piece("LeftDoor", shower, Node(3, 1) + new Vector3(-0.5f, 0, -0.8f)));
             Set(shower, "_rightDoor", Piece("RightDoor", shower, Node(3, 1) + new Vector3(0.5f, 0, -0.8f)));
@@ -365,10 +377,13 @@ namespace Example
             shower.SteamSound = Sfx("ShowerSteam", loop: true);
 
             var sprinkler = Device<Sprinkler>("Sprinkler", Node(3, 2) + Vector3.up * 2.6f, new Vector3(0.4f, 0.2f, 0.4f), 2);
-            var puddle = Part("Puddle", prefabs, Vector3.zero, 0, Mat("Water"));
-            Box(puddle, new Vector3(1.5f, 0.1f, 1.5f), trigger: true);
-            Hurt<HurtOnTrigger>(puddle, "SlipOver");
-            sprinkler.WaterPuddle = puddle;
+            sprinkler.WaterPuddle = LevelPrefabs.Prefab("Puddle", prefabs =>
+            {
+                var puddle = Part("Puddle", prefabs, Vector3.zero, 0, Mat("Water"));
+                Box(puddle, new Vector3(1.5f, 0.1f, 1.5f), trigger: true);
+                Hurt<HurtOnTrigger>(puddle, "SlipOver");
+                return puddle;
+            });
 
             var radio = Device<Distraction>("Distraction", Node(1, 2) + new Vector3(0, 0.8f, -1.4f), new Vector3(0.4f, 0.3f, 0.3f));
             Set(radio, "_focalPoint", Piece("FocalPoint", radio, Node(1, 2) + new Vector3(0, 0, -0.8f), false).transform);
@@ -376,7 +391,7 @@ namespace Example
             var barrel = Device<Explosive>("Explosive", Node(1, 2) + new Vector3(0, 0, 1.5f), new Vector3(0.6f, 1f, 0.6f));
             var blast = Piece("Blast", barrel, Node(1, 2) + new Vector3(0, 0.5f, 1.5f));
             Add<SphereCollider>(blast).isTrigger = true;
-            Hurt<HurtOnTrigger>(blast, "BlowAway");
+            Completes(Hurt<HurtOnTrigger>(blast, "BlowAway"), 0.1f);
             barrel.ExplodeVisual = blast;
             barrel.RemovedOnDestroy = Piece("Cap", barrel, Node(1, 2) + new Vector3(0, 1f, 1.5f));
             barrel.Filter = barrel.GetComponent<MeshFilter>();
@@ -389,9 +404,12 @@ namespace Example
 
         public static void Patrols()
         {
-            var prefabs = Obj("PatrolPrefabs", null, false).transform;
-            var breakIn = FxPrefab("BreakInFX", prefabs);
-            Add<Repooler>(breakIn);
+            var breakIn = LevelPrefabs.Prefab("BreakInFX", prefabs =>
+            {
+                var fx = Fx("BreakInFX", prefabs, playOnAwake: true).gameObject;
+                Add<Repooler>(fx);
+                return fx;
+            });
             var lootMeshes = Many(3, i => new Mesh { name = "Loot" + i });
             for (int r = 0; r < LevelLayout.Names.Length; r++)
             {

@@ -208,7 +208,8 @@ namespace Example
 
         static string SceneList => string.Join(", ", Engine.LoadedScenes);
 
-        /// <summary>A level loads behind the loading screen, the rooms register, the windows break, the thieves come.</summary>
+        /// <summary>A level loads behind the loading screen, the rooms register, the windows break, the thieves come and
+        /// leave mud prints as they walk.</summary>
         public static bool LevelStart() => LevelStart(2);
 
         public static bool LevelStart(int level)
@@ -226,7 +227,10 @@ namespace Example
             Say($"Thieves spawned: {game.InitialThieves} of {game.MinEnemies} (live {NPCManager.liveNPCs.Count}); errors {Engine.ExceptionCount}");
             foreach (var thief in NPCManager.liveNPCs)
                 Say($"  {thief.name} at {thief.transform.position}: scale {thief.transform.localScale.x:0.0}, visible {thief.Rend.enabled}, health {thief.Health}, speed {thief.Agent.speed:0.0}");
-            return spawned && Engine.ExceptionCount == 0;
+            Engine.RunSeconds(5f);
+            int prints = Engine.Live<ThiefEvents>().Sum(e => e.mudSpawned);
+            Say($"5 s of frames later the thieves' footsteps left {prints} mud prints; dirt {game.DirtAmt}");
+            return spawned && prints > 0 && Engine.ExceptionCount == 0;
         }
 
         /// <summary>The special levels: 7 brings the knives, 8 invisible thieves, 9 small fast ones.</summary>
@@ -241,7 +245,10 @@ namespace Example
             return clicked;
         }
 
-        /// <summary>Left alone, the thieves take every valuable; the game-over screen's Replay reloads the level anew.</summary>
+        static string PoolKeys => $"parked {PoolParking.childCount} under {Engine.GetField<LimitedPoolGroup<UnityEngine.Transform>>(typeof(PoolController), "GenericPools").Pools.Keys.Count(k => k != null)} prefabs";
+
+        /// <summary>Left alone, the thieves take every valuable; the game-over screen's Replay reloads the level anew, and
+        /// its effects come from the pools the first round filled (I1).</summary>
         public static bool LoseAndReplay()
         {
             if (!StartLevel(2)) return false;
@@ -251,12 +258,17 @@ namespace Example
             var oldSystem = GameSystem.Instance;
             bool shown = GameOverButtonsReady();
             Say($"Score shown, buttons ready: {shown}; {ScreenText("_winText")}, rank {ScreenText("_rankText")}");
+            var parked = PoolParking.Cast<UnityEngine.Transform>().ToList();
             ClickGameOver(1);
-            Say($"Replay clicked: menu {GameUI.Instance.CurrentMenuDisplay}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}");
+            Say($"Replay clicked: menu {GameUI.Instance.CurrentMenuDisplay}; live thieves {NPCManager.liveNPCs.Count}, routes {NPCManager.routes.Count}; {PoolKeys}");
             bool reloaded = Engine.RunUntil(() => GameSystem.Instance != oldSystem && GameSystem.Instance != null && Engine.LoadedScenes.Contains("Patrols"), 5f);
             Engine.Step();
             Say($"Level {GameUI.CurrentLevel} reloaded: {reloaded}; scenes {SceneList}; valuables {GameSystem.Instance.ValuablesInitial}, taken {GameSystem.Instance.ValuablesTaken}, routes {NPCManager.routes.Count}; errors {Engine.ExceptionCount}");
-            return over && reloaded && Engine.ExceptionCount == 0;
+            UnityEngine.Transform breakIn = null;
+            Engine.RunUntil(() => (breakIn = PoolController.ActiveBitsParent.Cast<UnityEngine.Transform>().FirstOrDefault(t => t.name.StartsWith("BreakInFX"))) != null, 10f);
+            bool reused = breakIn != null && parked.Contains(breakIn);
+            Say($"A window broken into in the replayed level: its BreakInFX one parked before the replay {reused}, playing {breakIn?.GetComponent<UnityEngine.ParticleSystem>().isPlaying}; {PoolKeys}");
+            return over && reloaded && reused && Engine.ExceptionCount == 0;
         }
     
 

@@ -10,46 +10,24 @@ namespace Example
 {
     public static partial class Play
     {
-        // ---- The engine's part that the stand-ins leave to the program: the floor under the dirt, and the GPU. ----
+        // ---- The engine's part that the stand-ins leave to the program: the floor under the dirt (the GPU's is LevelHost's). ----
 
-        /// <summary>Blood stains on the floor: each blood drop lands 0.3-1.5 m out from where it appears and paints one.</summary>
-        public static readonly List<Vector3> Stains = new List<Vector3>();
-        static readonly HashSet<int> PaintedDrops = new HashSet<int>();
-        static System.Random _splash;
-        static ComputeShader _kernel;
-        static int _dispatches;
-        const float StainPixels = 25f, Reach = 0.45f, FloorSize = 50f;
+        public static List<Vector3> Stains => LevelHost.Current.Stains;
+        const float Reach = 0.45f;
 
         /// <summary>
         /// Runs after each frame's Update. Physics: the vacuum bumps into the solid dirt (gibs, blood drops) within its
-        /// reach, which the stand-in cannot lay on the floor. GPU: the blood camera paints a stain for each new blood
-        /// drop and the vacuum's brush erases the stains it passes; when BloodMaster dispatched SumMain this frame, the
-        /// kernel leaves the covered pixels of each band of 64 canvas rows in the group-sum buffer.
+        /// reach, which the stand-in cannot lay on the floor.
         /// </summary>
         static void EngineFrame(float dt)
         {
-            var blood = BloodMaster.Instance;
-            if (blood == null || blood.shader == null || Player.Instance == null) return;
-            if (blood.shader != _kernel) { _kernel = blood.shader; _dispatches = 0; Stains.Clear(); PaintedDrops.Clear(); _splash = new System.Random(6); }
+            if (BloodMaster.Instance == null || Player.Instance == null) return;
             var vacuum = OnFloor(Player.Instance.transform.position);
             foreach (var dirt in Engine.Live<Dirt>())
             {
                 if (!dirt.gameObject.activeInHierarchy || dirt.GetComponent<Collider>().isTrigger) continue;
-                if (dirt._type == Dirt.DirtType.blood && PaintedDrops.Add(dirt.GetInstanceID()))
-                {
-                    double angle = _splash.NextDouble() * 2 * Math.PI, distance = 0.3 + _splash.NextDouble() * 1.2;
-                    Stains.Add(OnFloor(dirt.transform.position) + new Vector3((float)(Math.Cos(angle) * distance), 0, (float)(Math.Sin(angle) * distance)));
-                }
                 if (Vector3.Distance(OnFloor(dirt.transform.position), vacuum) < Reach) Touch(dirt);
             }
-            Stains.RemoveAll(s => Vector3.Distance(s, vacuum) < Reach);
-            if (RenderHost.DispatchCount(_kernel) == _dispatches) return;
-            _dispatches = RenderHost.DispatchCount(_kernel);
-            var buffer = (ComputeBuffer)RenderHost.Bound(_kernel, "GroupSumBuffer");
-            var sums = new uint[buffer.count];
-            foreach (var stain in Stains)
-                sums[Mathf.Clamp((int)((stain.z / FloorSize + 0.5f) * sums.Length), 0, sums.Length - 1)] += (uint)StainPixels;
-            buffer.SetData(sums);
         }
 
         static void Unhook()

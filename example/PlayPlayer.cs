@@ -14,7 +14,6 @@ namespace Example
         /// <summary>Starts a level from the main menu (Play.StartLevel); true once the vacuum and the HUD are in it.</summary>
         public static bool IntoPlayerLevel(int level)
         {
-            kicks.Clear();
             bool started = StartLevel(level) && Engine.RunUntil(() => Player.Instance != null && InGameUI.Instance != null && InGameUI.Instance.isActiveAndEnabled, 5f);
             Engine.Step();
             return started;
@@ -35,23 +34,8 @@ namespace Example
 
         static string Of(Thief t) => t == null ? "none" : $"{t.route?.RoomKey} {t._state}{(t.knockedDown ? " down" : "")}{(t.slowed ? " slowed" : "")}{(t.stunned ? " stunned" : "")} hp {t.Health}";
 
-        static readonly Dictionary<Thief, float> kicks = new Dictionary<Thief, float>();
-
-        /// <summary>Runs frames with the animation event a kick needs: the "kick" trigger lands 0.4 s later as Damage.</summary>
-        public static bool Run(float seconds, Func<bool> until = null) => Engine.RunUntil(() =>
-        {
-            foreach (var t in NPCManager.liveNPCs.Where(t => t != null && AnimatorHost.IsTriggerPending(t.Anims, "kick")).ToList())
-            {
-                AnimatorHost.ConsumeTrigger(t.Anims, "kick");
-                kicks[t] = Time.time + 0.4f;
-            }
-            foreach (var kick in kicks.Where(k => Time.time >= k.Value).ToList())
-            {
-                kicks.Remove(kick.Key);
-                if (kick.Key != null) Engine.SendMessageToObject(kick.Key.Anims.gameObject, "Damage", null);
-            }
-            return until != null && until();
-        }, seconds);
+        /// <summary>Runs frames (the level's engine part sends the animation events, a kick's Damage among them).</summary>
+        public static bool Run(float seconds, Func<bool> until = null) => Engine.RunUntil(() => until != null && until(), seconds);
 
         /// <summary>Holds an action's button for a time, then lets go; with no time, taps it and runs the frame that reads it.</summary>
         public static void Press(string action, float seconds = 0f)
@@ -135,9 +119,12 @@ namespace Example
         public static Thief TrapThief(Hackable device, Vector3 spot, float distance, float after = 1.5f)
         {
             var thief = WaitForThief(spot, distance);
+            float health = thief == null ? 0 : thief.Health;
+            int successful = GameSystem.Instance.TrapsSuccessful;
             bool hacked = thief != null && HackDevice(device);
             if (hacked) Run(after, () => thief.knockedDown);
-            Say($"{Time.time:0.0} s, {device.GetType().Name} hacked as a thief came: {hacked}; that thief {Of(thief)}; {Counters()}");
+            Say($"{Time.time:0.0} s, {device.GetType().Name} hacked as a thief came: {hacked}; that thief {Of(thief)}"
+                + $" (health -{health - (thief == null ? 0 : thief.Health)}, successful traps +{GameSystem.Instance.TrapsSuccessful - successful}); {Counters()}");
             return hacked ? thief : null;
         }
 
@@ -159,6 +146,22 @@ namespace Example
             Run(2f);
             Say($"Drove into its leg: eaten {thief == null}; {PlayerState()}");
             return thief == null;
+        }
+
+        /// <summary>F2, D5: the vacuum drives over the blood stains the blood camera painted; the coverage read back falls,
+        /// and its fall gives energy.</summary>
+        public static bool CleanBlood()
+        {
+            var stains = LevelHost.Current.Stains;
+            Run(0.5f);
+            float clean = BloodMaster.Instance.PercentClean, energy = Vacuum._energyPercentage;
+            int painted = stains.Count;
+            Say($"{Time.time:0.0} s, blood on the floor: {painted} stains, blood {clean:0.0} % clean; mud prints {Engine.Live<ThiefEvents>().Sum(e => e.mudSpawned)}");
+            for (int i = 0; i < 20 && stains.Count > 0; i++)
+                DriveTo(stains.OrderBy(s => Flat(s, Vacuum.transform.position)).First(), 0.3f, 5f);
+            Run(0.5f);
+            Say($"{Time.time:0.0} s, driven over them: {stains.Count} stains left, blood {BloodMaster.Instance.PercentClean:0.0} % clean; {PlayerState()}");
+            return painted > 0 && clean < 100f && stains.Count == 0 && BloodMaster.Instance.PercentClean == 100f && Vacuum._energyPercentage > energy;
         }
 
         /// <summary>D4: Charge primes the ram, the vacuum aims, Charge again fires it with the thief a clear run ahead.</summary>
@@ -235,8 +238,9 @@ namespace Example
             return Vacuum.health < health;
         }
 
-        /// <summary>The round on level 3: drive (D1), suck up the soap; the fan and fireplace catch a thief, eaten (D5); kicked
-        /// (D7), hide (D6), recharge (D8); a honk (D2) brings a thief: ram (D4), distraction, the soap thrown at it (D3).</summary>
+        /// <summary>The round on level 3: drive (D1), suck up the soap; the fan and fireplace catch a thief, each hurting it
+        /// once; the vacuum cleans its blood off the floor for energy (F2, D5); kicked (D7), hide (D6), recharge (D8); a honk
+        /// (D2) brings a thief: distraction, the soap thrown at it (D3), the ram (D4) fells it, and it is eaten (D5).</summary>
         public static bool PlayerRound()
         {
             bool started = IntoPlayerLevel(3);
@@ -264,8 +268,8 @@ namespace Example
             var fanned = TrapThief(fan, LevelLayout.Node(1, 0), 1f, 0.6f);
             if (fanned != null && !fanned.knockedDown) DropFanOn(fan, fanned);
             var fire = TrapThief(Device<Fireplace>(), LevelLayout.Node(1, 1), 0.8f, 2f);
-            bool trapped = fanned != null && fire != null;
-            bool ate = fire != null && EatDownedThief(fire);
+            bool trapped = fanned != null && fire == fanned && fire.Health == 60;
+            bool blood = CleanBlood();
             FullEnergy();
 
             var bedroom = NPCManager.liveNPCs.FirstOrDefault(t => t.route.RoomKey == "bedroom");
@@ -280,11 +284,7 @@ namespace Example
             Press("Honk");
             Say($"Honk: thief {Of(thief)}, heading to {thief.SearchLocation}");
             bool honked = Flat(thief.SearchLocation, Vacuum.transform.position) < 0.5f;
-            Run(20f, () => Flat(thief.transform.position, Vacuum.transform.position) < 4f);
-            RamAt(thief);
-            bool rammed = thief.knockedDown && Vacuum._energyPercentage == 0f;
-            Run(10f, () => !thief.knockedDown);
-            trapped &= TrapThief(Device<Distraction>(), Device<Distraction>().transform.position, 4f, 0.5f) != null;
+            trapped &= TrapThief(Device<Distraction>(), Device<Distraction>().transform.position, 4f, 0.5f) == thief;
             Run(10f, () => thief.stunned);
             Press("Suck");
             Say($"{Time.time:0.0} s, thief {Of(thief)}; Suck holds the soap out: {PlayerState()}");
@@ -294,9 +294,13 @@ namespace Example
             Say($"Thrown at it: soap speed {soap.GetComponent<Rigidbody>().velocity.magnitude:0.0}; {PlayerState()}");
             Run(1f);
             Say($"A second later: thief {Of(thief)}; soap patches {SoapPatches}");
+            float health = thief.Health;
+            RamAt(thief);
+            bool rammed = thief.Health < health && Vacuum._energyPercentage < 0.5f;
+            bool ate = EatDownedThief(thief);
 
             Say($"Errors: {Engine.ExceptionCount}");
-            return started && drove && held && honked && ate && rammed && trapped && kicked && hid && Vacuum.health > hurt && Engine.ExceptionCount == 0;
+            return started && drove && held && honked && blood && rammed && ate && trapped && kicked && hid && Vacuum.health > hurt && Engine.ExceptionCount == 0;
         }
 
         /// <summary>D7 on level 2: three kicks; the death zoom, the vacuum's end, the death sting, the lost round. (Then
@@ -340,13 +344,27 @@ namespace Example
         }
 
         /// <summary>E7, E8, E3, E4 on level 3: the fridge freezes the kitchen's thief, the coffee machine steams it, honks bring
-        /// it through the swinging door, the window pane is launched at it.</summary>
-        public static bool KitchenTraps() => Traps(3,
-            new TrapCase(new Vector3(-5f, 0, 5f), Device<Fridge>, () => LevelLayout.Node(0, 0), 1f),
-            new TrapCase(new Vector3(-5f, 0, 5f), Device<CoffeeMachine>, () => LevelLayout.Node(0, 1), 0.8f, 1f),
-            new TrapCase(new Vector3(-1f, 0, 5f), null, null, 0f, Honk: true),
-            new TrapCase(new Vector3(1.8f, 0, 5f), Device<Door>, () => new Vector3(0.6f, 0, 4.9f), 0.6f, 1f, Honk: true),
-            new TrapCase(new Vector3(-7.5f, 0, 2.5f), () => Engine.Live<HackableWindow>().First(w => w.transform.parent.name == "Window_Kitchen"), () => new Vector3(-8f, 0, 5f), 1.2f));
+        /// it through the swinging door, the window pane is launched at it; the door, hacked again, closes and reopens.</summary>
+        public static bool KitchenTraps()
+        {
+            bool all = Traps(3,
+                new TrapCase(new Vector3(-5f, 0, 5f), Device<Fridge>, () => LevelLayout.Node(0, 0), 1f),
+                new TrapCase(new Vector3(-5f, 0, 5f), Device<CoffeeMachine>, () => LevelLayout.Node(0, 1), 0.8f, 1f),
+                new TrapCase(new Vector3(-1f, 0, 5f), null, null, 0f, Honk: true),
+                new TrapCase(new Vector3(1.8f, 0, 5f), Device<Door>, () => new Vector3(0.6f, 0, 4.9f), 0.6f, 1f, Honk: true),
+                new TrapCase(new Vector3(-7.5f, 0, 2.5f), () => Engine.Live<HackableWindow>().First(w => w.transform.parent.name == "Window_Kitchen"), () => new Vector3(-8f, 0, 5f), 1.2f));
+            var door = Device<Door>();
+            var leaf = Engine.GetField<GameObject>(door, "_door").transform;
+            DriveTo(new Vector3(1.8f, 0, 3f), 0.3f);
+            float open = leaf.localEulerAngles.y;
+            bool used = HackDevice(door);
+            Run(1f);
+            float closed = leaf.localEulerAngles.y;
+            Run(5f);
+            Say($"{Time.time:0.0} s, the door hacked again: used {used}, leaf at {open:0}°, closed to {closed:0}°, 5 s later at {leaf.localEulerAngles.y:0}°; uses left {door.HasUsesLeft}; errors {Engine.ExceptionCount}");
+            return all && used && Mathf.Abs(Mathf.DeltaAngle(open, 0f)) > 90f && Mathf.Abs(Mathf.DeltaAngle(closed, 0f)) < 0.5f
+                && Mathf.Abs(Mathf.DeltaAngle(leaf.localEulerAngles.y, open)) < 0.5f && !door.HasUsesLeft && Engine.ExceptionCount == 0;
+        }
 
         /// <summary>E10, E11 on level 2: in the bathroom the washing machine floods a thief, the shower captures and steams it.</summary>
         public static bool BathroomTraps() => Traps(2,

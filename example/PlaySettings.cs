@@ -109,8 +109,9 @@ namespace Example
             $"GIF \"{Shown(InGameUI.Instance.GifLabel)}\" (shown {InGameUI.Instance.GifLabel.enabled})";
 
         /// <summary>
-        /// The pause menu's settings in a level: three settings and the language changed, settings closed (saved),
-        /// then a second start of the game reads them back from the prefs file.
+        /// The pause menu's settings in a level: three settings (the music volume lowered and raised again with its left
+        /// and right buttons) and the language changed, settings closed (saved), then a second start of the game reads
+        /// them back from the prefs file.
         /// </summary>
         public static bool Settings()
         {
@@ -122,9 +123,12 @@ namespace Example
             ClickPause("Resolution");
             ClickPause("GIF");
             ClickPause("GIF");
+            ClickPause("MusicVolumeLeft");
+            ClickPause("MusicVolumeLeft");
+            Say($"Music volume's left button twice: music {Pause.MusicVolumeValue.text}; {Applied(Pause.Mixer)}");
             ClickPause("MusicVolume");
             ClickPause("Language");
-            Say($"Resolution, GIF length (twice), music volume and language clicked: {SettingsLabels}");
+            Say($"Resolution, GIF length (twice), music volume (down twice, up once) and language clicked: {SettingsLabels}");
             Say($"Applied: {Applied(Pause.Mixer)}; HUD {HudLabels}");
             ClickPause("Close");
             Say($"Settings closed: settings shown {Pause.SettingsContainer.activeSelf}, {PauseState}; saved {SavedSettings}");

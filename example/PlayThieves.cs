@@ -1,5 +1,5 @@
-// Play-throughs of the thieves (jobs B3, C1-C9) in a level started from the menu; the start program sends the clips'
-// animation events (FootStep while a thief walks, Damage during a kick).
+// Play-throughs of the thieves (jobs B3, C1-C9) in a level started from the menu; the level's engine part (LevelHost)
+// sends the clips' animation events (FootStep while a thief walks, Damage during a kick).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +14,7 @@ namespace Example
     public static class ThiefKit
     {
         public static readonly Dictionary<string, bool> Jobs = new Dictionary<string, bool>();
-        class Seen { public int id, side = 1; public string line; public float step, kick = -1f; public List<Thief.State> states = new List<Thief.State>(); }
+        class Seen { public int id; public string line; public List<Thief.State> states = new List<Thief.State>(); }
         static readonly Dictionary<Thief, Seen> watched = new Dictionary<Thief, Seen>();
         static string counters;
 
@@ -52,15 +52,6 @@ namespace Example
             foreach (var t in NPCManager.liveNPCs.Concat(NPCManager.knockedOutNPCs).Concat(watched.Keys).Distinct().Where(t => t != null).ToList())
             {
                 if (!watched.TryGetValue(t, out var w)) watched[t] = w = new Seen { id = watched.Count + 1 };
-                var model = t.Anims.gameObject;
-                // Walking: a FootStep event every 0.45 s, feet in turn; a kick: its Damage event 0.4 s in.
-                if (t.Agent.enabled && t.Agent.velocity.magnitude > 0.1f && (w.step += Time.deltaTime) >= 0.45f)
-                {
-                    w.step = 0f;
-                    Engine.SendMessageToObject(model, "FootStep", w.side = -w.side);
-                }
-                if (AnimatorHost.IsTriggerPending(t.Anims, "kick")) { AnimatorHost.ConsumeTrigger(t.Anims, "kick"); w.kick = Time.time + 0.4f; }
-                if (w.kick > 0 && Time.time >= w.kick && (w.kick = -1f) < 0) Engine.SendMessageToObject(model, "Damage", null);
                 if (w.states.Count == 0 || w.states[^1] != t._state) w.states.Add(t._state);
                 string now = State(t);
                 if (now != w.line) Say($"thief {w.id} ({t.route?.RoomKey}) {now}; suspicion {t.Suspicion:0}, spotting {t.SpottingLevel:0}, health {t.Health:0}");
@@ -112,6 +103,10 @@ namespace Example
         }
 
         public static void Press(string action) { RewiredInput.TapButton(action); Run(0.05f); }
+
+        /// <summary>The HUD's loot icons shown, by sprite.</summary>
+        public static string LootIcons() => string.Join(" ", Engine.GetField<UnityEngine.UI.Image[]>(InGameUI.Instance, "_lootIcons")
+            .Where(i => i.gameObject.activeSelf).Select(i => i.sprite == null ? "none" : i.sprite.name));
 
         public static Thief Nearest() => NPCManager.liveNPCs.OrderBy(t => Vector3.Distance(t.transform.position, Vacuum.transform.position)).First();
 
@@ -179,8 +174,10 @@ namespace Example
 
             K.Run(40f, () => lured.LootHeld);
             K.Run(0.5f);
-            K.Job("C1", lured.LootHeld && lured.route.LootCollected && lured.Agent.speed == 0.6f && lured.PatrolTarget == lured.route.Spawn && sys.CurrentlyActiveCamera.enabled,
-                $"{K.Name(lured)} took the {lured.route.RoomKey} loot ({sys.CurrentlyActiveCamera.name} on), carries it at {lured.Agent.speed}");
+            string icons = K.LootIcons();
+            K.Job("C1", lured.LootHeld && lured.route.LootCollected && lured.Agent.speed == 0.6f && lured.PatrolTarget == lured.route.Spawn && sys.CurrentlyActiveCamera.enabled
+                && icons.Split(' ').Count(i => i == "LootCarried") == 1 && icons.EndsWith("LootSafe"),
+                $"{K.Name(lured)} took the {lured.route.RoomKey} loot ({sys.CurrentlyActiveCamera.name} on), carries it at {lured.Agent.speed}; HUD loot: {icons}");
             int prints = lured.Anims.GetComponent<ThiefEvents>().mudSpawned;
             K.Job("C9", prints > 0 && sys.DirtOverallAmt > 3, $"{K.Name(lured)} left {prints} mud prints; dirt {sys.DirtAmt}, overall {sys.DirtOverallAmt}");
             return K.Done();
@@ -219,13 +216,16 @@ namespace Example
             bool again = K.Run(15f, () => thief.LootHeld);
             K.Job("C1", dropped && again, $"{K.Name(thief)} dropped the loot and took it again");
             var taken = new List<int>();
+            string icons = null;
             K.Run(90f, () =>
             {
-                if (taken.Count < sys.NumThievesEscaped) taken.Add(sys.ValuablesTaken);
+                while (taken.Count < sys.NumThievesEscaped) taken.Add(sys.ValuablesTaken);
+                if (!sys.GameOver) icons = K.LootIcons();
                 return sys.GameOver;
             });
-            K.Job("C2", sys.NumThievesEscaped == 3 && sys.ValuablesTaken == sys.ValuablesInitial && sys.GameOver && !sys.IsFinalCleaningPhase && NPCManager.liveNPCs.Count == 0,
-                $"escapes at [{string.Join(", ", taken)}] of {sys.ValuablesInitial} taken: {GameUI.Instance.CurrentMenuDisplay}");
+            K.Job("C2", sys.NumThievesEscaped == 3 && sys.ValuablesTaken == sys.ValuablesInitial && sys.GameOver && !sys.IsFinalCleaningPhase && NPCManager.liveNPCs.Count == 0
+                && icons.StartsWith("LootTaken") && !icons.Contains("LootSafe"),
+                $"escapes at [{string.Join(", ", taken)}] of {sys.ValuablesInitial} taken: {GameUI.Instance.CurrentMenuDisplay}; HUD loot before the last escape: {icons}");
             return K.Done();
         }
 

@@ -17,7 +17,7 @@ namespace Example
         public static Transform PoolParking => Engine.GetField<PoolController>(typeof(PoolController), "_instance").transform;
 
         /// <summary>I1 on level 2: break-in effects taken from the pool and returned by their Repooler; a hack effect
-        /// returned and handed out again; the window's shards removed after their time; a limited pool (which nothing
+        /// returned and handed out again, playing again as it is switched on; the window's shards removed after their time; a limited pool (which nothing
         /// in the game uses, so called here) caps at two; the return to the menu puts back what is still out.</summary>
         public static bool PoolReuse()
         {
@@ -38,8 +38,8 @@ namespace Example
             Run(8f, () => hackFx.parent == PoolParking);
             Say($"{Time.time:0.0} s, its use over: parked [{Names(PoolParking)}]");
             HackDevice(Device<Distraction>());
-            bool reused = hackFx.parent == active && hackFx.gameObject.activeSelf;
-            Say($"Radio hacked: the same HackFX handed out again {reused}; out [{Names(active)}]");
+            bool reused = hackFx.parent == active && hackFx.gameObject.activeSelf && hackFx.GetComponent<ParticleSystem>().isPlaying;
+            Say($"Radio hacked: the same HackFX handed out again, playing on awake {reused}; out [{Names(active)}]");
 
             DriveTo(new Vector3(7, 0, 3));
             var window = Engine.Live<HackableWindow>().First(w => w.transform.parent.name == "Window_Lounge");

@@ -11,6 +11,7 @@ namespace Example
             Engine.RegisterScene("UI", UI);
             Engine.RegisterScene("MainLevel", MainLevel);
             Engine.RegisterScene("Patrols", Patrols);
+            LevelHost.Attach();
         }
     }
 }

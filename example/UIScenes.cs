@@ -111,14 +111,20 @@ namespace Example
             On(pause.PauseMenuContainer, "Replay", pause.ButtonReplay);
             On(pause.PauseMenuContainer, "ReturnToMenu", pause.ButtonReturnToMenu);
             On(pause.PauseMenuContainer, "Merch", pause.Merch);
-            pause.FirstSettingsItem = On(pause.SettingsContainer, "Resolution", () => pause.IncrementResolution(1));
-            On(pause.SettingsContainer, "Fullscreen", () => pause.IncrementFullscreen(1));
-            On(pause.SettingsContainer, "Quality", () => pause.IncrementQuality(1));
-            On(pause.SettingsContainer, "GIF", () => pause.IncrementGIFValue(1));
-            On(pause.SettingsContainer, "GlobalVolume", () => pause.IncrementGlobalVolume(-0.1f));
-            On(pause.SettingsContainer, "MusicVolume", () => pause.IncrementMusicVolume(-0.1f));
-            On(pause.SettingsContainer, "Controls", () => pause.IncrementControls(1));
-            On(pause.SettingsContainer, "Language", () => pause.IncrementLanguage(1));
+            // Each setting has its left (-) button, "<setting>Left", and its right (+) button under the setting's name.
+            GameObject Setting(string name, System.Action<int> step)
+            {
+                On(pause.SettingsContainer, name + "Left", () => step(-1));
+                return On(pause.SettingsContainer, name, () => step(1));
+            }
+            pause.FirstSettingsItem = Setting("Resolution", pause.IncrementResolution);
+            Setting("Fullscreen", pause.IncrementFullscreen);
+            Setting("Quality", pause.IncrementQuality);
+            Setting("GIF", pause.IncrementGIFValue);
+            Setting("GlobalVolume", i => pause.IncrementGlobalVolume(i * 0.1f));
+            Setting("MusicVolume", i => pause.IncrementMusicVolume(i * 0.1f));
+            Setting("Controls", pause.IncrementControls);
+            Setting("Language", pause.IncrementLanguage);
             On(pause.SettingsContainer, "Reset", pause.ResetSettings);
             On(pause.SettingsContainer, "Close", pause.CloseSettings);
             pause.CustomMapperButton = On(pause.SettingsContainer, "CustomMapper", pause.OpenMapper);
@@ -138,6 +144,9 @@ namespace Example
 
             var inGame = Add<InGameUI>(Obj("InGameUI", root.transform));
             Fill(inGame, ("_healthIcons", 3), ("_lootIcons", 6), ("_promptSets", 4), ("_promptLabels", 4));
+            Set(inGame, "_lootSafeSprite", RenderHost.Sprite("LootSafe"));
+            Set(inGame, "_lootCarriedSprite", RenderHost.Sprite("LootCarried"));
+            Set(inGame, "_lootTakenSprite", RenderHost.Sprite("LootTaken"));
             Glyph(Get<Text>(inGame, "_sprintLabel").transform, ControllerEmoteLookup.ControllerButton.LeftShoulder1, "Sprint");
 
             var gameOver = Add<GameOverUI>(Obj("GameOver", root.transform));

@@ -90,12 +90,8 @@ namespace Game.Tests
         [Fact]
         public void EatingAThiefFillsTheMeterAndFullChargeStartsTheRoomboMusic()
         {
-            Assert.True(Play.IntoPlayerLevel(3));
-            Play.Press("Sprint");
-            Play.DriveTo(new Vector3(5, 0, 5));
-            var fire = Play.Device<Fireplace>();
-            var thief = Play.TrapThief(fire, Engine.GetField<GameObject>(fire, "_hurtChild").transform.position, 0.8f, 2f);
-            Assert.True(Play.EatDownedThief(thief));
+            // The round's last thief, felled by the ram that emptied the meter, is eaten.
+            Assert.True(Play.PlayerRound());
             float energy = Vacuum._energyPercentage;
             Assert.InRange(energy, 0.35f, 0.99f);
             Assert.Equal(energy, Engine.GetField<UnityEngine.UI.Image>(InGameUI.Instance, "_energyMeter").fillAmount);
@@ -155,7 +151,8 @@ namespace Game.Tests
         public void KitchenDevicesFreezeSteamSwingAndLaunchAtAThief()
         {
             Assert.True(Play.KitchenTraps());
-            Assert.Equal(4, GameSystem.Instance.TrapsActivated);
+            Assert.Equal(5, GameSystem.Instance.TrapsActivated);   // the door's second use closes and reopens it
+            Assert.False(Play.Device<Door>().HasUsesLeft);
             Assert.True(GameSystem.Instance.TrapsSuccessful >= 4);
             Assert.DoesNotContain(Engine.Live<HackableWindow>(), w => w.transform.parent.name == "Window_Kitchen");
             Assert.Contains("Ice", SteamHost.Unlocked);
@@ -188,7 +185,9 @@ namespace Game.Tests
         {
             Assert.True(Play.MoreTraps());
             Assert.Equal(3, GameSystem.Instance.TrapsActivated);
-            Assert.Contains(NPCManager.knockedOutNPCs, t => t.route.RoomKey == "lounge");
+            // One blast hurts the lounge's thief once (20 of its 100), and counts one successful trap of the three.
+            Assert.Equal(80f, NPCManager.liveNPCs.Single(t => t.route.RoomKey == "lounge").Health);
+            Assert.Equal(3, GameSystem.Instance.TrapsSuccessful);
             Assert.Contains("Ice", SteamHost.Unlocked);
         }
 

@@ -28,7 +28,7 @@ namespace Game.Tests
         {
             Assert.True(Play.Settings());
             Assert.Equal((0, 5, 1), (PunkPlayerPrefs.GetInt("Resolution"), PunkPlayerPrefs.GetInt("GIFValue"), PunkPlayerPrefs.GetInt("Language")));
-            Assert.Equal(0.9f, PunkPlayerPrefs.GetFloat("MusicVolume"), 3);
+            Assert.Equal(0.9f, PunkPlayerPrefs.GetFloat("MusicVolume"), 3);   // from 1: the left button twice, the right once
             Assert.Equal((800, 600), (Screen.width, Screen.height));
             Play.Pause.Mixer.GetFloat("MusicVolume", out float music);
             Assert.Equal(20f * Mathf.Log10(0.9f), music, 3);

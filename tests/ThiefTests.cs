@@ -46,7 +46,8 @@ namespace Game.Tests
         {
             Assert.True(Play.ThiefTraps());
             Saw("C6", "C7");
-            Assert.Equal(40f, NPCManager.liveNPCs.Min(t => t.Health));
+            // 20 each: the slip, the blow-away, its ragdoll flying into the doorway's door, and the door's swing.
+            Assert.Equal(20f, NPCManager.liveNPCs.Min(t => t.Health));
         }
     }
 }
