@@ -161,6 +161,27 @@ namespace Example
             return go;
         }
 
+        /// <summary>A vase the vacuum can throw: it knocks a thief down and breaks into shards that fade (its Breakable hurt
+        /// part, switched on once held out), and passes its impulse on to a prop it flies into (an ImpactObject).</summary>
+        public static GameObject Vase(Transform parent, Vector3 position)
+        {
+            var go = LevelKit.Part("Vase", parent, position, 0, LevelKit.Mat("Vase", new Color(0.2f, 0.4f, 0.8f, 1f)));
+            LevelKit.Body(go, 0.5f, gravity: true);
+            LevelKit.Box(go, new Vector3(0.2f, 0.3f, 0.2f), center: new Vector3(0, 0.15f, 0));
+            var hurt = LevelKit.Hurt<HurtOnCollision>(go, "KnockDown", trap: false);
+            hurt.Breakable = true;
+            hurt.Original = go;
+            hurt.Gibs = Obj("Shards", go.transform, false);
+            for (int i = 0; i < 3; i++)
+                LevelKit.Box(LevelKit.Part("Shard" + i, hurt.Gibs.transform, position + new Vector3(i * 0.06f - 0.06f, 0.1f, 0), 0, LevelKit.Mat("Vase")), Vector3.one * 0.08f);
+            hurt.enabled = false;
+            var eatable = Add<CustomEatable>(go);
+            eatable.Hurt = hurt;
+            eatable.ActivateHurtAfterEaten = true;
+            Add<ImpactObject>(go);
+            return go;
+        }
+
         public static GameObject SoapBar(Transform parent, Vector3 position)
         {
             var go = LevelKit.Part("SoapBar", parent, position, 0, LevelKit.Mat("Soap", new Color(0f, 1f, 1f, 1f)));

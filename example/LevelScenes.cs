@@ -116,6 +116,13 @@ namespace Example
             Box(Part("Bookcase", house, new Vector3(6f, 0, 0.3f), 0, Mat("Bookcase")), new Vector3(1f, 3.2f, 0.3f), center: new Vector3(0, 1.6f, 0));
 
             LevelPrefabs.Knife(house, new Vector3(1.5f, 0.05f, 2.7f));
+            LevelPrefabs.Vase(house, new Vector3(4.5f, 0.05f, 2f));
+            // A low bench in the lounge (too low to hide the vacuum from a thief); like the vase, an ImpactObject: a prop
+            // thrown into it passes its impulse on.
+            var bench = Part("Bench", house, new Vector3(5.3f, 0, 3.5f), DebrisLayer, Mat("Bench"));
+            Body(bench, 5f, gravity: true);
+            Box(bench, new Vector3(0.3f, 0.4f, 2f), center: new Vector3(0, 0.2f, 0));
+            Add<ImpactObject>(bench);
             LevelPrefabs.SoapBar(house, new Vector3(2.5f, 0.05f, 2.7f));
             foreach (var spot in new[] { new Vector3(2.6f, 0.044f, 1.6f), new Vector3(1.2f, 0.044f, 2f), new Vector3(3f, 0.044f, 2.4f) })
                 LevelPrefabs.Mud(house, spot);
@@ -324,7 +331,8 @@ namespace Example
             var blades = Piece("Blades", fan, Node(1, 0) + Vector3.up * 2.5f);
             Box(blades, new Vector3(1.4f, 0.1f, 1.4f));
             fan.Fan = Body(blades, 5f, kinematic: true, gravity: true);
-            Hurt<HurtOnCollision>(blades, "KnockDown", HurtOnCollision.HurtSource.CeilingFan);
+            // The fallen blades blink out once they have hurt a thief (its Disappear part).
+            Set(Hurt<HurtOnCollision>(blades, "KnockDown", HurtOnCollision.HurtSource.CeilingFan), "_disappear", true);
             fan.nestedBody = Body(Piece("Motor", blades.GetComponent<Rigidbody>(), Node(1, 0) + Vector3.up * 2.7f), 1f, kinematic: true);
 
             var aircon = Device<AirConditioner>("AirConditioner", Node(2, 0) + new Vector3(0, 2.2f, -1.3f), new Vector3(1f, 0.5f, 0.5f));

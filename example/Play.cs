@@ -16,7 +16,7 @@ namespace Example
             LevelStart, SpecialLevels, LoseAndReplay, StraightIntoLevel,
             RecordGif, GifOff, CleanUpAndWin, ValuablesLost, NextLevelThenMenu,
             ThiefRound, ThiefChase, ThiefEscape, ThiefTraps,
-            PlayerRound, PlayerDeath, HackMode, KitchenTraps, BathroomTraps, MoreTraps, KnifeAndSoap,
+            PlayerRound, PlayerDeath, HackMode, KitchenTraps, BathroomTraps, MoreTraps, KnifeAndSoap, VaseAndBench,
             PoolReuse, CameraFollow, CameraCleaningLook, VacuumCam, RobotLooks, ThiefLooks, HouseLooks, MenuLooks };
 
         /// <summary>The game's static state as a new process of the game starts with it.</summary>

@@ -238,8 +238,8 @@ namespace Example
             return Vacuum.health < health;
         }
 
-        /// <summary>The round on level 3: drive (D1), suck up the soap; the fan and fireplace catch a thief, each hurting it
-        /// once; the vacuum cleans its blood off the floor for energy (F2, D5); kicked (D7), hide (D6), recharge (D8); a honk
+        /// <summary>The round on level 3: drive (D1), suck up the soap; the fan (its blades then blink out) and fireplace
+        /// catch a thief, each hurting it once; the vacuum cleans its blood off the floor for energy (F2, D5); kicked (D7), hide (D6), recharge (D8); a honk
         /// (D2) brings a thief: distraction, the soap thrown at it (D3), the ram (D4) fells it, and it is eaten (D5).</summary>
         public static bool PlayerRound()
         {
@@ -268,7 +268,8 @@ namespace Example
             var fanned = TrapThief(fan, LevelLayout.Node(1, 0), 1f, 0.6f);
             if (fanned != null && !fanned.knockedDown) DropFanOn(fan, fanned);
             var fire = TrapThief(Device<Fireplace>(), LevelLayout.Node(1, 1), 0.8f, 2f);
-            bool trapped = fanned != null && fire == fanned && fire.Health == 60;
+            Say($"The fallen blades: shown {fan.Fan.GetComponent<Renderer>().enabled}, hurt part left {fan.Fan.GetComponent<HurtOnCollision>() != null}");
+            bool trapped = fanned != null && fire == fanned && fire.Health == 60 && !fan.Fan.GetComponent<Renderer>().enabled;
             bool blood = CleanBlood();
             FullEnergy();
 
@@ -414,6 +415,33 @@ namespace Example
             }
             Say($"Errors: {Engine.ExceptionCount}");
             return started && stuck && soap == null && Vacuum.EatenObject == null && Engine.ExceptionCount == 0;
+        }
+
+        /// <summary>E15 on level 3: the vase, sucked up and shot at a thief, passes its impulse on to the bench in its way
+        /// (both ImpactObjects: the bench is held for the hit-stop time, then pushed) and breaks on the thief, which it
+        /// knocks down, into shards that fade.</summary>
+        public static bool VaseAndBench()
+        {
+            bool started = IntoPlayerLevel(3);
+            Press("Sprint");
+            var vase = Engine.Live<CustomEatable>().First(e => e.name == "Vase");
+            var shards = vase.GetComponent<HurtOnCollision>().Gibs;
+            var bench = Engine.Live<ImpactObject>().First(i => i.name == "Bench").GetComponent<Rigidbody>();
+            DriveTo(vase.transform.position, 0.6f);
+            Press("Suck");
+            Run(0.5f);
+            Press("Suck");
+            DriveTo(new Vector3(4f, 0, 3.5f), 0.3f);
+            var thief = WaitForThief(LevelLayout.Node(1, 0), 1f);
+            TurnTo(thief.transform.position);
+            Say($"{Time.time:0.0} s, the vase held out, the bench between the vacuum and a thief: {PlayerState()}");
+            Press("Shoot");
+            Run(1f);
+            bool broke = vase == null && shards.activeSelf && shards.transform.parent == null
+                && shards.GetComponentsInChildren<DelayedDisapear>().Length == 3 && thief.knockedDown;
+            Say($"{Time.time:0.0} s, shot: bench moving at {bench.velocity.magnitude:0.0}; vase broken {vase == null}, {shards.transform.childCount} shards fading "
+                + $"{shards.GetComponentsInChildren<DelayedDisapear>().Length}; thief {Of(thief)}; errors {Engine.ExceptionCount}");
+            return started && broke && bench.velocity.magnitude > 0.1f && Engine.ExceptionCount == 0;
         }
 
         static string SoundsSince(int from) => string.Join(", ", AudioHost.Played.Skip(from).Select(p => p.clip).Distinct());

@@ -192,6 +192,14 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AThrownVasePushesTheBenchInItsWayAndBreaksOnAThief()
+        {
+            Assert.True(Play.VaseAndBench());
+            Assert.Empty(Engine.Live<CustomEatable>().Where(e => e.name == "Vase"));
+            Assert.False(Engine.Live<ImpactObject>().First(i => i.name == "Bench").GetComponent<Rigidbody>().isKinematic);   // the hit-stop is over
+        }
+
+        [Fact]
         public void AThrownKnifeSticksAndTheSoapBarLeavesFourPatches()
         {
             Assert.True(Play.KnifeAndSoap());
