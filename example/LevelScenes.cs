@@ -362,7 +362,7 @@ namespace Example
             Set(fireplace, "_particlePos", Piece("ParticlePos", fireplace, Node(1, 1) + new Vector3(0, 0.5f, 1.1f), false).transform);
             Set(fireplace, "_particleDuration", 2f);
             Set(fireplace, "_hurtChild", HurtZone("Flare", fireplace, Node(1, 1), new Vector3(2f, 2f, 2f), "KnockDown", 1f, HurtOnCollision.HurtSource.Fireplace).gameObject);
-            Set(fireplace, "_standardFire", Fx("Fire", fireplace.transform, loop: true).gameObject);
+            Set(fireplace, "_standardFire", Fx("Fire", fireplace.transform, loop: true, playOnAwake: true).gameObject);
             Set(fireplace, "_cooldownDuration", 5f);
 
             var washer = Device<WashingMachine>("WashingMachine", Node(3, 0) + new Vector3(-1.2f, 0, 0), new Vector3(0.8f, 1f, 0.8f), 2);
