@@ -12,6 +12,7 @@ namespace Example
             Engine.RegisterScene("MainLevel", MainLevel);
             Engine.RegisterScene("Patrols", Patrols);
             KeyMaps.Register();
+            LevelHost.Attach();
         }
     }
 }
