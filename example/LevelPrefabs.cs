@@ -11,7 +11,7 @@ namespace Example
     /// <summary>Small building blocks of the level scenes: layers, materials, parts, bodies, colliders, effects, sounds.</summary>
     public static class LevelKit
     {
-        public const int PlayerLayer = 9, DebrisLayer = 10, BodyLayer = 11, ThiefLayer = 12, DeviceLayer = 14, HideLayer = 15;
+        public const int WallLayer = 8, PlayerLayer = 9, DebrisLayer = 10, BodyLayer = 11, ThiefLayer = 12, DeviceLayer = 14, HideLayer = 15;
 
         public static Material Mat(string shader, Color? color = null)
         {
@@ -42,7 +42,7 @@ namespace Example
             return box;
         }
 
-        public static Rigidbody Body(GameObject go, float mass = 1f, bool kinematic = false, bool gravity = false)
+        public static Rigidbody Body(GameObject go, float mass = 1f, bool kinematic = false, bool gravity = true)
         {
             var body = Add<Rigidbody>(go);
             body.mass = mass;
@@ -143,14 +143,14 @@ namespace Example
         public static GameObject SoapBar(Transform parent, Vector3 position, Transform prefabs)
         {
             var go = LevelKit.Part("SoapBar", parent, position, 0, LevelKit.Mat("Soap", new Color(0f, 1f, 1f, 1f)));
-            LevelKit.Body(go, 0.3f);
+            LevelKit.Body(go, 0.3f, gravity: false);
             LevelKit.Box(go, new Vector3(0.15f, 0.08f, 0.1f));
             var eatable = Add<CustomEatable>(go);
             Set(eatable, "_idleAction", "Spin");
             var soap = Add<SoapBar>(go);
             soap.SpawnSound = LevelKit.Sfx("SoapSquirt");
             var patch = LevelKit.Part("SoapPatch", prefabs, Vector3.zero, 0, LevelKit.Mat("SoapPatch", new Color(0f, 1f, 1f, 1f)));
-            LevelKit.Body(patch, 0.1f);
+            LevelKit.Body(patch, 0.1f, gravity: false);
             LevelKit.Box(patch, new Vector3(0.6f, 0.05f, 0.6f), trigger: true);
             var slip = LevelKit.Hurt<HurtOnTrigger>(patch, "SlipOver", HurtOnCollision.HurtSource.Soap, trap: false);
             Set(slip, "_onCompleteAction", "Destroy");
@@ -168,7 +168,7 @@ namespace Example
         public static GameObject Thief(Transform prefabs)
         {
             var root = LevelKit.Part("Thief", prefabs, Vector3.zero, LevelKit.ThiefLayer);
-            var body = LevelKit.Body(root, 60f, kinematic: true);
+            var body = LevelKit.Body(root, 60f, kinematic: true, gravity: false);
             var capsule = Add<CapsuleCollider>(root);
             capsule.center = new Vector3(0, 0.9f, 0);
             capsule.height = 1.8f;
@@ -198,7 +198,12 @@ namespace Example
                 var col = LevelKit.Box(limb, size);
                 col.enabled = false;
                 cols.Add(col);
-                if (parent != model.transform) joints.Add(Add<Joint>(limb));
+                if (parent != model.transform)
+                {
+                    var joint = Add<Joint>(limb);
+                    joint.connectedBody = parent.GetComponent<Rigidbody>();
+                    joints.Add(joint);
+                }
                 var box = Add<KillBox>(limb);
                 box.master = thief;
                 Set(box, "killMask", 1 << LevelKit.PlayerLayer);
@@ -264,8 +269,8 @@ namespace Example
             thief.VisionVis = cone.GetComponent<MeshRenderer>();
             thief.SeenConeColor = new Color(1f, 0.2f, 0.1f, 0.4f);
             thief.eyePos = Obj("Eyes", head.transform, new Vector3(0, 1.7f, 0.12f)).transform;
-            thief.lineOfSightLayers = (1 << 0) | (1 << LevelKit.PlayerLayer);
-            thief.ObscuringLayer = 1 << 0;
+            thief.lineOfSightLayers = (1 << 0) | (1 << LevelKit.WallLayer) | (1 << LevelKit.PlayerLayer);
+            thief.ObscuringLayer = (1 << 0) | (1 << LevelKit.WallLayer);
             thief.GenericLoot = loot.GetComponent<MeshRenderer>();
             thief.LootRigid = LevelKit.Body(loot, 2f, kinematic: true);
             thief.LootCol = lootCol;

@@ -37,6 +37,10 @@ namespace Example
         {
             for (int layer = 0; layer < 32; layer++)
                 if (layer != PlayerLayer) PhysicsHost.IgnoreLayerCollision(HideLayer, layer);
+            // Debris (blood drops, gibs, shards) does not collide with debris. The walls have no doorways, so the vacuum,
+            // which drives from room to room, passes them (they still stop everything else and block sight and aim).
+            PhysicsHost.IgnoreLayerCollision(DebrisLayer, DebrisLayer);
+            PhysicsHost.IgnoreLayerCollision(PlayerLayer, WallLayer);
 
             var systemObject = Obj("GameSystem");
             var prefabs = Obj("Prefabs", null, false).transform;
@@ -47,7 +51,7 @@ namespace Example
             var floor = Part("Floor", house, new Vector3(0, -0.27f, 0), 0, core);
             Box(floor, new Vector3(50, 0.5f, 50));
             void Wall(float x, float z, float sizeX, float sizeZ) =>
-                Box(Part("Wall", house, new Vector3(x, 1.25f, z), 0, core), new Vector3(sizeX, 2.5f, sizeZ));
+                Box(Part("Wall", house, new Vector3(x, 1.25f, z), WallLayer, core), new Vector3(sizeX, 2.5f, sizeZ));
             Wall(0, 8, 0.2f, 4);
             Wall(0, -3, 0.2f, 14);
             Wall(0, 0, 20, 0.2f);
@@ -148,7 +152,7 @@ namespace Example
             var aim = Add<DirectionIndicator>(go);
             aim.Line = LevelPrefabs.Line("AimLine", prefabs);
             aim.Arrow = Add<SpriteRenderer>(Obj("Arrow", Obj("ArrowPivot", t).transform));
-            aim.hitMask = (1 << 0) | (1 << ThiefLayer) | (1 << DeviceLayer);
+            aim.hitMask = (1 << 0) | (1 << WallLayer) | (1 << ThiefLayer) | (1 << DeviceLayer);
             Set(aim, "_roomboCollider", shell);
 
             var indicator = Obj("HackingIndicator", t);
@@ -176,7 +180,7 @@ namespace Example
             var dynamic = Add<DynamicCamera>(fps);
             dynamic.cam = Add<Camera>(fps);
             dynamic.body = rb;
-            dynamic.hitMask = 1 << 0;
+            dynamic.hitMask = (1 << 0) | (1 << WallLayer);
             dynamic.origin = new Vector3(0, 0.25f, 0);
             dynamic.loweredPos = new Vector3(0, 0.12f, 0.1f);
             dynamic.loweredRot = new Vector3(10, 0, 0);
@@ -281,7 +285,7 @@ namespace Example
                 window.UseSound = Noise("HackWindow", 4f, 0.5f);
                 Set(window, "_hackParticlePrefab", hackFx);
                 Set(window, "_excludeRenderers", new GameObject[0]);
-                window.Rb = Body(pane, 5f, kinematic: true, gravity: true);
+                window.Rb = Body(pane, 5f, kinematic: true, gravity: false);
                 Box(pane, new Vector3(1.2f, 1.2f, 0.05f));
                 var hurt = Hurt<HurtOnCollision>(pane, "KnockDown", HurtOnCollision.HurtSource.Window);
                 hurt.EscapeWindowId = r;
@@ -295,7 +299,7 @@ namespace Example
                 window.breakSound = Sfx("GlassBreak");
                 window.LinkedLight = Add<Light>(Obj("WindowLight", frame.transform));
                 window.lightCookie = new Texture2D(64, 64, TextureFormat.ARGB32, false) { name = "BrokenWindowCookie" };
-                window.BreakMask = (1 << 0) | (1 << BodyLayer) | (1 << ThiefLayer);
+                window.BreakMask = (1 << 0) | (1 << WallLayer) | (1 << BodyLayer) | (1 << ThiefLayer);
             }
 
             var door = Device<Door>("Door", new Vector3(0, 0, 5), new Vector3(0.4f, 2f, 2f));

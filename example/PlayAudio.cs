@@ -248,6 +248,7 @@ namespace Example
                 var vaseObject = new GameObject("Vase");
                 vaseObject.AddComponent<BoxCollider>();
                 vase = vaseObject.AddComponent<Rigidbody>();
+                vase.useGravity = false;
                 vaseObject.AddComponent<PhysicsSounds>().CollisionSound = Sounds.Sound("VaseKnock", 0.3f);
             });
             var impacts = new System.Collections.Generic.List<bool>();
@@ -256,7 +257,7 @@ namespace Example
                 vase.transform.position = new Vector3(from, 0f, 0f);
                 vase.velocity = new Vector3(speed, 0f, 0f);
                 int before = AudioHost.Played.Count;
-                Engine.RunUntil(() => vase.transform.position.x > 1.2f, 10f);
+                Engine.RunUntil(() => vase.velocity.x == 0f, 10f);
                 vase.velocity = Vector3.zero;
                 impacts.Add(AudioHost.Played.Count > before);
                 Say($"Vase hits the wall {what} (impulse {speed:0.0}): {(impacts[^1] ? "knock" : "no sound")}");

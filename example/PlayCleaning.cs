@@ -40,7 +40,6 @@ namespace Example
                     double angle = _splash.NextDouble() * 2 * Math.PI, distance = 0.3 + _splash.NextDouble() * 1.2;
                     Stains.Add(OnFloor(dirt.transform.position) + new Vector3((float)(Math.Cos(angle) * distance), 0, (float)(Math.Sin(angle) * distance)));
                 }
-                if (Vector3.Distance(OnFloor(dirt.transform.position), vacuum) < Reach) Touch(dirt);
             }
             Stains.RemoveAll(s => Vector3.Distance(s, vacuum) < Reach);
             if (RenderHost.DispatchCount(_kernel) == _dispatches) return;
@@ -59,9 +58,6 @@ namespace Example
         }
 
         static Vector3 OnFloor(Vector3 v) => new Vector3(v.x, 0, v.z);
-
-        /// <summary>The vacuum touches a piece of solid dirt (the contact the physics would report).</summary>
-        public static void Touch(Dirt dirt) => PhysicsHost.Collide(dirt.gameObject, Player.Instance.gameObject, Vector3.zero, Vector3.zero);
 
         // ---- The player's part. ----
 
@@ -138,7 +134,6 @@ namespace Example
             thief.Instakill();
             Engine.RunSeconds(0.2f);
             SteerOnto(() => thief.GibRoot.position, 2f);
-            if (!thief.dead) PhysicsHost.Collide(thief.GibRoot.gameObject, Player.Instance.gameObject, Player.Instance.transform.forward, Vector3.zero);
             Engine.RunSeconds(3f);
             return thief.dead;
         }

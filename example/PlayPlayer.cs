@@ -141,13 +141,12 @@ namespace Example
             return hacked ? thief : null;
         }
 
-        /// <summary>The stand-in has no gravity: the loose blades' fall onto the thief is delivered (a 2 m drop's contact).</summary>
+        /// <summary>E5: the loose blades fall; the physics reports their contact with the thief below.</summary>
         public static void DropFanOn(CeilingFan fan, Thief thief)
         {
             Run(2f, () => !fan.Fan.isKinematic);
-            PhysicsHost.Collide(fan.Fan.gameObject, thief.gameObject, new Vector3(0, 6.3f, 0), new Vector3(0, 6.3f * fan.Fan.mass, 0));
-            Run(0.5f);
-            Say($"The blades fall on it: thief down {thief.knockedDown}; {Counters()}");
+            Run(1.5f, () => thief.knockedDown);
+            Say($"The blades fall on it: thief down {thief.knockedDown}, blades at {fan.Fan.transform.position.y:0.00} m; {Counters()}");
         }
 
         /// <summary>Drives into a dead thief's leg: its KillBox has the vacuum eat it.</summary>
@@ -269,6 +268,8 @@ namespace Example
             FullEnergy();
 
             var bedroom = NPCManager.liveNPCs.FirstOrDefault(t => t.route.RoomKey == "bedroom");
+            // Met at its loot, deep in its room, away from the walls that would hide the vacuum from it.
+            Run(30f, () => bedroom == null || bedroom._state == Thief.State.looting);
             bool kicked = bedroom != null && GetKicked(bedroom);
             int hurt = Vacuum.health;
             bool hid = Hide();
@@ -276,14 +277,21 @@ namespace Example
 
             DriveTo(new Vector3(3f, 0, 5f), 0.2f);
             TurnTo(new Vector3(-5, 0, 5));
-            var thief = WaitForThief(Vacuum.transform.position, 4.9f, 30f, grounded: true);
+            // The honk is for a thief that suspects nothing (one knocked down by the fallen blades is wary for a while).
+            Thief thief = null;
+            Run(60f, () => (thief = NPCManager.liveNPCs.FirstOrDefault(t => !t.knockedDown && t.Suspicion < 1f && t.SpottingLevel < 1f
+                && Flat(t.transform.position, Vacuum.transform.position) is > 4.2f and < 4.9f && t.transform.position.y < 0.05f)) != null);
+            TurnTo(thief.transform.position);
             Press("Honk");
             Say($"Honk: thief {Of(thief)}, heading to {thief.SearchLocation}");
             bool honked = Flat(thief.SearchLocation, Vacuum.transform.position) < 0.5f;
             Run(20f, () => Flat(thief.transform.position, Vacuum.transform.position) < 4f);
             RamAt(thief);
             bool rammed = thief.knockedDown && Vacuum._energyPercentage == 0f;
+            var hitAt = thief.transform.position;
             Run(10f, () => !thief.knockedDown);
+            var stood = thief.transform.position;
+            Say($"{Time.time:0.0} s, up again: thief {Of(thief)}, {Flat(stood, hitAt):0.0} m from where it was hit, at ({stood.x:0.0}, {stood.z:0.0})");
             trapped &= TrapThief(Device<Distraction>(), Device<Distraction>().transform.position, 4f, 0.5f) != null;
             Run(10f, () => thief.stunned);
             Press("Suck");
@@ -360,7 +368,7 @@ namespace Example
             new TrapCase(new Vector3(-5f, 0, -5f), Device<AirConditioner>, () => LevelLayout.Node(2, 0), 1f),
             new TrapCase(new Vector3(4f, 0, 3f), Device<Explosive>, () => Device<Explosive>().transform.position, 4f, 2f));
 
-        /// <summary>E16 on level 3: the knife shot at a thief sticks and fells it; the soap bar held out and bumped into the
+        /// <summary>D3, E16 on level 3: the knife, dropped, falls to the floor and is sucked up again; shot at a thief it sticks and fells it; the soap bar held out and bumped into the
         /// wall leaves a slippery patch each time, four in all, and is used up.</summary>
         public static bool KnifeAndSoap()
         {
@@ -371,7 +379,16 @@ namespace Example
             Press("Suck");
             Run(0.5f);
             Press("Suck");
-            Say($"Knife sucked up, held out: {PlayerState()}; its hurt part on {knife.GetComponent<HurtOnCollision>().enabled}");
+            Press("Suck");
+            Run(1f);
+            float lying = knife.transform.position.y;
+            DriveTo(knife.transform.position, 0.6f);
+            Press("Suck");
+            Run(0.5f);
+            bool again = Vacuum.EatenObject == knife.gameObject;
+            Say($"Knife sucked up, held out and dropped: it fell to {lying:0.00} m and is sucked up again {again}");
+            Press("Suck");
+            Say($"Knife held out: {PlayerState()}; its hurt part on {knife.GetComponent<HurtOnCollision>().enabled}");
             DriveTo(new Vector3(4f, 0, 3.5f), 0.3f);
             var thief = WaitForThief(LevelLayout.Node(1, 0), 1f);
             TurnTo(thief.transform.position);
@@ -395,7 +412,7 @@ namespace Example
                 Say($"Bump {i + 1}: soap {(soap != null ? "left" : "used up")}, slippery patches {SoapPatches}; {PlayerState()}");
             }
             Say($"Errors: {Engine.ExceptionCount}");
-            return started && stuck && soap == null && Vacuum.EatenObject == null && Engine.ExceptionCount == 0;
+            return started && lying < 0.05f && again && stuck && soap == null && Vacuum.EatenObject == null && Engine.ExceptionCount == 0;
         }
 
         static string SoundsSince(int from) => string.Join(", ", AudioHost.Played.Skip(from).Select(p => p.clip).Distinct());

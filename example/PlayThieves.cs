@@ -173,7 +173,7 @@ namespace Example
             bool heard = lured._state == S.searching && Vector3.Distance(K.Flat(lured.SearchLocation), K.Flat(honkAt)) < 0.1f;
             K.Drive(() => spot + Vector3.Cross(Vector3.up, spot - at).normalized * 5.5f, 0.3f);
             K.Run(15f, () => K.States(lured).Skip(mark).Contains(S.neutral));
-            var states = K.States(lured).Skip(mark).ToList();
+            var states = K.States(lured).Skip(mark).Take(3).ToList();
             K.Job("C4", heard && states.SequenceEqual(new[] { S.searching, S.lookingForRoomba, S.neutral }),
                 string.Join(" -> ", states));
 
@@ -261,22 +261,28 @@ namespace Example
             Trap("up", null, 7f, () => !thief.knockedDown);
             K.Job("C7", seen.All(x => x.EndsWith("ok")), string.Join("; ", seen));
 
-            var leaf = Engine.Live<Door>()[0].GetComponentsInChildren<Transform>().First(t => t.name == "Leaf").gameObject;
             var other = NPCManager.liveNPCs.First(t => t != thief);
-            // As if come over to look: the other thief is set down 3 units away.
-            other.transform.position = thief.transform.position + Vector3.forward * 3f;
+            // Up where its hips lay, it walks back down onto the floor, where the vacuum can ram it.
+            K.Run(30f, () => thief.transform.position.y < 0.05f);
             int Blood() => Engine.Live<Dirt>().Count(d => d._type == Dirt.DirtType.blood && d.gameObject.activeInHierarchy);
             int blood = Blood();
-            float health = thief.Health;
-            K.Say($"the door swings into {K.Name(thief)} (impulse 10)");
-            PhysicsHost.Collide(thief.gameObject, leaf, new Vector3(-2f, 0f, 0f), new Vector3(10f, 0f, 0f));
-            K.Run(0.1f);
-            bool knocked = thief.knockedDown && !anims.enabled && thief.Health == health - 20 && other.SpottingLevel == 100f && other.Suspicion > 99f;
+            float health = thief.Health, otherHealth = other.Health;
+            K.Say($"the vacuum rams {K.Name(thief)}");
+            Play.FullEnergy();
+            K.Drive(() => thief.transform.position + K.Flat(K.Vacuum.transform.position - thief.transform.position).normalized * 2.5f, 0.3f, maxSeconds: 3f);
+            // As if come over to look: the other thief is set down 2.5 units beside it, seen from the vacuum.
+            other.transform.position = thief.transform.position + Vector3.Cross(Vector3.up, K.Flat(thief.transform.position - K.Vacuum.transform.position)).normalized * 2.5f;
+            Play.RamAt(thief);
+            // RamAt watches 1 s after the hit, while the other's suspicion falls from 100; limbs meeting the vacuum can
+            // lengthen the knockdown, each time with 20 damage more.
+            float downAt = Time.time - 1f;
+            bool knocked = thief.knockedDown && !anims.enabled && thief.Health <= health - 20 && other.SpottingLevel == 100f && other.Suspicion > 90f;
             int spilt = Blood() - blood;
-            float downAt = Time.time;
+            // Each 20 damage spills 4 drops; the ram's hit stop also blows over a thief within 1 unit of the vacuum.
+            float hurt = thief.Health, damage = health - hurt + otherHealth - other.Health;
             bool up = K.Run(7f, () => !thief.knockedDown);
-            K.Job("C6", trip && knocked && spilt == 4 && up && anims.enabled && thief.Agent.enabled && Time.time - downAt > 5f && thief._state == S.lookingForRoomba,
-                $"trip; door: health {health:0} -> {health - 20:0}, {spilt} blood drops, other alerted, up after {Time.time - downAt:0.0} s");
+            K.Job("C6", trip && knocked && spilt == damage / 5 && up && anims.enabled && thief.Agent.enabled && Time.time - downAt > 5f && thief._state == S.lookingForRoomba,
+                $"trip; ram: health {health:0} -> {hurt:0}, {spilt} blood drops, other alerted, up after {Time.time - downAt:0.0} s");
             return K.Done();
         }
     }

@@ -247,7 +247,7 @@ namespace Example
             Run(1f);
             Say($"Full energy, 1 s: eyes {Eyes()}; {BandanaState()}; full-charge music layer {MusicManager.Instance.FullRoombo}");
             ok &= eyes._Index == 7 && MusicManager.Instance.FullRoombo;
-            TurnTo(Vacuum.transform.position + Vector3.left);
+            TurnTo(new Vector3(6f, 0f, 0.3f));
             Press("Charge");
             var aim = Vacuum.GetComponent<DirectionIndicator>();
             var line = Engine.GetField<LineRenderer>(aim, "rend");

@@ -20,11 +20,15 @@ namespace Game.Tests
             Assert.Contains(AudioHost.Played, p => p.clip.StartsWith("CleanMud"));
             Assert.True(Player.Instance.CleaningParticle.isPlaying);
 
-            // A thief's gib, as Thief.Gib takes it from the pool, counts as dirt until the vacuum touches it.
+            // A thief's gib, as Thief.Gib takes it from the pool and puts it by the vacuum, falls to the floor and counts
+            // as dirt until the vacuum drives over it.
             var gib = PoolController.GetFromPool(game.ThiefPrefab.GetComponent<Thief>().Gibs).GetComponent<Dirt>();
+            gib.transform.position = Player.Instance.transform.position + new Vector3(-1f, 0.25f, 0f);
             Assert.Equal((3, 4), (game.DirtAmt, game.DirtOverallAmt));
-            Play.Touch(gib);
-            Engine.Step();
+            Engine.RunSeconds(1f);
+            var landed = gib.transform.position;
+            Assert.InRange(landed.y, 0.07f, 0.09f);
+            Play.SteerOnto(() => landed);
             Assert.True(gib == null);
             Assert.Equal(2, game.DirtAmt);
             Assert.Equal(0.1f, Player.Instance._energyPercentage, 3);

@@ -97,9 +97,10 @@ namespace Game.Tests
             var thief = Play.TrapThief(fire, Engine.GetField<GameObject>(fire, "_hurtChild").transform.position, 0.8f, 2f);
             Assert.True(Play.EatDownedThief(thief));
             float energy = Vacuum._energyPercentage;
-            Assert.InRange(energy, 0.35f, 0.99f);
+            // Eating gives 0.35; the gibs and blood drops the vacuum then drives over give more, up to full.
+            Assert.InRange(energy, 0.35f, 1f);
             Assert.Equal(energy, Engine.GetField<UnityEngine.UI.Image>(InGameUI.Instance, "_energyMeter").fillAmount);
-            Assert.False(MusicManager.Instance.FullRoombo);
+            Assert.Equal(energy >= 1f, MusicManager.Instance.FullRoombo);
             Play.FullEnergy();
             Play.Run(0.1f);
             Assert.True(MusicManager.Instance.FullRoombo);

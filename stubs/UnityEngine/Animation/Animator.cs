@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator (Unity animation): keeps parameters, triggers and layer weights, finds bones by name; plays nothing and sends no animation events.
+// Stand-in for UnityEngine.Animator (Unity animation): keeps parameters, triggers and layer weights, finds bones by name; while enabled it holds its bones in their rest pose (no clips play) and sends no animation events.
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +12,46 @@ namespace UnityEngine
         private List<string> _triggersSet = new List<string>();
         private Dictionary<int, float> _layerWeights = new Dictionary<int, float>();
 
+        // The rest pose: every transform below the animator, with its parent and local pose, as they were when it first ran.
+        private Transform[] _bones;
+        private Transform[] _boneParents;
+        private Vector3[] _restPositions;
+        private Quaternion[] _restRotations;
+
+        static Animator()
+        {
+            // Unity evaluates animators after Update and before LateUpdate.
+            Stubs.Engine.FrameTick += _ =>
+            {
+                foreach (Animator animator in Stubs.Engine.Live<Animator>())
+                    if (animator.isActiveAndEnabled) animator.HoldRestPose();
+            };
+        }
+
+        /// <summary>
+        /// The pose the animator writes each frame: the local position and rotation each bone had when the animator
+        /// first ran, for the bones still under the same parent (a bone torn off or re-parented is left alone).
+        /// </summary>
+        private void HoldRestPose()
+        {
+            if (_bones == null)
+            {
+                var bones = new List<Transform>(GetComponentsInChildren<Transform>());
+                bones.Remove(transform);
+                _bones = bones.ToArray();
+                _boneParents = Array.ConvertAll(_bones, b => b.parent);
+                _restPositions = Array.ConvertAll(_bones, b => b.localPosition);
+                _restRotations = Array.ConvertAll(_bones, b => b.localRotation);
+            }
+            for (int i = 0; i < _bones.Length; i++)
+            {
+                Transform bone = _bones[i];
+                if (bone == null || bone.parent != _boneParents[i]) continue;
+                bone.localPosition = _restPositions[i];
+                bone.localRotation = _restRotations[i];
+            }
+        }
+
         internal override void OnStubAwake()
         {
             base.OnStubAwake();
@@ -21,6 +61,7 @@ namespace UnityEngine
             _pendingTriggers = new HashSet<string>();
             _triggersSet = new List<string>();
             _layerWeights = new Dictionary<int, float>();
+            _bones = null;
         }
 
         public void SetBool(string name, bool value) => _bools[name] = value;

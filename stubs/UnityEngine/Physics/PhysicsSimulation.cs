@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics simulation step (part of UnityEngine.Physics): moves rigidbodies and sends trigger and collision messages between overlapping colliders.
+// Stand-in for Unity's physics simulation step (part of UnityEngine.Physics): moves rigidbodies under gravity, holds joints, keeps bodies out of static colliders, and sends trigger and collision messages between overlapping colliders.
 using System;
 using System.Collections.Generic;
 
@@ -35,15 +35,166 @@ namespace UnityEngine
         /// <summary>Touching this makes sure the simulation is hooked to the fixed step (runs the static constructor).</summary>
         internal static void EnsureRunning() { }
 
-        /// <summary>One fixed step: integrate every non-kinematic body, then report contacts that began, continue or ended.</summary>
+        /// <summary>How fast sliding on a surface below slows a body (m/s², as a friction of 0.6 under gravity), and its spin (per second).</summary>
+        private const float FloorFriction = 6f, FloorSpinDamping = 10f;
+        private const int JointIterations = 4;
+
+        /// <summary>How far a body is left inside a surface it rests on, so that the contact holds from step to step.</summary>
+        private const float Skin = 0.001f;
+
+        /// <summary>
+        /// One fixed step: speed up every non-kinematic body (forces, gravity) and move it; pull each joint's anchor
+        /// onto its connected body; push bodies out of static colliders; then report contacts that began, continue
+        /// or ended. A plain solver: bodies meet only static colliders (no rigidbody, not triggers); one body passes
+        /// through another and only hears of the contact.
+        /// </summary>
         internal static void Simulate(float dt)
         {
+            List<Joint> joints = Stubs.Engine.Live<Joint>();
+            foreach (Joint joint in joints)
+            {
+                Rigidbody body = joint.GetComponent<Rigidbody>();
+                if (!joint.connectedAnchorSet && body != null && joint.connectedBody != null)
+                {
+                    joint.connectedAnchor = joint.connectedBody.transform.InverseTransformPoint(body.transform.TransformPoint(joint.anchor));
+                    joint.connectedAnchorSet = true;
+                }
+            }
+            List<Rigidbody> simulated = Move(dt);
+            for (int i = 0; i < JointIterations; i++)
+                foreach (Joint joint in joints)
+                    HoldJoint(joint, dt);
+            PushOutOfStatics(dt, joints);
+            Place(simulated, body => body.transform.position + body.solverShift, body => body.solverShift != Vector3.zero || body.IsMoving);
+            UpdateContacts();
+        }
+
+        /// <summary>Every simulated body goes to where its velocity and spin take it; the simulated bodies are returned.</summary>
+        private static List<Rigidbody> Move(float dt)
+        {
+            var simulated = new List<Rigidbody>();
             foreach (Rigidbody body in Stubs.Engine.Live<Rigidbody>())
             {
-                if (body != null && body.gameObject.activeInHierarchy)
-                    body.Integrate(dt, Stubs.PhysicsHost.UseGravity, Stubs.PhysicsHost.Gravity);
+                if (!body.gameObject.activeInHierarchy || !body.Accelerate(dt, Stubs.PhysicsHost.Gravity)) continue;
+                body.solverShift = Vector3.zero;
+                simulated.Add(body);
             }
-            UpdateContacts();
+            var spins = new Dictionary<Rigidbody, Quaternion>();
+            foreach (Rigidbody body in simulated)
+                if (body.IsMoving) spins[body] = body.NextRotation(dt);
+            Place(simulated, body => body.transform.position + body.velocity * dt, body => body.IsMoving, spins);
+            return simulated;
+        }
+
+        /// <summary>
+        /// Sets the chosen bodies' world poses, all taken before any is set, parents first, so that a body is not also
+        /// moved by a parent body (as a ragdoll's bones); a body left out (at rest) keeps to its parent.
+        /// </summary>
+        private static void Place(List<Rigidbody> bodies, Func<Rigidbody, Vector3> position, Func<Rigidbody, bool> chosen, Dictionary<Rigidbody, Quaternion> rotations = null)
+        {
+            var poses = new List<(int depth, Rigidbody body, Vector3 position)>();
+            foreach (Rigidbody body in bodies)
+            {
+                if (!chosen(body)) continue;
+                int depth = 0;
+                for (Transform t = body.transform.parent; t != null; t = t.parent) depth++;
+                poses.Add((depth, body, position(body)));
+            }
+            poses.Sort((a, b) => a.depth.CompareTo(b.depth));
+            foreach (var pose in poses)
+            {
+                if (rotations != null && rotations.TryGetValue(pose.body, out Quaternion rotation))
+                    pose.body.transform.SetPositionAndRotation(pose.position, rotation);
+                else
+                    pose.body.transform.position = pose.position;
+            }
+        }
+
+        private static bool IsSimulated(Rigidbody body) => body != null && !body.isKinematic && body.gameObject.activeInHierarchy;
+
+        /// <summary>
+        /// Moves the body and the connected body (by their masses) so the anchor meets its place on the connected
+        /// body; their velocities take the correction. Moves are kept as each body's solverShift until the step ends.
+        /// </summary>
+        private static void HoldJoint(Joint joint, float dt)
+        {
+            Rigidbody body = joint.GetComponent<Rigidbody>(), other = joint.connectedBody;
+            if (!joint.connectedAnchorSet || !IsSimulated(body) || other == null) return;
+            bool both = IsSimulated(other);
+            Vector3 error = other.transform.TransformPoint(joint.connectedAnchor) + (both ? other.solverShift : Vector3.zero)
+                - body.transform.TransformPoint(joint.anchor) - body.solverShift;
+            if (error.sqrMagnitude < 1e-10f) return;
+            float share = both ? other.mass / (body.mass + other.mass) : 1f;
+            Shift(body, error * share, dt);
+            if (both) Shift(other, -error * (1f - share), dt);
+        }
+
+        private static void Shift(Rigidbody body, Vector3 delta, float dt)
+        {
+            body.solverShift += delta;
+            body.velocity += delta / dt;
+        }
+
+        /// <summary>
+        /// Each collider of a simulated body that overlaps a static collider (of a layer it collides with) is pushed out along the axis of least
+        /// penetration (not on an axis its constraints freeze), and the body's velocity into that surface is dropped.
+        /// A body resting on a surface below, and the bodies jointed to it (whose weight it carries), slow their sliding
+        /// and spin, so they come to rest.
+        /// </summary>
+        private static void PushOutOfStatics(float dt, List<Joint> joints)
+        {
+            var grounded = new HashSet<Rigidbody>();
+            var statics = new List<(Bounds box, int layer)>();
+            var solids = new List<(Bounds box, int layer, Rigidbody body)>();
+            foreach (Collider collider in Stubs.Engine.Live<Collider>())
+            {
+                if (!collider.IsLive || collider.isTrigger) continue;
+                Rigidbody body = collider.attachedRigidbody;
+                if (body == null) statics.Add((collider.WorldBounds(), collider.gameObject.layer));
+                else if (IsSimulated(body)) solids.Add((collider.WorldBounds(), collider.gameObject.layer, body));
+            }
+            foreach (var (solid, layer, body) in solids)
+            {
+                foreach (var (wall, wallLayer) in statics)
+                {
+                    if (Stubs.PhysicsHost.IgnoresLayers(layer, wallLayer)) continue;
+                    Bounds box = new Bounds(solid.center + body.solverShift, solid.size);
+                    if (!box.Intersects(wall)) continue;
+                    int axis = -1;
+                    float depth = float.PositiveInfinity;
+                    for (int a = 0; a < 3; a++)
+                    {
+                        float d = Math.Min(Axis(box.max, a), Axis(wall.max, a)) - Math.Max(Axis(box.min, a), Axis(wall.min, a));
+                        if (!body.Frozen(a) && d < depth)
+                        {
+                            depth = d;
+                            axis = a;
+                        }
+                    }
+                    if (axis < 0) continue;
+                    float side = Axis(box.center, axis) >= Axis(wall.center, axis) ? 1f : -1f;
+                    Vector3 normal = axis == 0 ? new Vector3(side, 0f, 0f) : axis == 1 ? new Vector3(0f, side, 0f) : new Vector3(0f, 0f, side);
+                    body.solverShift += normal * Math.Max(0f, depth - Skin);
+                    float into = Vector3.Dot(body.velocity, normal);
+                    if (into < 0f) body.velocity -= normal * into;
+                    if (axis == 1 && side > 0f) grounded.Add(body);
+                }
+            }
+            for (int i = 0; i < JointIterations; i++)
+                foreach (Joint joint in joints)
+                {
+                    Rigidbody body = joint.GetComponent<Rigidbody>(), other = joint.connectedBody;
+                    if (!IsSimulated(body) || !IsSimulated(other) || grounded.Contains(body) == grounded.Contains(other)) continue;
+                    grounded.Add(body);
+                    grounded.Add(other);
+                }
+            foreach (Rigidbody body in grounded)
+            {
+                Vector3 v = body.velocity;
+                float speed = new Vector3(v.x, 0f, v.z).magnitude, slowed = Math.Max(0f, speed - FloorFriction * dt);
+                body.velocity = speed > 0f ? new Vector3(v.x * slowed / speed, v.y, v.z * slowed / speed) : v;
+                body.angularVelocity *= Math.Max(0f, 1f - FloorSpinDamping * dt);
+            }
         }
 
         private static void UpdateContacts()
@@ -123,8 +274,8 @@ namespace UnityEngine
 
         private static bool IsDynamic(Rigidbody body) => body != null && !body.isKinematic;
 
-        /// <summary>The velocity a body moves with in the simulation (zero for static or kinematic ones).</summary>
-        private static Vector3 MovingVelocity(Rigidbody body) => IsDynamic(body) ? body.velocity : Vector3.zero;
+        /// <summary>The velocity a body met the others with in this step (zero for static or kinematic ones).</summary>
+        private static Vector3 MovingVelocity(Rigidbody body) => IsDynamic(body) ? body.stepVelocity : Vector3.zero;
 
         /// <summary>
         /// Both sides hear it. A collider switched off (or on a deactivated object) ends its contacts

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody (Unity physics): a body moved each fixed step by its velocity and spin; forces change those; there is no solver.
+// Stand-in for UnityEngine.Rigidbody (Unity physics): a body moved each fixed step by its velocity and spin; forces and gravity change those; the simulation step keeps it out of static colliders.
 using System;
 
 namespace UnityEngine
@@ -94,30 +94,49 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One fixed step: apply pending forces, gravity and spin damping, then move and turn the transform.</summary>
-        internal void Integrate(float dt, bool applyGravity, Vector3 gravity)
+        /// <summary>
+        /// One fixed step's change of speed: pending forces, gravity (when useGravity) and spin damping.
+        /// Returns false for a kinematic body, which the simulation does not move.
+        /// </summary>
+        internal bool Accelerate(float dt, Vector3 gravity)
         {
             Vector3 dv = _pendingVelocityChange + _pendingAcceleration * dt;
             Vector3 dw = _pendingAngularVelocityChange + _pendingAngularAcceleration * dt;
             _pendingVelocityChange = _pendingAcceleration = Vector3.zero;
             _pendingAngularVelocityChange = _pendingAngularAcceleration = Vector3.zero;
-            if (_isKinematic) return;
+            if (_isKinematic) return false;
 
             _velocity += dv;
             _angularVelocity += dw;
-            if (applyGravity && _useGravity) _velocity += gravity * dt;
+            if (_useGravity) _velocity += gravity * dt;
             _angularVelocity *= 1f / (1f + AngularDrag * dt);
             if (_angularVelocity.magnitude > _maxAngularVelocity)
                 _angularVelocity = _angularVelocity.normalized * _maxAngularVelocity;
+            if (_angularVelocity.sqrMagnitude < 1e-6f) _angularVelocity = Vector3.zero;
 
             ApplyConstraints();
-
-            if (_velocity.sqrMagnitude > 0f)
-                transform.position += _velocity * dt;
-            float spin = _angularVelocity.magnitude;
-            if (spin > 0f)
-                transform.rotation = Quaternion.AngleAxis(spin * dt * Mathf.Rad2Deg, _angularVelocity) * transform.rotation;
+            stepVelocity = _velocity;
+            return true;
         }
+
+        /// <summary>The velocity the body moved with in the last step, before the solver dropped any of it (what contacts report).</summary>
+        internal Vector3 stepVelocity;
+
+        /// <summary>How far the solver moves the body in this step after its velocity did (joints, static colliders).</summary>
+        internal Vector3 solverShift;
+
+        /// <summary>Where the spin turns the body in dt, from its world rotation now.</summary>
+        internal Quaternion NextRotation(float dt)
+        {
+            float spin = _angularVelocity.magnitude;
+            return spin > 0f ? Quaternion.AngleAxis(spin * dt * Mathf.Rad2Deg, _angularVelocity) * transform.rotation : transform.rotation;
+        }
+
+        internal bool IsMoving => _velocity.sqrMagnitude > 0f || _angularVelocity.sqrMagnitude > 0f;
+
+        /// <summary>Whether the constraints hold the position on an axis (0 = x, 1 = y, 2 = z).</summary>
+        internal bool Frozen(int axis) =>
+            (_constraints & (axis == 0 ? RigidbodyConstraints.FreezePositionX : axis == 1 ? RigidbodyConstraints.FreezePositionY : RigidbodyConstraints.FreezePositionZ)) != 0;
 
         private void ApplyConstraints()
         {
