@@ -37,6 +37,10 @@ namespace Example
         {
             for (int layer = 0; layer < 32; layer++)
                 if (layer != PlayerLayer) PhysicsHost.IgnoreLayerCollision(HideLayer, layer);
+            // Debris (blood drops, gibs, shards) does not collide with debris. The walls have no doorways, so the vacuum,
+            // which drives from room to room, passes them (they still stop everything else and block sight and aim).
+            PhysicsHost.IgnoreLayerCollision(DebrisLayer, DebrisLayer);
+            PhysicsHost.IgnoreLayerCollision(PlayerLayer, WallLayer);
 
             var systemObject = Obj("GameSystem");
             var core = Mat("Core");
@@ -46,7 +50,7 @@ namespace Example
             var floor = Part("Floor", house, new Vector3(0, -0.27f, 0), 0, core);
             Box(floor, new Vector3(50, 0.5f, 50));
             void Wall(float x, float z, float sizeX, float sizeZ) =>
-                Box(Part("Wall", house, new Vector3(x, 1.25f, z), 0, core), new Vector3(sizeX, 2.5f, sizeZ));
+                Box(Part("Wall", house, new Vector3(x, 1.25f, z), WallLayer, core), new Vector3(sizeX, 2.5f, sizeZ));
             Wall(0, 8, 0.2f, 4);
             Wall(0, -3, 0.2f, 14);
             Wall(0, 0, 20, 0.2f);
@@ -155,7 +159,7 @@ namespace Example
             var aim = Add<DirectionIndicator>(go);
             aim.Line = LevelPrefabs.Prefab("AimLine", prefabs => LevelPrefabs.Line("AimLine", prefabs));
             aim.Arrow = Add<SpriteRenderer>(Obj("Arrow", Obj("ArrowPivot", t).transform));
-            aim.hitMask = (1 << 0) | (1 << ThiefLayer) | (1 << DeviceLayer);
+            aim.hitMask = (1 << 0) | (1 << WallLayer) | (1 << ThiefLayer) | (1 << DeviceLayer);
             Set(aim, "_roomboCollider", shell);
 
             var indicator = Obj("HackingIndicator", t);
@@ -183,7 +187,7 @@ namespace Example
             var dynamic = Add<DynamicCamera>(fps);
             dynamic.cam = Add<Camera>(fps);
             dynamic.body = rb;
-            dynamic.hitMask = 1 << 0;
+            dynamic.hitMask = (1 << 0) | (1 << WallLayer);
             dynamic.origin = new Vector3(0, 0.25f, 0);
             dynamic.loweredPos = new Vector3(0, 0.12f, 0.1f);
             dynamic.loweredRot = new Vector3(10, 0, 0);
@@ -296,7 +300,7 @@ namespace Example
                 window.UseSound = Noise("HackWindow", 4f, 0.5f);
                 Set(window, "_hackParticlePrefab", hackFx);
                 Set(window, "_excludeRenderers", new GameObject[0]);
-                window.Rb = Body(pane, 5f, kinematic: true, gravity: true);
+                window.Rb = Body(pane, 5f, kinematic: true, gravity: false);
                 Box(pane, new Vector3(1.2f, 1.2f, 0.05f));
                 var hurt = Hurt<HurtOnCollision>(pane, "KnockDown", HurtOnCollision.HurtSource.Window);
                 hurt.EscapeWindowId = r;
@@ -310,7 +314,7 @@ namespace Example
                 window.breakSound = Sfx("GlassBreak");
                 window.LinkedLight = Add<Light>(Obj("WindowLight", frame.transform));
                 window.lightCookie = new Texture2D(64, 64, TextureFormat.ARGB32, false) { name = "BrokenWindowCookie" };
-                window.BreakMask = (1 << 0) | (1 << BodyLayer) | (1 << ThiefLayer);
+                window.BreakMask = (1 << 0) | (1 << WallLayer) | (1 << BodyLayer) | (1 << ThiefLayer);
             }
 
             // Two uses, the two its code handles: the first opens the door, the second closes it, and it reopens 5 s later.

@@ -10,45 +10,18 @@ namespace Example
 {
     public static partial class Play
     {
-        // ---- The engine's part that the stand-ins leave to the program: the floor under the dirt (the GPU's is LevelHost's). ----
+        // ---- The GPU's part is LevelHost's, the physics' the stand-in's. ----
 
         public static List<Vector3> Stains => LevelHost.Current.Stains;
-        const float Reach = 0.45f;
-
-        /// <summary>
-        /// Runs after each frame's Update. Physics: the vacuum bumps into the solid dirt (gibs, blood drops) within its
-        /// reach, which the stand-in cannot lay on the floor.
-        /// </summary>
-        static void EngineFrame(float dt)
-        {
-            if (BloodMaster.Instance == null || Player.Instance == null) return;
-            var vacuum = OnFloor(Player.Instance.transform.position);
-            foreach (var dirt in Engine.Live<Dirt>())
-            {
-                if (!dirt.gameObject.activeInHierarchy || dirt.GetComponent<Collider>().isTrigger) continue;
-                if (Vector3.Distance(OnFloor(dirt.transform.position), vacuum) < Reach) Touch(dirt);
-            }
-        }
-
-        static void Unhook()
-        {
-            Engine.FrameTick -= EngineFrame;
-            Engine.ResetHooks.Remove(Unhook);
-        }
 
         static Vector3 OnFloor(Vector3 v) => new Vector3(v.x, 0, v.z);
 
-        /// <summary>The vacuum touches a piece of solid dirt (the contact the physics would report).</summary>
-        public static void Touch(Dirt dirt) => PhysicsHost.Collide(dirt.gameObject, Player.Instance.gameObject, Vector3.zero, Vector3.zero);
-
         // ---- The player's part. ----
 
-        /// <summary>Boots to the main menu and starts level 1 (Cancel skips the intro video), with the engine's part above hooked to the frames until the next reset.</summary>
+        /// <summary>Boots to the main menu and starts level 1 (Cancel skips the intro video).</summary>
         public static bool StartCleaningRound()
         {
             if (!BootToMainMenu()) return false;
-            Engine.FrameTick += EngineFrame;
-            Engine.OnReset(Unhook);
             ClickMenu("_startButton");
             Engine.RunSeconds(1f);
             RewiredInput.TapButton("Cancel");
@@ -116,7 +89,6 @@ namespace Example
             thief.Instakill();
             Engine.RunSeconds(0.2f);
             SteerOnto(() => thief.GibRoot.position, 2f);
-            if (!thief.dead) PhysicsHost.Collide(thief.GibRoot.gameObject, Player.Instance.gameObject, Player.Instance.transform.forward, Vector3.zero);
             Engine.RunSeconds(3f);
             return thief.dead;
         }

@@ -128,13 +128,12 @@ namespace Example
             return hacked ? thief : null;
         }
 
-        /// <summary>The stand-in has no gravity: the loose blades' fall onto the thief is delivered (a 2 m drop's contact).</summary>
+        /// <summary>E5: the loose blades fall; the physics reports their contact with the thief below.</summary>
         public static void DropFanOn(CeilingFan fan, Thief thief)
         {
             Run(2f, () => !fan.Fan.isKinematic);
-            PhysicsHost.Collide(fan.Fan.gameObject, thief.gameObject, new Vector3(0, 6.3f, 0), new Vector3(0, 6.3f * fan.Fan.mass, 0));
-            Run(0.5f);
-            Say($"The blades fall on it: thief down {thief.knockedDown}; {Counters()}");
+            Run(1.5f, () => thief.knockedDown);
+            Say($"The blades fall on it: thief down {thief.knockedDown}, blades at {fan.Fan.transform.position.y:0.00} m; {Counters()}");
         }
 
         /// <summary>Drives into a dead thief's leg: its KillBox has the vacuum eat it.</summary>
@@ -285,7 +284,7 @@ namespace Example
             Press("Honk");
             Say($"Honk: thief {Of(thief)}, heading to {thief.SearchLocation}");
             bool honked = Flat(thief.SearchLocation, Vacuum.transform.position) < 0.5f;
-            trapped &= TrapThief(Device<Distraction>(), Device<Distraction>().transform.position, 4f, 0.5f) == thief;
+            trapped &= TrapThief(Device<Distraction>(), Device<Distraction>().transform.position, 2.5f, 0.5f) == thief;
             Run(10f, () => thief.stunned);
             Press("Suck");
             Say($"{Time.time:0.0} s, thief {Of(thief)}; Suck holds the soap out: {PlayerState()}");
@@ -325,7 +324,7 @@ namespace Example
         }
 
         /// <summary>Where the vacuum waits (honking first or not), the device, its trap's spot and reach, the watch after.</summary>
-        public record TrapCase(Vector3 Stand, Func<Hackable> Device, Func<Vector3> Spot, float Distance, float After = 1.5f, bool Honk = false);
+        public record TrapCase(Vector3 Stand, Func<Hackable> Device, Func<Vector3> Spot, float Distance, float After = 1.5f, bool Honk = false, bool HideFirst = false);
 
         /// <summary>Devices hacked as a level's thieves pass their spots; true if every hack was used.</summary>
         public static bool Traps(int level, params TrapCase[] traps)
@@ -334,6 +333,8 @@ namespace Example
             Press("Sprint");
             foreach (var trap in traps)
             {
+                // Hidden under the sofa until the thieves have calmed down, out of the sight of one just hurt.
+                if (trap.HideFirst && Hide()) Run(30f, () => NPCManager.liveNPCs.All(t => t._state == Thief.State.neutral));
                 DriveTo(trap.Stand, 0.3f);
                 if (trap.Honk && WaitForThief(Vacuum.transform.position, 4.9f) != null) Press("Honk");
                 if (trap.Device != null) all &= TrapThief(trap.Device(), trap.Spot(), trap.Distance, trap.After) != null;
@@ -353,7 +354,7 @@ namespace Example
                 new TrapCase(new Vector3(-5f, 0, 5f), Device<CoffeeMachine>, () => LevelLayout.Node(0, 1), 0.8f, 1f),
                 new TrapCase(new Vector3(-1f, 0, 5f), null, null, 0f, Honk: true),
                 new TrapCase(new Vector3(1.8f, 0, 5f), Device<Door>, () => new Vector3(0.6f, 0, 4.9f), 0.6f, 1f, Honk: true),
-                new TrapCase(new Vector3(-7.5f, 0, 2.5f), () => Engine.Live<HackableWindow>().First(w => w.transform.parent.name == "Window_Kitchen"), () => new Vector3(-8f, 0, 5f), 1.2f));
+                new TrapCase(new Vector3(-7.5f, 0, 2.5f), () => Engine.Live<HackableWindow>().First(w => w.transform.parent.name == "Window_Kitchen"), () => new Vector3(-8f, 0, 5f), 1.2f, HideFirst: true));
             var door = Device<Door>();
             var leaf = Engine.GetField<GameObject>(door, "_door").transform;
             DriveTo(new Vector3(1.8f, 0, 3f), 0.3f);
@@ -379,7 +380,7 @@ namespace Example
             new TrapCase(new Vector3(-5f, 0, -5f), Device<AirConditioner>, () => LevelLayout.Node(2, 0), 1f),
             new TrapCase(new Vector3(4f, 0, 3f), Device<Explosive>, () => Device<Explosive>().transform.position, 4f, 2f));
 
-        /// <summary>E16 on level 3: the knife shot at a thief sticks and fells it; the soap bar held out and bumped into the
+        /// <summary>D3, E16 on level 3: the knife, dropped, falls to the floor and is sucked up again; shot at a thief it sticks and fells it; the soap bar held out and bumped into the
         /// wall leaves a slippery patch each time, four in all, and is used up.</summary>
         public static bool KnifeAndSoap()
         {
@@ -390,7 +391,16 @@ namespace Example
             Press("Suck");
             Run(0.5f);
             Press("Suck");
-            Say($"Knife sucked up, held out: {PlayerState()}; its hurt part on {knife.GetComponent<HurtOnCollision>().enabled}");
+            Press("Suck");
+            Run(1f);
+            float lying = knife.transform.position.y;
+            DriveTo(knife.transform.position, 0.6f);
+            Press("Suck");
+            Run(0.5f);
+            bool again = Vacuum.EatenObject == knife.gameObject;
+            Say($"Knife sucked up, held out and dropped: it fell to {lying:0.00} m and is sucked up again {again}");
+            Press("Suck");
+            Say($"Knife held out: {PlayerState()}; its hurt part on {knife.GetComponent<HurtOnCollision>().enabled}");
             DriveTo(new Vector3(4f, 0, 3.5f), 0.3f);
             var thief = WaitForThief(LevelLayout.Node(1, 0), 1f);
             TurnTo(thief.transform.position);
@@ -414,7 +424,7 @@ namespace Example
                 Say($"Bump {i + 1}: soap {(soap != null ? "left" : "used up")}, slippery patches {SoapPatches}; {PlayerState()}");
             }
             Say($"Errors: {Engine.ExceptionCount}");
-            return started && stuck && soap == null && Vacuum.EatenObject == null && Engine.ExceptionCount == 0;
+            return started && lying < 0.05f && again && stuck && soap == null && Vacuum.EatenObject == null && Engine.ExceptionCount == 0;
         }
 
         /// <summary>E15 on level 3: the vase, sucked up and shot at a thief, passes its impulse on to the bench in its way
@@ -435,13 +445,14 @@ namespace Example
             var thief = WaitForThief(LevelLayout.Node(1, 0), 1f);
             TurnTo(thief.transform.position);
             Say($"{Time.time:0.0} s, the vase held out, the bench between the vacuum and a thief: {PlayerState()}");
+            var benchAt = bench.transform.position;
             Press("Shoot");
             Run(1f);
             bool broke = vase == null && shards.activeSelf && shards.transform.parent == null
                 && shards.GetComponentsInChildren<DelayedDisapear>().Length == 3 && thief.knockedDown;
-            Say($"{Time.time:0.0} s, shot: bench moving at {bench.velocity.magnitude:0.0}; vase broken {vase == null}, {shards.transform.childCount} shards fading "
+            Say($"{Time.time:0.0} s, shot: bench pushed {Flat(bench.transform.position, benchAt):0.00} m; vase broken {vase == null}, {shards.transform.childCount} shards fading "
                 + $"{shards.GetComponentsInChildren<DelayedDisapear>().Length}; thief {Of(thief)}; errors {Engine.ExceptionCount}");
-            return started && broke && bench.velocity.magnitude > 0.1f && Engine.ExceptionCount == 0;
+            return started && broke && Flat(bench.transform.position, benchAt) > 0.1f && Engine.ExceptionCount == 0;
         }
 
         static string SoundsSince(int from) => string.Join(", ", AudioHost.Played.Skip(from).Select(p => p.clip).Distinct());

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AI.NavMeshAgent (Unity navigation): walks its object along the path's corners at its speed each frame, turning to face where it goes.
+// Stand-in for UnityEngine.AI.NavMeshAgent (Unity navigation): walks its object along the path's corners at its speed each frame, turning to face where it goes;
+// switched on again, it is put down on the surface below it (the top of a static collider), as Unity places an agent on its NavMesh.
 using System;
 using System.Collections.Generic;
 using Stubs;
@@ -17,6 +18,9 @@ namespace UnityEngine.AI
         // Corners still to reach, in order. Null when the agent has no path.
         private List<Vector3> _corners;
 
+        // False while the agent is switched off; switched on again, it is put down on the surface below.
+        private bool _placed;
+
         static NavMeshAgent()
         {
             Engine.FrameTick += Tick;
@@ -28,6 +32,7 @@ namespace UnityEngine.AI
             // A new or cloned agent starts without a path of its own.
             _corners = null;
             _velocity = Vector3.zero;
+            _placed = true;
         }
 
         /// <summary>Units per second along the path.</summary>
@@ -88,6 +93,21 @@ namespace UnityEngine.AI
                 agent.Walk(deltaTime);
         }
 
+        /// <summary>Moves the agent down onto the highest top of a static collider (not a trigger, no rigidbody) under it.</summary>
+        private void PutDownOnSurface()
+        {
+            Vector3 position = transform.position;
+            float? top = null;
+            foreach (Collider collider in Engine.Live<Collider>())
+            {
+                if (!collider.IsLive || collider.isTrigger || collider.attachedRigidbody != null) continue;
+                Bounds box = collider.WorldBounds();
+                if (position.x < box.min.x || position.x > box.max.x || position.z < box.min.z || position.z > box.max.z) continue;
+                if (box.max.y <= position.y && (top == null || box.max.y > top)) top = box.max.y;
+            }
+            if (top != null) transform.position = new Vector3(position.x, top.Value, position.z);
+        }
+
         /// <summary>One frame of walking: straight towards the next corner, on to the following ones, stop at the last.</summary>
         private void Walk(float deltaTime)
         {
@@ -96,7 +116,13 @@ namespace UnityEngine.AI
                 // Switching an agent off drops its path.
                 _corners = null;
                 _velocity = Vector3.zero;
+                _placed = false;
                 return;
+            }
+            if (!_placed)
+            {
+                _placed = true;
+                PutDownOnSurface();
             }
             if (!hasPath || deltaTime <= 0f)
             {
