@@ -229,7 +229,7 @@ namespace Example
             return K.Done();
         }
 
-        /// <summary>C6, C7: a bump trips a thief; each trap's call (as the traps make it); the door swings into it.</summary>
+        /// <summary>C6, C7: a bump trips a thief; each trap's call (as the traps make it); the vacuum rams it, and it stands up where it fell, inside the house, and kicks the vacuum again.</summary>
         public static bool ThiefTraps()
         {
             if (!K.StartLevel(1, 2)) return false;

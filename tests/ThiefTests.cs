@@ -46,7 +46,7 @@ namespace Game.Tests
         {
             Assert.True(Play.ThiefTraps());
             Saw("C6", "C7");
-            // 20 each: the slip, the blow-away, its ragdoll flying into the doorway's door, and the door's swing.
+            // 20 each: the slip, the blow-away and the ram.
             Assert.Equal(40f, NPCManager.liveNPCs.Min(t => t.Health));
         }
     }
