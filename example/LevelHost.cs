@@ -120,6 +120,7 @@ namespace Example
             }
         }
 
-        static Vector3 OnFloor(Vector3 v) => new Vector3(v.x, 0, v.z);
+        /// <summary>A point dropped onto the floor plane (y = 0).</summary>
+        public static Vector3 OnFloor(Vector3 v) => new Vector3(v.x, 0, v.z);
     }
 }

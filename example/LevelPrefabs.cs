@@ -123,7 +123,7 @@ namespace Example
         public static GameObject BloodDrop(Transform prefabs)
         {
             var go = LevelKit.Part("BloodDrop", prefabs, Vector3.zero, LevelKit.DebrisLayer, LevelKit.Mat("Blood", Color.red));
-            LevelKit.Body(go, 0.05f, gravity: true);
+            LevelKit.Body(go, 0.05f);
             Add<SphereCollider>(go).radius = 0.05f;
             var dirt = Add<Dirt>(go);
             dirt._type = Dirt.DirtType.blood;
@@ -134,7 +134,7 @@ namespace Example
         public static GameObject ThiefGib(Transform prefabs)
         {
             var go = LevelKit.Part("ThiefGib", prefabs, Vector3.zero, LevelKit.DebrisLayer, LevelKit.Mat("Gib", Color.red));
-            LevelKit.Body(go, 0.5f, gravity: true);
+            LevelKit.Body(go, 0.5f);
             LevelKit.Box(go, Vector3.one * 0.2f);
             var dirt = Add<Dirt>(go);
             dirt._type = Dirt.DirtType.gib;
@@ -166,7 +166,7 @@ namespace Example
         public static GameObject Vase(Transform parent, Vector3 position)
         {
             var go = LevelKit.Part("Vase", parent, position, 0, LevelKit.Mat("Vase", new Color(0.2f, 0.4f, 0.8f, 1f)));
-            LevelKit.Body(go, 0.5f, gravity: true);
+            LevelKit.Body(go, 0.5f);
             LevelKit.Box(go, new Vector3(0.2f, 0.3f, 0.2f), center: new Vector3(0, 0.15f, 0));
             var hurt = LevelKit.Hurt<HurtOnCollision>(go, "KnockDown", trap: false);
             hurt.Breakable = true;
@@ -239,7 +239,7 @@ namespace Example
             GameObject Limb(string name, Transform parent, Vector3 position, Vector3 size)
             {
                 var limb = LevelKit.Part(name, parent, position, LevelKit.BodyLayer);
-                rigids.Add(LevelKit.Body(limb, 5f, kinematic: true, gravity: true));
+                rigids.Add(LevelKit.Body(limb, 5f, kinematic: true));
                 var col = LevelKit.Box(limb, size);
                 col.enabled = false;
                 cols.Add(col);

@@ -124,7 +124,7 @@ namespace Example
             // A low bench in the lounge (too low to hide the vacuum from a thief); like the vase, an ImpactObject: a prop
             // thrown into it passes its impulse on.
             var bench = Part("Bench", house, new Vector3(5.3f, 0, 3.5f), DebrisLayer, Mat("Bench"));
-            Body(bench, 5f, gravity: true);
+            Body(bench, 5f);
             Box(bench, new Vector3(0.3f, 0.4f, 2f), center: new Vector3(0, 0.2f, 0));
             Add<ImpactObject>(bench);
             LevelPrefabs.SoapBar(house, new Vector3(2.5f, 0.05f, 2.7f));
@@ -196,7 +196,7 @@ namespace Example
             for (int i = 0; i < 3; i++)
             {
                 var piece = Part("Piece" + i, gibs.transform, t.position + new Vector3(i * 0.1f - 0.1f, 0.1f, 0), PlayerLayer, Mat("Roombo"));
-                Body(piece, 0.2f, gravity: true);
+                Body(piece, 0.2f);
                 Box(piece, Vector3.one * 0.1f);
             }
 
@@ -334,7 +334,7 @@ namespace Example
             fan.rootCols = new Collider[] { Box(mount, Vector3.one * 0.2f) };
             var blades = Piece("Blades", fan, Node(1, 0) + Vector3.up * 2.5f);
             Box(blades, new Vector3(1.4f, 0.1f, 1.4f));
-            fan.Fan = Body(blades, 5f, kinematic: true, gravity: true);
+            fan.Fan = Body(blades, 5f, kinematic: true);
             // The fallen blades blink out once they have hurt a thief (its Disappear part).
             Set(Hurt<HurtOnCollision>(blades, "KnockDown", HurtOnCollision.HurtSource.CeilingFan), "_disappear", true);
             fan.nestedBody = Body(Piece("Motor", blades.GetComponent<Rigidbody>(), Node(1, 0) + Vector3.up * 2.7f), 1f, kinematic: true);

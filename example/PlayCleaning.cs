@@ -14,8 +14,6 @@ namespace Example
 
         public static List<Vector3> Stains => LevelHost.Current.Stains;
 
-        static Vector3 OnFloor(Vector3 v) => new Vector3(v.x, 0, v.z);
-
         // ---- The player's part. ----
 
         /// <summary>Boots to the main menu and starts level 1 (Cancel skips the intro video).</summary>
@@ -52,7 +50,7 @@ namespace Example
             var vacuum = Player.Instance.transform;
             bool arrived = Engine.RunUntil(() =>
             {
-                var to = OnFloor(target() - vacuum.position);
+                var to = LevelHost.OnFloor(target() - vacuum.position);
                 float angle = Mathf.DeltaAngle(vacuum.eulerAngles.y, Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
                 RewiredInput.SetButton("RotateRightButton", angle > 8f);
                 RewiredInput.SetButton("RotateLeftButton", angle < -8f);
@@ -143,9 +141,9 @@ namespace Example
             float nextReport = Time.time + 3f;
             while (!RoundOver && Time.time < 300f)
             {
-                var vacuum = OnFloor(Player.Instance.transform.position);
+                var vacuum = LevelHost.OnFloor(Player.Instance.transform.position);
                 var spots = Engine.Live<Dirt>().Where(d => d._type != Dirt.DirtType.blood && d.gameObject.activeInHierarchy)
-                    .Select(d => OnFloor(d.transform.position)).Concat(Stains).OrderBy(s => Vector3.Distance(s, vacuum)).ToList();
+                    .Select(d => LevelHost.OnFloor(d.transform.position)).Concat(Stains).OrderBy(s => Vector3.Distance(s, vacuum)).ToList();
                 if (spots.Count > 0) SteerOnto(() => spots[0], 3f, 0.3f);
                 else Engine.Step();
                 if (Time.time < nextReport) continue;
