@@ -210,6 +210,12 @@ namespace Example
             int calls = RewiredInput.MapCalls.Count;
             ClickPause("CustomMapper");
             Say($"Remapper opened: {RewiredInput.MapperOpen}; map calls {string.Join(", ", RewiredInput.MapCalls.Skip(calls))}");
+            // Escape (Cancel) once while the remapper is open: it keeps the maps under it.
+            Engine.PressKey(KeyCode.Escape);
+            Engine.Step();
+            Engine.ReleaseKey(KeyCode.Escape);
+            Engine.Step();
+            Say($"Escape pressed: remapper open {RewiredInput.MapperOpen}, {PauseState}; menu {KeyboardMaps}");
             ok &= RewiredInput.BindKey("MoveForwardButton", KeyCode.T) & RewiredInput.BindKey("Sprint", KeyCode.Tab);
             calls = RewiredInput.MapCalls.Count;
             ClickPause("Done");

@@ -189,7 +189,9 @@ public class InGameUI : MonoBehaviour
     private void CheckPauseInput(Rewired.Player input)
     {
         // No pausing once the player is dying or gone; the death sequence owns the time scale.
-        if (PauseMenuUI.Instance == null || Player.Instance == null || Player.Instance._PreDeath)
+        // The open remapper keeps Pause and Cancel to itself, as PauseMenuUI does.
+        if (PauseMenuUI.Instance == null || Player.Instance == null || Player.Instance._PreDeath ||
+            PauseMenuUI.Instance.Mapper.isOpen)
         {
             return;
         }
