@@ -185,7 +185,9 @@ namespace Example
         public static GameObject SoapBar(Transform parent, Vector3 position)
         {
             var go = LevelKit.Part("SoapBar", parent, position, 0, LevelKit.Mat("Soap", new Color(0f, 1f, 1f, 1f)));
-            LevelKit.Body(go, 0.3f, gravity: false);
+            // It rests where it is placed, held by its constraints as the vacuum holds an item out, until the vacuum first
+            // lets go of it; from then on it falls.
+            LevelKit.Body(go, 0.3f).constraints = RigidbodyConstraints.FreezeAll;
             LevelKit.Box(go, new Vector3(0.15f, 0.08f, 0.1f));
             var eatable = Add<CustomEatable>(go);
             Set(eatable, "_idleAction", "Spin");
@@ -193,8 +195,10 @@ namespace Example
             soap.SpawnSound = LevelKit.Sfx("SoapSquirt");
             soap.SlipperySurfacePrefab = Prefab("SoapPatch", prefabs =>
             {
-                var patch = LevelKit.Part("SoapPatch", prefabs, Vector3.zero, 0, LevelKit.Mat("SoapPatch", new Color(0f, 1f, 1f, 1f)));
-                LevelKit.Body(patch, 0.1f, gravity: false);
+                // Debris, so that only its trigger acts on a thief; a mass of 1 keeps the soap's impulse to a scatter of a metre or so.
+                var patch = LevelKit.Part("SoapPatch", prefabs, Vector3.zero, LevelKit.DebrisLayer, LevelKit.Mat("SoapPatch", new Color(0f, 1f, 1f, 1f)));
+                LevelKit.Body(patch, 1f);
+                LevelKit.Box(patch, new Vector3(0.6f, 0.02f, 0.6f));
                 LevelKit.Box(patch, new Vector3(0.6f, 0.05f, 0.6f), trigger: true);
                 var slip = LevelKit.Hurt<HurtOnTrigger>(patch, "SlipOver", HurtOnCollision.HurtSource.Soap, trap: false);
                 Set(slip, "_onCompleteAction", "Destroy");

@@ -1,5 +1,6 @@
 // The start program's level scenes, built in code: "MainLevel" (the house, the vacuum, cameras, traps, the game system)
 // and "Patrols" (the rooms the thieves rob, loaded additively by GameSystem).
+using System.Linq;
 using Moments;
 using Selnevex;
 using Stubs;
@@ -37,7 +38,7 @@ namespace Example
         {
             for (int layer = 0; layer < 32; layer++)
                 if (layer != PlayerLayer) PhysicsHost.IgnoreLayerCollision(HideLayer, layer);
-            // Debris (blood drops, gibs, shards) does not collide with debris. The walls have no doorways, so the vacuum,
+            // Debris (blood drops, gibs, shards) does not collide with debris. The inner walls have no doorways, so the vacuum,
             // which drives from room to room, passes them (they still stop everything else and block sight and aim).
             PhysicsHost.IgnoreLayerCollision(DebrisLayer, DebrisLayer);
             PhysicsHost.IgnoreLayerCollision(PlayerLayer, WallLayer);
@@ -54,6 +55,30 @@ namespace Example
             Wall(0, 8, 0.2f, 4);
             Wall(0, -3, 0.2f, 14);
             Wall(0, 0, 20, 0.2f);
+            // The outer walls run along the rooms' outer sides, 0.6 m out (the vacuum reaches the mud a thief leaves climbing
+            // in), on the default layer, so every body stops at them, the vacuum included. Each window leaves a gap 1.4 m
+            // wide above a sill that the vacuum can't drive over.
+            void OuterWall(Vector3 a, Vector3 b, float height) => Box(Part("OuterWall", house, (a + b) / 2 + Vector3.up * height / 2, 0, core),
+                new Vector3(Mathf.Abs(b.x - a.x) + 0.2f, height, Mathf.Abs(b.z - a.z) + 0.2f));
+            var centers = Enumerable.Range(0, LevelLayout.Names.Length).Select(LevelLayout.Center).ToArray();
+            var corners = new[]
+            {
+                new Vector3(centers.Min(c => c.x) - 5.6f, 0, centers.Min(c => c.z) - 5.6f), new Vector3(centers.Min(c => c.x) - 5.6f, 0, centers.Max(c => c.z) + 5.6f),
+                new Vector3(centers.Max(c => c.x) + 5.6f, 0, centers.Max(c => c.z) + 5.6f), new Vector3(centers.Max(c => c.x) + 5.6f, 0, centers.Min(c => c.z) - 5.6f),
+            };
+            for (int side = 0; side < 4; side++)
+            {
+                Vector3 from = corners[side], to = corners[(side + 1) % 4], along = (to - from).normalized;
+                float length = (to - from).magnitude, start = 0;
+                var windows = Enumerable.Range(0, LevelLayout.Names.Length).Select(r => LevelLayout.Window(r) - Vector3.up)
+                    .Where(w => Vector3.Cross(w - from, along).magnitude < 1f).Select(w => Vector3.Dot(w - from, along));
+                foreach (float window in windows.OrderBy(d => d).Append(length + 0.8f))
+                {
+                    OuterWall(from + along * start, from + along * (window - 0.8f), 2.5f);
+                    if (window < length) OuterWall(from + along * (window - 0.8f), from + along * (window + 0.8f), 0.35f);
+                    start = window + 0.8f;
+                }
+            }
 
             MainLevelVacuum();
 

@@ -163,24 +163,66 @@ namespace Example
             return painted > 0 && clean < 100f && stains.Count == 0 && BloodMaster.Instance.PercentClean == 100f && Vacuum._energyPercentage > energy;
         }
 
-        /// <summary>D4: Charge primes the ram, the vacuum aims, Charge again fires it with the thief a clear run ahead.</summary>
-        public static void RamAt(Thief thief)
+        /// <summary>D4: Charge primes the ram, the vacuum aims, Charge again fires it with the target a clear run ahead.</summary>
+        static void FireRam(Func<Vector3> target)
         {
-            Func<float> dist = () => Flat(thief.transform.position, Vacuum.transform.position);
-            if (dist() < 2f) DriveTo(Vacuum.transform.position + (Vacuum.transform.position - thief.transform.position).normalized * 3f, 0.3f, 2f);
+            Func<float> dist = () => Flat(target(), Vacuum.transform.position);
+            if (dist() < 2f) DriveTo(Vacuum.transform.position + (Vacuum.transform.position - target()).normalized * 3f, 0.3f, 2f);
             Press("Charge");
-            Say($"{Time.time:0.0} s, {dist():0.0} from a thief, Charge released: {PlayerState()}");
+            Say($"{Time.time:0.0} s, {dist():0.0} from the target, Charge released: {PlayerState()}");
             Run(5f, () =>
             {
-                Steer(thief.transform.position, false);
-                if (Vacuum.ChargeSpeed < Player.ChargeMaxSpeed || Mathf.Abs(Bearing(thief.transform.position)) > 5f || dist() < 1f) return false;
+                Steer(target(), false);
+                if (Vacuum.ChargeSpeed < Player.ChargeMaxSpeed || Mathf.Abs(Bearing(target())) > 5f || dist() < 1f) return false;
                 LetGo();
                 RewiredInput.TapButton("Charge");
                 return true;
             });
             LetGo();
+        }
+
+        public static void RamAt(Thief thief)
+        {
+            FireRam(() => thief.transform.position);
             Run(1f);
             Say($"Charge again, the ram: thief {Of(thief)}; {PlayerState()}");
+        }
+
+        /// <summary>D4: a ram at full energy fired south through the bathroom, at nothing: true if it ends at the outer wall.</summary>
+        public static bool RamTheWall()
+        {
+            DriveTo(new Vector3(8.5f, 0, -1f), 0.2f);
+            FullEnergy();
+            FireRam(() => new Vector3(8.5f, 0, -20f));
+            bool rammed = Run(1f, () => Vacuum.CurrentMoveState == Player.MovementState.Ramming);
+            Run(5f, () => Vacuum.CurrentMoveState != Player.MovementState.Ramming);
+            Say($"{Time.time:0.0} s, a ram south at nothing: {PlayerState()}");
+            return rammed && Vacuum.CurrentMoveState == Player.MovementState.Idle && Vacuum.transform.position.z > -10.5f;
+        }
+
+        /// <summary>D3: drives up to the soap bar and sucks it up. Whatever lies in front is hit first: a slippery patch is
+        /// sucked up (then held out and dropped away from the soap), a mud print takes the cast; the vacuum then backs off and
+        /// comes from another side.</summary>
+        public static void SuckUpSoap(SoapBar soap)
+        {
+            for (int tries = 0; tries < 4; tries++)
+            {
+                DriveTo(soap.transform.position, 0.6f);
+                Press("Suck");
+                Run(0.5f);
+                if (Vacuum.EatenObject == soap.gameObject) return;
+                Press("MoveBackwardButton", 0.6f);
+                var side = Vacuum.transform.position - soap.transform.position;
+                side.y = 0;
+                if (Vacuum.EatenObject != null)
+                {
+                    TurnTo(Vacuum.transform.position + side);
+                    Press("Suck");
+                    Press("Suck");
+                    Run(0.5f);
+                }
+                DriveTo(soap.transform.position + Quaternion.Euler(0, 90f, 0) * side.normalized * 1.2f, 0.2f);
+            }
         }
 
         /// <summary>D5: the debug build's P key (the game's own) tops the energy up.</summary>
@@ -224,11 +266,18 @@ namespace Example
         {
             int health = Vacuum.health;
             Run(10f, () => !thief.knockedDown && !thief.stunned);
+            float honkAt = Time.time + 5f;
             bool alert = Run(15f, () =>
             {
                 var ahead = thief.transform.position + thief.transform.forward * 1.5f;
                 bool far = Flat(Vacuum.transform.position, ahead) > 0.4f;
                 Steer(far ? ahead : thief.transform.position, far);
+                // Not seen in 5 s (a wall between them): a honk brings the thief to look.
+                if (Time.time > honkAt)
+                {
+                    honkAt = float.MaxValue;
+                    RewiredInput.TapButton("Honk");
+                }
                 return thief._state == Thief.State.fullyAlert;
             });
             LetGo();
@@ -303,12 +352,13 @@ namespace Example
             return started && drove && held && honked && blood && rammed && ate && trapped && kicked && hid && Vacuum.health > hurt && Engine.ExceptionCount == 0;
         }
 
-        /// <summary>D7 on level 2: three kicks; the death zoom, the vacuum's end, the death sting, the lost round. (Then
+        /// <summary>D4, D7 on level 2: a ram at nothing ends at the outer wall; three kicks; the death zoom, the vacuum's end, the death sting, the lost round. (Then
         /// BloodMaster and Thief updates throw each frame on the missing Player.Instance, as written.)</summary>
         public static bool PlayerDeath()
         {
             bool started = IntoPlayerLevel(2);
             Press("Sprint");
+            bool wall = RamTheWall();
             GetKicked(FirstLooting());
             Run(15f, () => Vacuum.health == 1);
             Say($"Kicked again: {PlayerState()}");
@@ -320,7 +370,7 @@ namespace Example
             Run(2.5f, () => GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver);
             Say($"{Time.time:0.0} s: time scale {Time.timeScale}, menu {GameUI.Instance.CurrentMenuDisplay}, thieves {NPCManager.liveNPCs.Count}; sounds since the kick: {SoundsSince(played)}");
             Say($"Errors before the last kick: {errors}; after, the updates reading the vacuum throw each frame ({Engine.ExceptionCount - errors})");
-            return started && errors == 0 && Player.Instance == null && GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver;
+            return started && wall && errors == 0 && Player.Instance == null && GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver;
         }
 
         /// <summary>Where the vacuum waits (honking first or not), the device, its trap's spot and reach, the watch after.</summary>
@@ -380,12 +430,26 @@ namespace Example
             new TrapCase(new Vector3(-5f, 0, -5f), Device<AirConditioner>, () => LevelLayout.Node(2, 0), 1f),
             new TrapCase(new Vector3(4f, 0, 3f), Device<Explosive>, () => Device<Explosive>().transform.position, 4f, 2f));
 
-        /// <summary>D3, E16 on level 3: the knife, dropped, falls to the floor and is sucked up again; shot at a thief it sticks and fells it; the soap bar held out and bumped into the
-        /// wall leaves a slippery patch each time, four in all, and is used up.</summary>
+        /// <summary>D3, E16 on level 3: the soap bar, held out and dropped in the bedroom thief's way, falls to the floor and
+        /// leaves a slippery patch beside it; the knife, dropped, falls to the floor and is sucked up again; shot at a thief it
+        /// sticks and fells it; the bedroom's thief walks over the patch, slips and goes down; the soap bar held out and bumped
+        /// into the wall leaves a patch each time, four in all, and is used up.</summary>
         public static bool KnifeAndSoap()
         {
             bool started = IntoPlayerLevel(3);
             Press("Sprint");
+            var soap = Engine.Live<SoapBar>().First();
+            Say($"The soap bar lies at {soap.transform.position}; slippery patches {SoapPatches}");
+            SuckUpSoap(soap);
+            DriveTo(LevelLayout.Entrance(2) + Vector3.forward * 2f, 0.2f);
+            TurnTo(LevelLayout.Window(2));
+            Press("Suck");
+            Press("Suck");
+            Run(1f);
+            float dropped = soap.transform.position.y;
+            Say($"{Time.time:0.0} s, soap held out and dropped in the bedroom thief's way: it fell to {soap.transform.position}; slippery patches at {PatchSpots}");
+            int played = AudioHost.Played.Count;
+
             var knife = Engine.Live<Knife>().First(k => k.gameObject.activeInHierarchy);
             DriveTo(knife.transform.position, 0.6f);
             Press("Suck");
@@ -409,13 +473,14 @@ namespace Example
             bool stuck = knife.transform.parent == thief.transform && thief.knockedDown;
             Say($"{Time.time:0.0} s, shot at a thief: knife in {knife.transform.parent?.name}; thief {Of(thief)}; {PlayerState()}");
 
-            var soap = Engine.Live<SoapBar>().First();
-            DriveTo(soap.transform.position, 0.6f);
-            Press("Suck");
-            Run(0.5f);
-            Press("Suck");
+            var bedroom = NPCManager.liveNPCs.FirstOrDefault(t => t.route.RoomKey == "bedroom");
+            bool slipped = bedroom != null && Run(60f, () => AnimatorHost.GetBool(bedroom.Anims, "Slip")) && Run(1f, () => bedroom.knockedDown);
+            Say($"{Time.time:0.0} s, the bedroom's thief walked over the patch: slipped {slipped} ({SoundsSince(played).Contains("ThiefSlip")}), thief {Of(bedroom)} at {bedroom?.transform.position}");
+
+            SuckUpSoap(soap);
             DriveTo(new Vector3(1.5f, 0, 2f), 0.2f);
             TurnTo(new Vector3(-5f, 0, 2f));
+            Press("Suck");
             Say($"Soap held out, facing the wall: {PlayerState()}");
             for (int i = 0; i < 4 && soap != null; i++)
             {
@@ -423,8 +488,11 @@ namespace Example
                 Press("MoveBackwardButton", 0.6f);
                 Say($"Bump {i + 1}: soap {(soap != null ? "left" : "used up")}, slippery patches {SoapPatches}; {PlayerState()}");
             }
+            Run(1f);
+            int squirts = AudioHost.Played.Count(p => p.clip == "SoapSquirt");
+            Say($"Patches spawned {squirts}; those on the floor lie at {PatchSpots}");
             Say($"Errors: {Engine.ExceptionCount}");
-            return started && lying < 0.05f && again && stuck && soap == null && Vacuum.EatenObject == null && Engine.ExceptionCount == 0;
+            return started && lying < 0.05f && dropped < 0.05f && SoapPatchBodies.All(p => p.transform.position.y < 0.05f) && again && stuck && slipped && squirts == 4 && soap == null && Vacuum.EatenObject == null && Engine.ExceptionCount == 0;
         }
 
         /// <summary>E15 on level 3: the vase, sucked up and shot at a thief, passes its impulse on to the bench in its way
@@ -458,7 +526,9 @@ namespace Example
         static string SoundsSince(int from) => string.Join(", ", AudioHost.Played.Skip(from).Select(p => p.clip).Distinct());
         static bool Shown(string hudPart) => Engine.GetField<Component>(InGameUI.Instance, hudPart).gameObject.activeSelf;
         static int HealthIcons => Engine.GetField<UnityEngine.UI.Image[]>(InGameUI.Instance, "_healthIcons").Count(i => i.enabled);
-        static int SoapPatches => Engine.Live<HurtOnTrigger>().Count(h => h.name.StartsWith("SoapPatch") && h.gameObject.activeInHierarchy);
+        static IEnumerable<Rigidbody> SoapPatchBodies => Engine.Live<Rigidbody>().Where(b => b.name.StartsWith("SoapPatch") && b.gameObject.activeInHierarchy);
+        static int SoapPatches => SoapPatchBodies.Count();
+        static string PatchSpots => string.Join(", ", SoapPatchBodies.Select(b => b.transform.position));
 
         /// <summary>E1, E2 on level 3: hack mode on and off; the pointer on the fireplace and ConfirmHack use it; with a pad the
         /// right stick turns the hack wheel (InGameUI drives FollowCamera.UpdateHackWheel) onto the explosive.</summary>

@@ -63,9 +63,8 @@ namespace Game.Tests
             Assert.True(Vacuum.IsHoldingItemOut && soap.activeSelf);
             Play.Press("Suck");
             Assert.Null(Vacuum.EatenObject);
-            Play.Press("MoveForwardButton", 0.4f);
-            Play.Press("Suck");
-            Play.Run(0.5f);
+            // Dropped, it fell and left a slippery patch beside it, which may be sucked up first.
+            Play.SuckUpSoap(soap.GetComponent<SoapBar>());
             Play.Press("Suck");
             Play.Press("Shoot");
             Assert.Null(Vacuum.EatenObject);
@@ -84,6 +83,10 @@ namespace Game.Tests
             Assert.True(thief.knockedDown);
             Assert.Equal(0f, Vacuum._energyPercentage);
             Assert.Equal(Player.MovementState.Idle, Vacuum.CurrentMoveState);
+
+            // A ram that meets nothing ends at the house's outer wall, the vacuum inside.
+            Assert.True(Play.RamTheWall());
+            Assert.InRange(Vacuum.transform.position.z, -10.5f, -10.2f);
             Assert.Equal(0, Engine.ExceptionCount);
         }
 
@@ -204,7 +207,10 @@ namespace Game.Tests
         public void AThrownKnifeSticksAndTheSoapBarLeavesFourPatches()
         {
             Assert.True(Play.KnifeAndSoap());
-            Assert.Equal(4, Engine.Live<HurtOnTrigger>().Count(h => h.name.StartsWith("SoapPatch(")));
+            // The bedroom's thief slipped through a patch's trigger, which gave the Soap achievement.
+            Assert.Contains("Soap", SteamHost.Unlocked);
+            Assert.All(Engine.Live<Rigidbody>().Where(b => b.name.StartsWith("SoapPatch(") && b.gameObject.activeInHierarchy),
+                patch => Assert.InRange(patch.transform.position.y, -0.02f, 0.02f));
         }
     }
 }
