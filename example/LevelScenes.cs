@@ -61,11 +61,8 @@ namespace Example
             void OuterWall(Vector3 a, Vector3 b, float height) => Box(Part("OuterWall", house, (a + b) / 2 + Vector3.up * height / 2, 0, core),
                 new Vector3(Mathf.Abs(b.x - a.x) + 0.2f, height, Mathf.Abs(b.z - a.z) + 0.2f));
             var centers = Enumerable.Range(0, LevelLayout.Names.Length).Select(LevelLayout.Center).ToArray();
-            var corners = new[]
-            {
-                new Vector3(centers.Min(c => c.x) - 5.6f, 0, centers.Min(c => c.z) - 5.6f), new Vector3(centers.Min(c => c.x) - 5.6f, 0, centers.Max(c => c.z) + 5.6f),
-                new Vector3(centers.Max(c => c.x) + 5.6f, 0, centers.Max(c => c.z) + 5.6f), new Vector3(centers.Max(c => c.x) + 5.6f, 0, centers.Min(c => c.z) - 5.6f),
-            };
+            float west = centers.Min(c => c.x) - 5.6f, east = centers.Max(c => c.x) + 5.6f, south = centers.Min(c => c.z) - 5.6f, north = centers.Max(c => c.z) + 5.6f;
+            var corners = new[] { new Vector3(west, 0, south), new Vector3(west, 0, north), new Vector3(east, 0, north), new Vector3(east, 0, south) };
             for (int side = 0; side < 4; side++)
             {
                 Vector3 from = corners[side], to = corners[(side + 1) % 4], along = (to - from).normalized;

@@ -110,7 +110,7 @@ namespace UnityEngine
             }
         }
 
-        private static bool IsSimulated(Rigidbody body) => body != null && !body.isKinematic && body.gameObject.activeInHierarchy;
+        private static bool IsSimulated(Rigidbody body) => IsDynamic(body) && body.gameObject.activeInHierarchy;
 
         /// <summary>
         /// Moves the body and the connected body (by their masses) so the anchor meets its place on the connected
