@@ -69,7 +69,7 @@ public class AirConditioner : Hackable
 
     private void RotateFlap()
     {
-        var angles = _flap.transform.localRotation;
+        var angles = _flap.transform.localEulerAngles;
         // Only the local Z angle changes: -60 open, 0 closed.
         LeanTween.rotateLocal(_flap, _open ? new Vector3(angles.x, angles.y, -60f) : new Vector3(angles.x, angles.y, 0f), _rotationDuration);
     }

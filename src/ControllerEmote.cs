@@ -66,7 +66,8 @@ public class ControllerEmote : MonoBehaviour
         {
             // Deactivate controller gameobject.
             KeyboardEmote.SetActive(true);
-            ControllerIcon.gameObject.SetActive(false);
+            if(ControllerIcon != null)
+                ControllerIcon.gameObject.SetActive(false);
 
             // Hide RAM.
 

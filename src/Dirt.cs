@@ -55,11 +55,19 @@ public class Dirt : MonoBehaviour
         Clean();
     }
 
+    void OnEnable()
+    {
+        // Blood or a gib taken again from the pool after it was cleaned is dirt anew.
+        if (!cleaned) return;
+        cleaned = false;
+        if (_type == DirtType.gib) GameSystem.Instance.IncrementDirt();
+    }
+
     void Clean()
     {
         // Played at a world position without a parent, so the sound is not tied to this object,
-        // which is destroyed next.
+        // which is destroyed next unless it went back to the pool.
         cleanSound.Play(transform.position);
-        Destroy(gameObject);
+        if (_type == DirtType.mud) Destroy(gameObject);
     }
 }

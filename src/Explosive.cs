@@ -35,12 +35,11 @@ public class Explosive : Hackable
 
     IEnumerator ExplodeCo()
     {
-        // LeanTween.scale is called even when ExplodeVisual is null, so only the other lines are
-        // guarded.
         if (ExplodeVisual != null)
             ExplodeVisual.transform.localScale = Vector3.zero;
 
-        LeanTween.scale(ExplodeVisual, ScaleAmount * Vector3.one, ExplodeDuration).setEaseInOutQuad();
+        if (ExplodeVisual != null)
+            LeanTween.scale(ExplodeVisual, ScaleAmount * Vector3.one, ExplodeDuration).setEaseInOutQuad();
 
         if (ExplodeVisual != null)
             ExplodeVisual.SetActive(true);

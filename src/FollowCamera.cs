@@ -191,7 +191,8 @@ public class FollowCamera : MonoBehaviour
             hackReachScreenPos.Add(myCam.WorldToScreenPoint(h.GetHackPos()));
         }
 
-        int index = 0;
+        // No pick yet; the first hackable is taken when none lies in the wheel's direction.
+        int index = -1;
         // estimate the distance from the hack wheel 
         for (int i = 0; i < hackReachScreenPos.Count; i++)
         {
@@ -200,9 +201,8 @@ public class FollowCamera : MonoBehaviour
 
             Vector3 vc = InGameUI.Instance.HackWheelAngle * Vector3.up;
             float mag1 = v.magnitude;
-            // Compares against the raw screen position of the current pick, not its distance from
-            // the player.
-            float magc = hackReachScreenPos[index].magnitude;
+            // The current pick's distance from the player on screen.
+            float magc = index < 0 ? float.MaxValue : (hackReachScreenPos[index] - myCam.WorldToScreenPoint(Player.Instance.transform.position)).magnitude;
 
             // is this the closest yet?
             if (Vector3.Dot(v.normalized, vc) > 0.97f && mag1 < magc)
@@ -213,7 +213,7 @@ public class FollowCamera : MonoBehaviour
 
         UnselectHackable();
         // A hackable that fails the checks below stays selected without a highlight.
-        _selectedHackable = hackReach[index];
+        _selectedHackable = hackReach[Mathf.Max(index, 0)];
 
 
         if (_selectedHackable != null && _selectedHackable.Active && _selectedHackable.HasUsesLeft && !_selectedHackable.InUse)

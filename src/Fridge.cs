@@ -50,11 +50,11 @@ public class Fridge : Hackable
 
     private void RotateDoors()
     {
-        var angles = LeftDoor.transform.localRotation;
+        var angles = LeftDoor.transform.localEulerAngles;
         // Doors open in opposite directions, +90 and -90, and close to 0 over 0.15 s.
         LeanTween.rotateLocal(LeftDoor, _open ? new Vector3(angles.x, 90.0f, angles.z) : new Vector3(angles.x, 0.0f, angles.z), 0.15f);
 
-        angles = RightDoor.transform.localRotation;
+        angles = RightDoor.transform.localEulerAngles;
         LeanTween.rotateLocal(RightDoor, _open ? new Vector3(angles.x, -90.0f, angles.z) : new Vector3(angles.x, 0.0f, angles.z), 0.15f);
     }
 }

@@ -110,8 +110,8 @@ public class GameOverUI : MonoBehaviour
 
         _rankText.text = GetRank(levelWon, _score);
 
-        // Overwrites any earlier value for this level, and a loss stores 0.
-        PunkPlayerPrefs.SetInt("BestRank_Level" + GameUI.CurrentLevel, levelWon ? _score : 0);
+        // Keeps the best score for this level; a loss scores 0.
+        PunkPlayerPrefs.SetInt("BestRank_Level" + GameUI.CurrentLevel, Mathf.Max(PunkPlayerPrefs.GetInt("BestRank_Level" + GameUI.CurrentLevel), levelWon ? _score : 0));
         Debug.Log(string.Format("Save score {0}: {1}", "BestRank_Level" + GameUI.CurrentLevel, _score));
 
         // Set here and again once the score display ends, because ToggleButtons changes button

@@ -89,9 +89,9 @@ public class GameSystem : MonoBehaviour
             if (!IsFinalCleaningPhase)
                 return ((float)(DirtOverallAmt - DirtAmt) / (float)DirtOverallAmt) * 100;
 
-            // In the final phase the base is the dirt left at its start, which is 0 if none was
-            // left.
-            return ((float)DirtCleaned / (float)DirtAmt) * 100f;
+            // In the final phase the base is the dirt left at its start; with none left it is all
+            // clean.
+            return DirtAmt == 0 ? 100f : ((float)DirtCleaned / (float)DirtAmt) * 100f;
         }
     }
 
@@ -172,6 +172,9 @@ public class GameSystem : MonoBehaviour
 
     IEnumerator Start()
     {
+        // The UI scene loaded in Awake is there a frame later.
+        if (_loadedGameUi) yield return null;
+
         GameUI.Instance.ChangeMenu(GameUI.MenuDisplay.InGame);
         GameUI.Instance.EnableGameOverVisuals(false, true);
 
@@ -367,14 +370,17 @@ public class GameSystem : MonoBehaviour
         soundHits = Physics.SphereCastAll(newSoundRay, radius, 0, SoundMask);
 
         // At most 10 sounds per frame are visualised; SoundsPerFrame indexes the pool and is reset
-        // each Update.
-        soundWaves[SoundsPerFrame].transform.position = new Vector3(origin.x, origin.y, origin.z);
-        soundWaves[SoundsPerFrame].startSize = radius;
-
-
-        if (!IsFinalCleaningPhase)
+        // each Update that is not paused. Later sounds are still heard.
+        if (SoundsPerFrame < soundWaves.Length)
         {
-            soundWaves[SoundsPerFrame].Play();
+            soundWaves[SoundsPerFrame].transform.position = new Vector3(origin.x, origin.y, origin.z);
+            soundWaves[SoundsPerFrame].startSize = radius;
+
+
+            if (!IsFinalCleaningPhase)
+            {
+                soundWaves[SoundsPerFrame].Play();
+            }
         }
 
 

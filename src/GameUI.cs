@@ -110,8 +110,9 @@ public class GameUI : MonoBehaviour
     private void Awake()
     {
         // Runs before Instance is reassigned, so the object destroyed is this new one whenever an
-        // instance was already set.
+        // instance was already set; that one stays the instance.
         WipeInstance();
+        if (Instance != null) return;
         GalleryUI.GalleryUnlockLevel = 7;
         Instance = this;
         // DontDestroyOnLoad only works on root objects, so the parent is detached first.
@@ -231,7 +232,7 @@ public class GameUI : MonoBehaviour
                             ||(PauseMenuUI.Instance.ActiveKeyboardVariant == PauseMenuUI.KeyboardVariant.Custom && isMenu)
                             ? "Default" : PauseMenuUI.Instance.ActiveKeyboardVariant.ToString();
         
-        player.controllers.maps.LoadMap(ControllerType.Keyboard, 0, isMenu ? "Default" : "ingame", keyboardLayout);
+        player.controllers.maps.LoadMap(ControllerType.Keyboard, 0, isMenu ? "default" : "ingame", keyboardLayout);
         
         player.controllers.maps.SetMapsEnabled(true, ControllerType.Joystick, isMenu ? "default" : "ingame", JoystickLayout());
         player.controllers.maps.SetMapsEnabled(true, ControllerType.Mouse, isMenu ? "default" : "ingame", "Default");

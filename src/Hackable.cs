@@ -261,9 +261,8 @@ public class Hackable : MonoBehaviour
             var rigidbody = obj.AddComponent<Rigidbody>();
             rigidbody.isKinematic = false;
             rigidbody.transform.parent = null;
-            // Random.Range with ints returns -1 or 0 here, so each gib gets either a (-5,-5,-5)
-            // impulse or none.
-            rigidbody.AddForce(Vector3.one * UnityEngine.Random.Range(-1, 1) * 5, ForceMode.Impulse);
+            // Each gib gets an impulse of up to 5 along the diagonal, either way.
+            rigidbody.AddForce(Vector3.one * UnityEngine.Random.Range(-1f, 1f) * 5, ForceMode.Impulse);
 
             obj.AddComponent<DelayedDisapear>();
             // Gibs are moved to layer 10 alongside their timed disappearance.

@@ -232,6 +232,7 @@ public class HurtOnCollision : MonoBehaviour
                 break;
             case HurtSource.Generic:
             case HurtSource.Chair:
+            case HurtSource.Shower:
                 break;
             default:
                 // Any HurtSource added later must be listed here or a hit throws.

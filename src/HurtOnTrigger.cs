@@ -111,9 +111,7 @@ public class HurtOnTrigger : MonoBehaviour
                 {
                     if (_onCompleteDelay > 0)
                     {
-                        // _coHandle is never assigned here, so this check on its own does not stop
-                        // more delayed completions from starting.
-                        if(_coHandle == null) StartCoroutine(OnHurtCompleteDelay());
+                        if(_coHandle == null) _coHandle = StartCoroutine(OnHurtCompleteDelay());
                     }
                     else
                     {
@@ -151,11 +149,18 @@ public class HurtOnTrigger : MonoBehaviour
                 break;
             case HurtOnCollision.HurtSource.Generic:
             case HurtOnCollision.HurtSource.Chair:
+            case HurtOnCollision.HurtSource.Window:
+            case HurtOnCollision.HurtSource.Shower:
                 break;
             default:
-                // Window has no case here, so a Window source throws.
                 throw new ArgumentOutOfRangeException();
         }
+    }
+
+    void OnDisable()
+    {
+        // Disabling stops a waiting completion, so the next hurt may start one again.
+        _coHandle = null;
     }
 
     IEnumerator OnHurtCompleteDelay()
@@ -169,6 +174,7 @@ public class HurtOnTrigger : MonoBehaviour
     {
         // Cleared first so the object can hurt again once reused from the pool or re-enabled.
         _thievesHit.Clear();
+        _coHandle = null;
         switch (_onCompleteAction)
         {
             case OnCompleteAction.Destroy:

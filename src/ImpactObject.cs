@@ -36,7 +36,7 @@ public class ImpactObject : MonoBehaviour
         yield return new WaitForSecondsRealtime(Player.Instance.HitStopTime);
         _rigidbody.isKinematic = false;
         yield return null;
-        _rigidbody.AddRelativeForce(Vector3.up * 2 + direction * force * 50);
+        _rigidbody.AddForce(Vector3.up * 2 + direction * force * 50);
     }
 
 

@@ -17,7 +17,7 @@ public class PathVisualisation : MonoBehaviour {
         
         if (GameUI.InvisibleLevel) {
             enabled = false;
-            PathVis.SetActive(false);
+            path.gameObject.SetActive(false);
         }
     }
 

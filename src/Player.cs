@@ -806,9 +806,9 @@ public class Player : MonoBehaviour
         PowerParticle.Stop();
 
         _prepareRamDelayTime = 0;
-        ChargeSpeed = 0;
-
+        // HitStop reads the charge speed before it is cleared.
         StartCoroutine(HitStop());
+        ChargeSpeed = 0;
     }
 
     IEnumerator HitStop()

@@ -47,6 +47,8 @@ public class PoolController : MonoBehaviour
     protected void Awake()
     {
         _instance = this;
+        // A controller placed in a scene wakes before any EnsureInstance call.
+        if (_activeBits == null) CreateActiveBits();
         DontDestroyOnLoad(gameObject);
     }
 

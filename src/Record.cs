@@ -107,9 +107,10 @@ public class Record : MonoBehaviour
             if (m_Progress > 0.95f || m_saveComplete)
             {
                 GameUI.Instance.CompleteGifSaving();
-                // Clearing the flag stops a finished save from completing the UI again on later
-                // frames.
+                // Clearing the flag and the progress stops a finished save from completing the UI
+                // again on later frames.
                 m_saveComplete = false;
+                m_Progress = 0;
             } 
         }
         

@@ -136,11 +136,11 @@ public class Shower : Hackable
     {
         _open = !_open;
 
-        var angles = _leftDoor.transform.localRotation;
+        var angles = _leftDoor.transform.localEulerAngles;
         // Left door opens to -45 and right door to +45; both close to 0.
         LeanTween.rotateLocal(_leftDoor, _open ? new Vector3(angles.x, -45.0f, angles.z) : new Vector3(angles.x, 0.0f, angles.z), _rotationDuration);
 
-        angles = _rightDoor.transform.localRotation;
+        angles = _rightDoor.transform.localEulerAngles;
         LeanTween.rotateLocal(_rightDoor, _open ? new Vector3(angles.x, 45.0f, angles.z) : new Vector3(angles.x, 0.0f, angles.z), _rotationDuration);
     }
 }

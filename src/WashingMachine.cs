@@ -74,9 +74,8 @@ public class WashingMachine : Hackable
 
     private void RotateDoors()
     {
-        Quaternion doorRot = _door.transform.localRotation;
-        // doorRot.x and doorRot.z are quaternion components used as Euler angles; only the Y angle
-        // of 90 or 0 is set on purpose.
+        Vector3 doorRot = _door.transform.localEulerAngles;
+        // Only the Y angle of 90 or 0 is set; the X and Z angles are kept.
         LeanTween.rotateLocal(_door, (_open) ? new Vector3(doorRot.x, 90, doorRot.z) : new Vector3(doorRot.x, 0 , doorRot.z), 0.15f);
     }
 }

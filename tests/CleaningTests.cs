@@ -29,10 +29,28 @@ namespace Game.Tests
             var landed = gib.transform.position;
             Assert.InRange(landed.y, 0.07f, 0.09f);
             Play.SteerOnto(() => landed);
-            Assert.True(gib == null);
+            Assert.False(gib.gameObject.activeSelf);
             Assert.Equal(2, game.DirtAmt);
             Assert.Equal(0.1f, Player.Instance._energyPercentage, 3);
+            // Cleaned, it went back to the pool: the next gib is the same one, and dirt again.
+            Assert.Same(gib, PoolController.GetFromPool(game.ThiefPrefab.GetComponent<Thief>().Gibs).GetComponent<Dirt>());
+            Assert.Equal((3, 5), (game.DirtAmt, game.DirtOverallAmt));
             Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void WithAllDirtCleanedBeforeTheCleanUpTheRoundEndsFullyClean()
+        {
+            Assert.True(Play.StartCleaningRound());
+            for (int i = 0; i < 3; i++) Play.CleanNearestMud();
+            Assert.Equal(0, GameSystem.Instance.DirtAmt);
+            // What the game calls once the last thief is stopped.
+            GameSystem.Instance.FinalCleaningPhase(false);
+            Assert.True(Engine.RunUntil(() => GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver, 5f));
+            Assert.Equal(100f, GameSystem.Instance.CleanedPercentage);
+            Engine.TapKey(KeyCode.Space);
+            Engine.RunSeconds(2f);
+            Assert.EndsWith("Cleaned: 100%", Play.ScreenText("_scoreText"));
         }
 
         [Fact]
@@ -88,6 +106,7 @@ namespace Game.Tests
         public void AllValuablesTakenLosesWithRankFAndTheScreenRevealsLineByLineUntilAKeySkips()
         {
             Assert.True(Play.StartCleaningRound());
+            PunkPlayerPrefs.SetInt("BestRank_Level1", 100);   // as a round won before saved it
             Assert.True(Play.FastForward(() => GameUI.Instance.CurrentMenuDisplay == GameUI.MenuDisplay.GameOver, 30f));
             Assert.Equal("Level failed", Play.ScreenText("_winText"));
             Assert.Equal("F", Play.ScreenText("_rankText"));
@@ -102,7 +121,7 @@ namespace Game.Tests
                 Engine.GetField<UnityEngine.UI.Button[]>(Engine.Live<GameOverUI>()[0], "_buttons").Where(b => b.gameObject.activeSelf).Select(b => b.name));
 
             Play.ReloadPrefs();
-            Assert.Equal(0, PunkPlayerPrefs.GetInt("BestRank_Level1", -1));
+            Assert.Equal(100, PunkPlayerPrefs.GetInt("BestRank_Level1", -1));   // the best score stays
             Assert.False(PunkPlayerPrefs.HasKey("LevelProgress"));
             Assert.Equal(0, Engine.ExceptionCount);
         }

@@ -84,6 +84,9 @@ namespace Game.Tests
             Assert.True(Play.LevelStart(8));
             Assert.False(GameSystem.Instance.BonusKnivesContainer.activeSelf);
             Assert.All(NPCManager.liveNPCs, t => Assert.True(!t.Rend.enabled && t.Health == 1));
+            // The thieves' path lines are hidden, not the line prefab they come from.
+            Assert.All(NPCManager.liveNPCs, t => Assert.False(Engine.GetField<UnityEngine.LineRenderer>(t.GetComponent<PathVisualisation>(), "path").gameObject.activeSelf));
+            Assert.True(NPCManager.liveNPCs[0].GetComponent<PathVisualisation>().PathVis.activeSelf);
             Assert.True(Play.LevelStart(9));
             Assert.All(NPCManager.liveNPCs, t => Assert.Equal(0.5f, t.transform.localScale.x));
         }
@@ -102,6 +105,20 @@ namespace Game.Tests
         {
             Assert.True(Play.StraightIntoLevel());
             Assert.Equal("MainLevel", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            // The round goes on once the UI is there: the thieves come.
+            Assert.True(Engine.RunUntil(() => NPCManager.liveNPCs.Count > 0, 30f));
+            Assert.Equal(GameUI.MenuDisplay.InGame, GameUI.Instance.CurrentMenuDisplay);
+        }
+
+        [Fact]
+        public void TheUISceneLoadedAgainKeepsTheGameUIThatWasThere()
+        {
+            Assert.True(Play.BootToMainMenu());
+            var ui = GameUI.Instance;
+            UnityEngine.SceneManagement.SceneManager.LoadScene("UI", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            Engine.RunSeconds(0.1f);
+            Assert.True(ui != null);
+            Assert.Same(ui, GameUI.Instance);
         }
     
         [Fact]

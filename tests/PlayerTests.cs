@@ -50,6 +50,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheEleventhSoundOfAFrameIsStillHeard()
+        {
+            Assert.True(Play.IntoPlayerLevel(3));
+            Play.DriveTo(new Vector3(5, 0, 5));
+            var thief = Play.WaitForThief(Vacuum.transform.position, 4.9f);
+            // Ten sounds where nobody hears them take the frame's ten sound waves.
+            for (int i = 0; i < 10; i++) GameSystem.Instance.CreateSound(new Vector3(0f, 0f, 40f), 1f);
+            GameSystem.Instance.CreateSound(Vacuum.transform.position, 5f);
+            Assert.Equal(Thief.State.searching, thief._state);
+            Assert.Equal(Vacuum.transform.position.x, thief.SearchLocation.x, 1);
+        }
+
+        [Fact]
         public void SuckCyclesEatHoldOutDropAndShootThrows()
         {
             Assert.True(Play.IntoPlayerLevel(2));
@@ -211,6 +224,70 @@ namespace Game.Tests
             Assert.Contains("Soap", SteamHost.Unlocked);
             Assert.All(Engine.Live<Rigidbody>().Where(b => b.name.StartsWith("SoapPatch(") && b.gameObject.activeInHierarchy),
                 patch => Assert.InRange(patch.transform.position.y, -0.02f, 0.02f));
+        }
+
+        [Fact]
+        public void TheHackWheelPicksTheDeviceItPointsAt()
+        {
+            Assert.True(Play.IntoPlayerLevel(3));
+            // The distraction stands between the vacuum and the explosive: the wheel pointed between them picks the nearer.
+            var distraction = Play.Device<Distraction>().transform.position;
+            var explosive = Play.Device<Explosive>().transform.position;
+            Play.DriveTo(distraction + new Vector3(distraction.x - explosive.x, 0f, distraction.z - explosive.z).normalized, 0.1f);
+            RewiredInput.ConnectJoystick("Sony DualShock 4");
+            Play.Press("Hack");
+            Vector3 Toward(Hackable device) => (Camera.main.WorldToScreenPoint(device.GetHackPos()) - Camera.main.WorldToScreenPoint(Vacuum.transform.position)).normalized;
+            var between = (Toward(Play.Device<Distraction>()) + Toward(Play.Device<Explosive>())).normalized;
+            RewiredInput.SetAxis("Hack Horizontal", between.x);
+            RewiredInput.SetAxis("Hack Vertical", between.y);
+            Play.Run(0.1f);
+            Assert.Same(Play.Device<Distraction>(), Engine.GetField<Hackable>(FollowCamera.Instance, "_selectedHackable"));
+        }
+
+        [Fact]
+        public void ATiltedShowerDoorAnExplosiveWithoutAVisualAndATurnedBenchWork()
+        {
+            Assert.True(Play.IntoPlayerLevel(2));
+            var door = Engine.GetField<GameObject>(Play.Device<Shower>(), "_leftDoor").transform;
+            door.localEulerAngles = new Vector3(0f, 0f, 10f);
+            Play.DriveTo(new Vector3(5f, 0, -5f));
+            Assert.True(Play.HackDevice(Play.Device<Shower>()));
+            Play.Run(1f);
+            Assert.Equal((315, 10), (Mathf.RoundToInt(door.localEulerAngles.y), Mathf.RoundToInt(door.localEulerAngles.z)));
+
+            Play.DriveTo(new Vector3(4f, 0, 3f));
+            var explosive = Play.Device<Explosive>();
+            explosive.ExplodeVisual = null;
+            Assert.True(Play.HackDevice(explosive));
+            Assert.False(explosive.HasUsesLeft);
+            Assert.Same(explosive.ExplodedReplacementMesh, explosive.Filter.mesh);
+
+            // A bench turned a quarter round is pushed the way the hit goes, not along its own axes.
+            var bench = Engine.Live<ImpactObject>().First(i => i.name == "Bench");
+            bench.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            var at = bench.transform.position;
+            bench.ReceiveCollision(Vector3.forward, 3f);
+            Play.Run(1f);
+            Assert.True(bench.transform.position.z - at.z > 2f * Mathf.Abs(bench.transform.position.x - at.x));
+            Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void WindowAndShowerHurtPartsHurtAThief()
+        {
+            Assert.True(Play.IntoPlayerLevel(2));
+            var thief = Play.FirstLooting();
+            var zone = SceneKit.Obj("WindowZone", null, thief.transform.position);
+            LevelKit.Box(zone, Vector3.one * 2f, trigger: true);
+            LevelKit.Hurt<HurtOnTrigger>(zone, "Stun", HurtOnCollision.HurtSource.Window);
+            Play.Run(0.5f);
+            Assert.True(thief.stunned);
+            var part = SceneKit.Obj("ShowerPart", null, thief.transform.position);
+            LevelKit.Box(part, Vector3.one * 2f, trigger: true);
+            LevelKit.Hurt<HurtOnCollision>(part, "KnockDown", HurtOnCollision.HurtSource.Shower);
+            Play.Run(0.5f);
+            Assert.True(thief.knockedDown);
+            Assert.Equal(0, Engine.ExceptionCount);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace Game.Tests
         {
             Assert.True(Play.KeyboardLayouts());
             Assert.Contains("LoadMap(Keyboard, 0, ingame, AZERTY)", RewiredInput.MapCalls);
-            Assert.Contains("LoadMap(Keyboard, 0, Default, DVORAK)", RewiredInput.MapCalls);
+            Assert.Contains("LoadMap(Keyboard, 0, default, DVORAK)", RewiredInput.MapCalls);
             Assert.Equal("Move with WASD", Play.Pause.ControlsDescription.text);
 
             // QWERTY's menu map came from the input data; back on Custom, play loads the saved remap from the store.
@@ -89,6 +89,7 @@ namespace Game.Tests
             var sprint = Engine.Live<ControllerEmote>().First(e => e.ActionName == "Sprint");
             Assert.Equal("LeftShoulder1_PS4", sprint.ControllerIcon.sprite.name);
             Assert.False(RewiredInput.PointerVisible);
+            sprint.ControllerIcon = null;   // a glyph with no pad icon, which the pad branch allows
             RewiredInput.DisconnectJoystick();
             Engine.Step();
             Assert.Equal(ControllerEmoteLookup.ControllerType.Keyboard, ControllerEmoteLookup.ActiveControllerType);

@@ -19,6 +19,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APoolControllerPlacedInASceneParentsWhatItHandsOut()
+        {
+            Assert.True(Play.BootToMainMenu());
+            // A new process of the game, with a controller in its first scene.
+            Engine.SetField(typeof(PoolController), "_instance", null);
+            Engine.SetField(typeof(PoolController), "_activeBits", null);
+            new GameObject("PoolController").AddComponent<PoolController>();
+            var bit = PoolController.GetFromPool(LevelPrefabs.Prefab("Bit", holder => SceneKit.Obj("Bit", holder)));
+            Assert.NotNull(bit.parent);
+            Assert.Same(PoolController.ActiveBitsParent, bit.parent);
+            PoolController.ResetPoolables();
+            Assert.False(bit.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TheCameraFollowsShakesClosesInOnHidingZoomsOnDeathAndFadesToTheCleaningLook()
         {
             Assert.True(Play.CameraFollow());

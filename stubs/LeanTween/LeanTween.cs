@@ -161,6 +161,8 @@ public class LeanTween : MonoBehaviour
             Stubs.Engine.FrameTick += Tick;
             Stubs.Engine.OnReset(tweens.Clear);
         }
+        // As the plug-in does, no tween is made for a missing object.
+        if (target == null) return null;
         var descr = new LTDescr { Target = target, Duration = time, Begin = begin, Apply = apply };
         tweens.Add(descr);
         return descr;
