@@ -75,9 +75,10 @@ public class AchievementManager
 
 		Debug.Log("Achievement unlocked " + id);
 
-        // Recorded locally so IsAchievementComplete can answer from the cache when the platform
-        // cannot.
+        // Recorded locally and saved so IsAchievementComplete can answer from the cache or prefs
+        // when the platform cannot.
         _completedAchievements[id] = true;
+        SaveAchievementProgress(id.ToString(), CompleteValue);
         _platform.SetAchievement(id);
     }
 
@@ -259,8 +260,13 @@ public class AchievementManager
 		if (!_trackAchievements)
 			return;
 
-        // Only the platform is cleared; the local dictionaries and saved prefs are left as they
-        // are.
+        // The local totals and saved prefs are cleared along with the platform.
+        _completedAchievements.Clear();
+        foreach (Achievement.ID id in System.Enum.GetValues(typeof(Achievement.ID)))
+        {
+            _currentAchievementProgress[id] = 0;
+            SaveAchievementProgress(id.ToString(), 0);
+        }
         _platform.ForceClearAchievements();
     }
 
