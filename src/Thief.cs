@@ -870,7 +870,7 @@ public class Thief : MonoBehaviour
         }
         else if(Suspicion > 60)
         {
-            SuspicionMeter.color = Color.yellow + Color.red;
+            SuspicionMeter.color = (Color.yellow + Color.red) * 0.5f;
         }
         else
         {
@@ -1000,7 +1000,8 @@ public class Thief : MonoBehaviour
             hurtScream.PlayDelayed(GibRoot, 0.3f);
 
         FollowCamera.Instance.Shake(0.3f, 0.3f);
-        StartCoroutine(RepoolParticles(fx));
+        // Run on GameSystem, as the thief may be destroyed before the second is up.
+        GameSystem.Instance.StartCoroutine(RepoolParticles(fx));
     }
     IEnumerator RepoolParticles(Transform bloodTransform)
     {
