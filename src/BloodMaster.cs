@@ -218,6 +218,8 @@ public class BloodMaster : MonoBehaviour
 
     private void OnDestroy()
     {
+        bloodCanvas.Release();
+        dirtCanvas.Release();
         groupSumBuffer?.Release();
         _requests.Clear();
         Instance = null;

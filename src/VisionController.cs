@@ -25,6 +25,11 @@ public class VisionController : MonoBehaviour
         _propertyBlock.SetTexture("_CullTex", _renderTexture);
     }
 
+    private void OnDestroy()
+    {
+        _renderTexture.Release();
+    }
+
     private void LateUpdate()
     {
         // The matrix is updated before the render so the renderer and the depth texture use the

@@ -37,5 +37,8 @@ namespace UnityEngine
 
         /// <summary>Creates the (blank) texture on the GPU side; true once created.</summary>
         public bool Create() => _created = true;
+
+        /// <summary>Frees the texture's GPU side; it is created again when next used.</summary>
+        public void Release() => _created = false;
     }
 }
