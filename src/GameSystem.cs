@@ -17,6 +17,7 @@ public class GameSystem : MonoBehaviour
     // Index 0 - 10 Camera feeds
     [HideInInspector]
     public List<Camera> RoomCameras = new List<Camera>();
+    Coroutine _cameraShutdownCo;
 
     // Thieves
 
@@ -462,9 +463,11 @@ public class GameSystem : MonoBehaviour
         }
 
         Camera cam = SelectCamera(cameraIndex);
-        // Each activation schedules its own shutdown 5 seconds later, even if another camera was
-        // selected meanwhile.
-        StartCoroutine(CameraShutdownCo(cam));
+        // Each activation replaces the pending shutdown with its own, 5 seconds later, so a
+        // camera activated again is not switched off early.
+        if (_cameraShutdownCo != null)
+            StopCoroutine(_cameraShutdownCo);
+        _cameraShutdownCo = StartCoroutine(CameraShutdownCo(cam));
     }
 
     IEnumerator CameraShutdownCo(Camera cam)
