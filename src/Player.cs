@@ -307,6 +307,8 @@ public class Player : MonoBehaviour
             _eatenCustomScript.ActivateHurt();
 
         EatenObject.SetActive(true);
+        // Stops a shrink still running from the swallow, so its completion cannot hide the item.
+        LeanTween.cancel(EatenObject);
         
         var customScale = Vector3.one;
         var customRotation = Vector3.zero;
