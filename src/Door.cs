@@ -78,6 +78,15 @@ public class Door : Hackable
             {
                 yield return new WaitForSeconds(_closedDuration);
 
+                // The door can also be destroyed during the wait; it is then retired as above.
+                if (_door == null)
+                {
+                    _highlightCollider.SetActive(false);
+                    UsageNumber = 0;
+                    InUse = false;
+                    yield break;
+                }
+
                 RotateDoors();
                 yield return rotateWait;
             }

@@ -44,7 +44,7 @@ public class Spawner : MonoBehaviour
                 yield break;
             }
             
-            ZObjectMethods.Play(breakInSound, transform);
+            breakingHandle = ZObjectMethods.Play(breakInSound, transform);
             p.Play();
             yield return new WaitForSeconds(UnityEngine.Random.Range(0.7f, 1.2f));
         }

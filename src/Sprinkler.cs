@@ -53,6 +53,7 @@ public class Sprinkler : Hackable
             // Without the slip script nothing would ever free the sprinkler, so it is freed at
             // once.
             InUse = false;
+            _activePuddle = null;
         }
 
         DisableAfterUsageMax();
