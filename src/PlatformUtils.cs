@@ -81,12 +81,19 @@ public static class PlatformUtils
     public static void SaveFileData(byte[] byteArray, string fileName, Action<bool> onComplete = null)
     {
         Debug.Log("Saving non-steam file " + fileName);
-        // File.Create truncates any existing file; onComplete only ever gets true, and an
-        // exception skips it.
-        FileStream fs = File.Create(fileName);
-        fs.Write(byteArray, 0, byteArray.Length);
-        fs.Close();
+        // File.Create truncates any existing file; a failed write still closes the stream and
+        // gives onComplete false.
+        bool saved = true;
+        try
+        {
+            using (FileStream fs = File.Create(fileName))
+                fs.Write(byteArray, 0, byteArray.Length);
+        }
+        catch (IOException)
+        {
+            saved = false;
+        }
         if (onComplete != null)
-            onComplete(true);
+            onComplete(saved);
     }
 }
