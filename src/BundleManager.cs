@@ -329,9 +329,8 @@ public class BundleManager : MonoBehaviour
             if (AssetBundlesDisabled)
                 return 1;
             
-            // Integer division, so the result is only 0 or 1, e.g. 3/4 gives 0; a negative total
-            // reads as 1.
-            return _totalLoadProgress > 0 ? _currentLoadProgress / _totalLoadProgress : _totalLoadProgress >= 0 ? 0 : 1;
+            // A fraction, e.g. 3 of 4 gives 0.75; a negative total reads as 1.
+            return _totalLoadProgress > 0 ? (float)_currentLoadProgress / _totalLoadProgress : _totalLoadProgress >= 0 ? 0 : 1;
     }
     }
     static int _totalLoadProgress;

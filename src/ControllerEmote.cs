@@ -61,6 +61,11 @@ public class ControllerEmote : MonoBehaviour
                 KeyboardEmote.SetActive(false);
                 ControllerIcon.gameObject.SetActive(true);
             }
+
+            if(HideExtraForRam != null)
+            {
+                HideExtraForRam.gameObject.SetActive(true);
+            }
         }
         else
         {

@@ -39,8 +39,9 @@ public class DirectionIndicator : MonoBehaviour
             ray.direction = transform.forward;
 
             // Casts a box the size of the collider's extents so the aim accounts for the robot's
-            // width, not just its centre.
-            Physics.BoxCast(transform.position, _roomboCollider.bounds.extents, transform.forward, out hit, transform.rotation, 100f, hitMask, QueryTriggerInteraction.Ignore);
+            // width, not just its centre. With nothing in reach the marker goes to the cast's end.
+            if (!Physics.BoxCast(transform.position, _roomboCollider.bounds.extents, transform.forward, out hit, transform.rotation, 100f, hitMask, QueryTriggerInteraction.Ignore))
+                hit.point = transform.position + transform.forward * 100f;
 
             // Projected onto the forward axis so the marker stays on the centre line even when the
             // box hits off-centre.

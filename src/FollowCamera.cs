@@ -225,7 +225,7 @@ public class FollowCamera : MonoBehaviour
 
     private void LateUpdate()
     {
-        if (_selectedHackable != null)
+        if (_selectedHackable != null && _selectedHackable.Active && _selectedHackable.HasUsesLeft && !_selectedHackable.InUse)
         {
             // Reapplied every LateUpdate so the highlight persists after other updates this frame.
             _selectedHackable.Highlight(true);

@@ -201,6 +201,8 @@ public class GameOverUI : MonoBehaviour
     {
         // Buttons stay hidden until the reveal finishes, so the player cannot leave mid-animation.
         ToggleButtons(false);
+        // Only a key or click during this reveal skips it.
+        _skip = false;
         _rankText.transform.localScale = Vector3.zero;
         _scoreText.text = "";
         var displayWait = new WaitForSeconds(_scoringWait);

@@ -132,7 +132,7 @@ public class Room : MonoBehaviour
             Gizmos.DrawLine(entrance.position, Spawn.position);
         }
 
-        if (Spawn != null)
+        if (Spawn != null && Nodes[0] != null)
         {
             Gizmos.DrawLine(entrance.position, Nodes[0].position);
         }
