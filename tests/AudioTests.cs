@@ -23,6 +23,40 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASoundPausedByHandAfterATimeScalePauseStaysPaused()
+        {
+            Assert.True(Play.BootToMainMenu());
+            var source = Engine.GetField<ZSource>(Sounds.Sound("Hum", 1f, loop: true).Play(Vector3.zero), "_source");
+            Time.timeScale = 0f;
+            Engine.Step();
+            Time.timeScale = 1f;
+            Engine.Step();
+            source.Pause(out _);
+            Engine.Step();
+            Assert.True(source.IsPaused);
+            Assert.False(source.IsPlaying);
+        }
+
+        [Fact]
+        public void PausedSoundsResumedIn2DOrDelayedEndAndGoBackToThePool()
+        {
+            Assert.True(Play.BootToMainMenu());
+            var sting = Sounds.Music("Sting", 0.2f);
+            sting.AudioSettings.Loop = false;
+            var music = sting.Play();
+            var handles = new[] { Sounds.Sound("Beep", 0.2f).Play2D(), Sounds.Sound("Knock", 0.2f).Play(Vector3.zero), Sounds.Sound("Tap", 0.2f).Play(Vector3.zero), music };
+            var sources = handles.Select(h => Engine.GetField<ZSource>(h, "_source")).ToList();
+            foreach (var source in sources) source.Pause(out _);
+            sources[0].UnPause2D(0f);
+            sources[1].UnPauseDelayed(0f, 0.1f);
+            sources[2].UnPauseDelayed2D(0f, 0.1f);
+            music.Play();
+            Engine.RunSeconds(0.5f);
+            Assert.All(sources, source => Assert.False(source.IsPaused));
+            Assert.Equal((24, 0, 6), (Count("_sAvailable"), Count("_sActive"), Count("_mActive")));
+        }
+
+        [Fact]
         public void MusicLayersFadeWithTheMenuTheLevelTheChaseAndTheCleaning()
         {
             Assert.True(Play.MusicLayers());
@@ -54,6 +88,19 @@ namespace Game.Tests
             Assert.Equal(0.3f, handles[0].Volume);
             Assert.NotNull(sound.Play(Vector3.zero));
             Assert.Equal(0, Engine.ExceptionCount);
+        }
+
+        [Fact]
+        public void AnItemSetInAUniqueListTakesTheOldOnesPlace()
+        {
+            var (old, item) = (new ZPoolable(), new ZPoolable());
+            var list = new ZUniqueList<ZPoolable>();
+            list.Add(old);
+            list[0] = item;
+            Assert.True(list.Contains(item));
+            Assert.False(list.Add(item));
+            Assert.True(list.Add(old));
+            Assert.Equal(2, list.Count);
         }
     }
 }

@@ -54,6 +54,7 @@ namespace Selnevex
 		public override void UnPause2D(float playbackPosition)
 		{
 			UnPool();
+			Paused = false;
 			if(playbackPosition < 0)
 				playbackPosition = 0;
 
@@ -63,6 +64,7 @@ namespace Selnevex
 		public override void UnPauseDelayed(float playbackPosition, float time)
 		{
 			UnPool();
+			Paused = false;
 			if(playbackPosition < 0)
 				playbackPosition = 0;
 
@@ -72,6 +74,7 @@ namespace Selnevex
 		public override void UnPauseDelayed2D(float playbackPosition, float time)
 		{
 			UnPool();
+			Paused = false;
 			if(playbackPosition < 0)
 				playbackPosition = 0;
 

@@ -147,6 +147,7 @@ namespace Selnevex
 		public virtual void UnPause2D(float playbackPosition = 0)
 		{
 			UnPool();
+			Paused = false;
 			if(playbackPosition < 0)
 				playbackPosition = 0;
 
@@ -156,6 +157,7 @@ namespace Selnevex
 		public virtual void UnPauseDelayed(float playbackPosition, float time)
 		{
 			UnPool();
+			Paused = false;
 			if(playbackPosition < 0)
 				playbackPosition = 0;
 
@@ -165,6 +167,7 @@ namespace Selnevex
 		public virtual void UnPauseDelayed2D(float playbackPosition, float time)
 		{
 			UnPool();
+			Paused = false;
 			if(playbackPosition < 0)
 				playbackPosition = 0;
 

@@ -389,7 +389,10 @@ namespace Selnevex
                         // gives only 1.8x pitch.
                         Pitch = InternalSource.CurrentPitch * Mathf.Clamp(ZManager.TimeScale, 0.2f, 1.8f);
                         if (InternalSource.Paused && _pauseTimeFromTimeScale >= 0)
+                        {
                             InternalSource.UnPause(_pauseTimeFromTimeScale);
+                            _pauseTimeFromTimeScale = -1f;
+                        }
                     }
                     else if (!InternalSource.Paused)
                     {

@@ -33,7 +33,9 @@ namespace Selnevex
 			{
 				if(i < Count && i >= 0)
 				{
+					_set.Remove(_list[i]);
 					_list[i] = value;
+					_set.Add(value);
 				}
 				else
 				{
