@@ -17,7 +17,7 @@ namespace Game.Tests
         {
             Assert.True(Play.AudioSounds());
             var steps = AudioHost.Played.Where(p => p.clip.StartsWith("Step")).Select(p => p.clip);
-            Assert.Equal(new[] { "Step2", "Step3", "Step4", "Step1", "Step2" }, steps);
+            Assert.Equal(new[] { "Step1", "Step2", "Step3", "Step4", "Step1" }, steps);
             Assert.Equal((24, 0, 24, 0), (Count("_sAvailable"), Count("_sActive"), Count("_hAvailable"), Count("_hActive")));
             Assert.Equal(0, Engine.ExceptionCount);
         }

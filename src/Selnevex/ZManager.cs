@@ -67,7 +67,7 @@ namespace Selnevex
 
         internal void Quit(bool warning = true)
         {
-            if (Instance == null)
+            if (Instance != this)
                 return;
 
             // Clearing only when this was the instance keeps a destroyed duplicate from wiping the

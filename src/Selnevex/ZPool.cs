@@ -24,9 +24,8 @@ namespace Selnevex
 			// A max size of zero or less means the pool has no limit.
 			_maxSize = (maxSize <= 0) ? 0 : maxSize;
 
-			// The initial size is clamped to maxSize; with no limit (maxSize 0) this clamps it to
-			// 0, so such pools start empty.
-			_initialSize = (initialSize > 0) ? ((initialSize <= maxSize) ? initialSize : (initialSize = maxSize)) : 0;
+			// The initial size is clamped to maxSize; with no limit (maxSize 0) it is kept.
+			_initialSize = (initialSize > 0) ? ((_maxSize == 0 || initialSize <= maxSize) ? initialSize : (initialSize = maxSize)) : 0;
 			_pool = new ZUniqueList<ZPoolable>(initialSize);
 
 			EnsurePool(initialSize);

@@ -73,7 +73,7 @@ namespace Selnevex
 			switch(input.ClipMode)
 			{
 				case ZClipMode.Sequence:
-					index++;
+					if(input.LastPlayed.Count > 0) index++;
 					if(index == count)
 					{
 						index = 0;
