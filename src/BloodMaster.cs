@@ -135,7 +135,8 @@ public class BloodMaster : MonoBehaviour
             }
             else if (req.done)
             {
-                groupSumData = req.GetData<uint>(0);
+                // Copied into the persistent array, which OnDestroy disposes.
+                req.GetData<uint>(0).CopyTo(groupSumData);
                 groupSum = 0;
 
                 for (int i = 0; i < groupSumData.Length; i++)
@@ -221,6 +222,7 @@ public class BloodMaster : MonoBehaviour
         bloodCanvas.Release();
         dirtCanvas.Release();
         groupSumBuffer?.Release();
+        if (groupSumData.IsCreated) groupSumData.Dispose();
         _requests.Clear();
         Instance = null;
     }

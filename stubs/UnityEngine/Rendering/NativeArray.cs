@@ -29,6 +29,8 @@ namespace Unity.Collections
             set => _items[index] = value;
         }
 
+        public void CopyTo(NativeArray<T> array) => Array.Copy(_items, array._items, Length);
+
         public void Dispose() => _items = null;
 
         public IEnumerator<T> GetEnumerator() => ((IEnumerable<T>)(_items ?? Array.Empty<T>())).GetEnumerator();
