@@ -36,10 +36,10 @@ public class Explosive : Hackable
     IEnumerator ExplodeCo()
     {
         if (ExplodeVisual != null)
+        {
             ExplodeVisual.transform.localScale = Vector3.zero;
-
-        if (ExplodeVisual != null)
             LeanTween.scale(ExplodeVisual, ScaleAmount * Vector3.one, ExplodeDuration).setEaseInOutQuad();
+        }
 
         if (ExplodeVisual != null)
             ExplodeVisual.SetActive(true);

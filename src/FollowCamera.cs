@@ -193,6 +193,8 @@ public class FollowCamera : MonoBehaviour
 
         // No pick yet; the first hackable is taken when none lies in the wheel's direction.
         int index = -1;
+        // The current pick's distance from the player on screen.
+        float magc = float.MaxValue;
         // estimate the distance from the hack wheel 
         for (int i = 0; i < hackReachScreenPos.Count; i++)
         {
@@ -201,13 +203,12 @@ public class FollowCamera : MonoBehaviour
 
             Vector3 vc = InGameUI.Instance.HackWheelAngle * Vector3.up;
             float mag1 = v.magnitude;
-            // The current pick's distance from the player on screen.
-            float magc = index < 0 ? float.MaxValue : (hackReachScreenPos[index] - myCam.WorldToScreenPoint(Player.Instance.transform.position)).magnitude;
 
             // is this the closest yet?
             if (Vector3.Dot(v.normalized, vc) > 0.97f && mag1 < magc)
             {
                 index = i;
+                magc = mag1;
             }
         }
 

@@ -111,7 +111,8 @@ public class GameOverUI : MonoBehaviour
         _rankText.text = GetRank(levelWon, _score);
 
         // Keeps the best score for this level; a loss scores 0.
-        PunkPlayerPrefs.SetInt("BestRank_Level" + GameUI.CurrentLevel, Mathf.Max(PunkPlayerPrefs.GetInt("BestRank_Level" + GameUI.CurrentLevel), levelWon ? _score : 0));
+        string bestKey = "BestRank_Level" + GameUI.CurrentLevel;
+        PunkPlayerPrefs.SetInt(bestKey, Mathf.Max(PunkPlayerPrefs.GetInt(bestKey), levelWon ? _score : 0));
         Debug.Log(string.Format("Save score {0}: {1}", "BestRank_Level" + GameUI.CurrentLevel, _score));
 
         // Set here and again once the score display ends, because ToggleButtons changes button
