@@ -16,7 +16,6 @@ public class ColorManager : MonoBehaviour
         {
             if (materialList[i] != null)
             {
-                Color c = colorList[i];
                 materialList[i].SetColor("_Color", colorList[i]);
                 // Emission is set to half the base colour.
                 materialList[i].SetColor("_Emission", colorList[i] * .5f);

@@ -14,12 +14,12 @@ public class DelayedDisapear : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows for dir + 1 s, then flickers over four 0.3 s waits, so with the 5 s from Awake it is
+    /// Shows for delay + 1 s, then flickers over four 0.3 s waits, so with the 5 s from Awake it is
     /// destroyed about 7.2 s after Awake.
     /// </summary>
-    IEnumerator Delay(float dir, Renderer r)
+    IEnumerator Delay(float delay, Renderer r)
     {
-        yield return new WaitForSeconds(dir);
+        yield return new WaitForSeconds(delay);
         yield return new WaitForSeconds(1);
         r.enabled = false;
 

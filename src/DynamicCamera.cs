@@ -65,7 +65,7 @@ public class DynamicCamera : MonoBehaviour
         Ray r = new Ray(transform.parent.position, Vector3.up);
 
         // Ray runs upward from the parent pivot, so minHeight is measured from the parent's y.
-        UnderStuff = Physics.Raycast(r, minHeight, (int)hitMask);
+        UnderStuff = Physics.Raycast(r, minHeight, hitMask);
     }
 
     void CheckBehind() {
@@ -75,6 +75,6 @@ public class DynamicCamera : MonoBehaviour
         pos.y = 3;
         Ray r = new Ray(pos, -transform.parent.forward);
 
-        WallBehind = Physics.Raycast(r, headRearCheckDist, (int)hitMask);
+        WallBehind = Physics.Raycast(r, headRearCheckDist, hitMask);
     }
 }

@@ -61,7 +61,7 @@ public class FollowCamera : MonoBehaviour
 
         myCam = GetComponent<Camera>();
 
-        myCam.cullingMask = (int)RenderMask;
+        myCam.cullingMask = RenderMask;
 
         // Unparented so the burst stays where it was placed after the camera moves.
         HackFeedbackParticle.transform.SetParent(null);
@@ -86,10 +86,9 @@ public class FollowCamera : MonoBehaviour
         else
             shakeDur = 0;
 
-        Vector3 shake = Vector3.zero;
         // Magnitude scales with remaining duration, so shake fades linearly to zero; the y
         // component is dropped to keep height fixed.
-        shake = (Random.insideUnitSphere * currentMag) * shakeDur;
+        Vector3 shake = (Random.insideUnitSphere * currentMag) * shakeDur;
         shake.y = 0;
         bool isHiding = !playerDead && Player.Instance.isHiding;
         bool isCleaning = GameSystem.Instance.IsFinalCleaningPhase;
@@ -148,7 +147,7 @@ public class FollowCamera : MonoBehaviour
     }
 
 
-    public void UpdateHackWheel2()
+    public void UpdateHackWheelByRaycast()
     {
         UIPointer.Instance.SetVisible(false);
 
@@ -194,21 +193,21 @@ public class FollowCamera : MonoBehaviour
         // No pick yet; the first hackable is taken when none lies in the wheel's direction.
         int index = -1;
         // The current pick's distance from the player on screen.
-        float magc = float.MaxValue;
+        float pickScreenDist = float.MaxValue;
         // estimate the distance from the hack wheel 
         for (int i = 0; i < hackReachScreenPos.Count; i++)
         {
             Vector3 p = hackReachScreenPos[i];
             Vector3 v = p - myCam.WorldToScreenPoint(Player.Instance.transform.position);
 
-            Vector3 vc = InGameUI.Instance.HackWheelAngle * Vector3.up;
-            float mag1 = v.magnitude;
+            Vector3 wheelDir = InGameUI.Instance.HackWheelAngle * Vector3.up;
+            float screenDist = v.magnitude;
 
             // is this the closest yet?
-            if (Vector3.Dot(v.normalized, vc) > 0.97f && mag1 < magc)
+            if (Vector3.Dot(v.normalized, wheelDir) > 0.97f && screenDist < pickScreenDist)
             {
                 index = i;
-                magc = mag1;
+                pickScreenDist = screenDist;
             }
         }
 
@@ -238,7 +237,7 @@ public class FollowCamera : MonoBehaviour
         if (mag > 0)
         {
             // A magnitude of 0 or less falls back to ShakeMagnitude.
-            this.currentMag = mag;
+            currentMag = mag;
         }
         else
         {

@@ -41,12 +41,12 @@ public class Sprinkler : Hackable
         {
             // The sprinkler is freed only once something touches the puddle, which then goes back
             // to the pool.
-            _slipScript.CollideAction = new System.Action(() => 
+            _slipScript.CollideAction = () =>
             {
                 InUse = false; 
                 PoolController.Repool(_activePuddle);
                 _activePuddle = null;
-            });
+            };
         }
         else
         {

@@ -37,8 +37,8 @@ public class UVColorPalette : MonoBehaviour
         Shader.SetGlobalVectorArray("_ColorPalette", vecs);
     }
     
-    private Vector4 VecFromColor(Color IN)
+    private Vector4 VecFromColor(Color color)
     {
-        return new Vector4(IN.r, IN.g, IN.b, IN.a);
+        return new Vector4(color.r, color.g, color.b, color.a);
     }
 }

@@ -10,7 +10,7 @@ public class VisionController : MonoBehaviour
     public Shader ReplacementShader;
     private void Awake()
     {
-        _camera = this.gameObject.GetComponent<Camera>();
+        _camera = gameObject.GetComponent<Camera>();
         // A 64x64 depth-only target keeps the sight depth render cheap; the shader samples it as
         // _CullTex.
         _renderTexture = new RenderTexture(64, 64, 16, RenderTextureFormat.Depth);
@@ -44,9 +44,9 @@ public class VisionController : MonoBehaviour
     {
         // LookAt builds a camera-to-world matrix; flipping Z matches the camera convention of
         // looking down negative Z, and the inverse below gives the view matrix.
-        var VP = Matrix4x4.LookAt(transform.position, transform.position + transform.forward, transform.up) * Matrix4x4.Scale(new Vector3(1, 1, -1));
+        var camToWorld = Matrix4x4.LookAt(transform.position, transform.position + transform.forward, transform.up) * Matrix4x4.Scale(new Vector3(1, 1, -1));
         // Aspect is fixed at 1 to match the square texture; true means the result is adjusted for
         // rendering into a texture.
-        return (GL.GetGPUProjectionMatrix(Matrix4x4.Perspective(_camera.fieldOfView, 1.0f, _camera.nearClipPlane, _camera.farClipPlane) * Matrix4x4.Inverse(VP), true));
+        return (GL.GetGPUProjectionMatrix(Matrix4x4.Perspective(_camera.fieldOfView, 1.0f, _camera.nearClipPlane, _camera.farClipPlane) * Matrix4x4.Inverse(camToWorld), true));
     }
 }
