@@ -374,7 +374,7 @@ public class GameSystem : MonoBehaviour
         // each Update that is not paused. Later sounds are still heard.
         if (SoundsPerFrame < soundWaves.Length)
         {
-            soundWaves[SoundsPerFrame].transform.position = new Vector3(origin.x, origin.y, origin.z);
+            soundWaves[SoundsPerFrame].transform.position = origin;
             soundWaves[SoundsPerFrame].startSize = radius;
 
 

@@ -249,7 +249,7 @@ public class Hackable : MonoBehaviour
         // Children are copied first because unparenting them below would change the collection
         // being enumerated.
         List<Transform> children = new List<Transform>();
-        foreach (Transform child in Gibs.GetComponent<Transform>())
+        foreach (Transform child in Gibs.transform)
         {
             children.Add(child);
         }

@@ -303,8 +303,7 @@ public class HurtOnCollision : MonoBehaviour
 
     private void BreakAppart()
     {
-        foreach (Transform child in Gibs.GetComponent<Transform>
-            ())
+        foreach (Transform child in Gibs.transform)
         {
             GameObject obj = child.gameObject;
 

@@ -50,20 +50,20 @@ public class KillBox : MonoBehaviour {
         Vector3 targetPos = Player.Instance.transform.position + Player.Instance.transform.forward * 0.3f + Vector3.up * 0.3f;
         // The pull time equals the distance, so a part 2 units away needs timer to reach 2, about
         // 3.3 seconds at the 0.6 rate.
-        float newdur = Vector3.Distance(startPos, targetPos);
+        float pullDuration = Vector3.Distance(startPos, targetPos);
 
         float timer = 0;
 
-        while (timer < newdur) {
+        while (timer < pullDuration) {
             timer += Time.deltaTime * 0.6f;
             // The lower clamp of 0.1 makes the part jump a tenth of the way on the first frame.
-            float a = Mathf.Clamp(timer / newdur, 0.1f, 1);
+            float a = Mathf.Clamp(timer / pullDuration, 0.1f, 1);
             transform.position = Vector3.Lerp(startPos, targetPos, a);
             yield return null;
         }
 
         // When the pull took longer than dur the wait is negative and no extra time is spent.
-        yield return new WaitForSeconds(dur - newdur);
+        yield return new WaitForSeconds(dur - pullDuration);
 
         Destroy(gameObject);
     }

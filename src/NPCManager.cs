@@ -57,9 +57,9 @@ public static class NPCManager
         }
     }
 
-    public static void KillNPC(Thief T)
+    public static void KillNPC(Thief t)
     {
-        knockedOutNPCs.Remove(T);
+        knockedOutNPCs.Remove(t);
 
         // The final cleaning phase starts only once no thief is live or knocked out.
         if (knockedOutNPCs.Count <= 0 && liveNPCs.Count <= 0)

@@ -6,7 +6,7 @@ public class Player : MonoBehaviour
 {
     public static Player Instance { get; private set; }
 
-    private float _moveBaseSpeed = 0.8f;
+    private float _moveBaseSpeed = SneakSpeed;
 
     public bool isHiding;
     public bool isSprinting;
@@ -36,8 +36,8 @@ public class Player : MonoBehaviour
     private const float HitStopBaseTime = 0.01f;
     /// <summary>
     /// Pause after a ram hit grows with charge speed. ChargeSpeed 16 gives 0.01 * (1 + 16) = 0.17
-    /// s, while ChargeSpeed 0 gives 0.01 s. HandleCollision zeroes ChargeSpeed before starting
-    /// HitStop, which reads this value right away.
+    /// s, while ChargeSpeed 0 gives 0.01 s. HandleCollision starts HitStop, which reads this value
+    /// right away, before it zeroes ChargeSpeed.
     /// </summary>
     public float HitStopTime { get { return HitStopBaseTime * (1 + ChargeSpeed); } }
 
@@ -394,7 +394,6 @@ public class Player : MonoBehaviour
     public void SpitOut(bool drop)
     {
         var hackSpitOutForce = 20f;
-        var currentForce = hackSpitOutForce;
 
         // Requires a held object. Update only calls this when EatenObject is set.
         EatenObject.transform.SetParent(null);
@@ -406,7 +405,7 @@ public class Player : MonoBehaviour
         // A drop only releases the constraints. A throw sets 20 units/s along the player's facing.
         if (!drop)
         {
-            _eatenRigidbody.velocity = currentForce * transform.forward;
+            _eatenRigidbody.velocity = hackSpitOutForce * transform.forward;
         }
 
         _holdingItemOut = false;
@@ -492,7 +491,7 @@ public class Player : MonoBehaviour
 
         var pooledGib = PoolController.GetFromPool(ThiefGib);
 
-        pooledGib.transform.position = transform.position + transform.forward * 0.3f;
+        pooledGib.position = transform.position + transform.forward * 0.3f;
 
         // Blocks input and makes collision handlers return early until the sequence ends.
         InputLocked = true;
@@ -878,16 +877,16 @@ public class Player : MonoBehaviour
         health--;
 
         FollowCamera.Instance.Shake(0.3f, 0f);
-        ZObjectMethods.Play(DamageSound, this.transform.position, 1f, 1f);
+        ZObjectMethods.Play(DamageSound, transform.position, 1f, 1f);
 
         var dmgParts = PoolController.GetFromPool(DamageParticles);
-        dmgParts.transform.position = transform.position;
+        dmgParts.position = transform.position;
 
         // Knockback along dir at 5 units/s. The 0.45 s damage lock keeps movement input from
         // overriding it.
         _rigidbody.velocity = dir * 5f;
 
-        LeanTween.rotateY(this.gameObject, 1000f, 0.5f).setEase(LeanTweenType.easeInOutQuad);
+        LeanTween.rotateY(gameObject, 1000f, 0.5f).setEase(LeanTweenType.easeInOutQuad);
 
         StartCoroutine(DamageLockCo(dmgParts));
         InGameUI.Instance.UpdateHealth();
@@ -920,7 +919,7 @@ public class Player : MonoBehaviour
         Destroy(Player.Instance.gameObject);
 
         // Destroy takes effect at the end of the frame, so the transform is still readable here.
-        ZObjectMethods.Play(DeathSound, this.transform.position, 1f, 1f);
+        ZObjectMethods.Play(DeathSound, transform.position, 1f, 1f);
     }
 
     public void UpdateEnergy(float inc)

@@ -9,11 +9,11 @@ public class Spawner : MonoBehaviour
     public GameObject SpawnParticle;
     public ZObject breakInSound;
     private ZHandle breakingHandle;
-    private ParticleSystem p;
+    private ParticleSystem breakInParticles;
 
     public void OpenWindow()
     {
-        StartCoroutine(RepoolParticle());
+        StartCoroutine(BreakInCo());
     }
     
     public void StopWindowSounds()
@@ -29,10 +29,10 @@ public class Spawner : MonoBehaviour
     /// Plays the break-in sound and particles up to 10 times, 0.7 to 1.2 s apart, and stops as soon
     /// as the game leaves the in-game display.
     /// </summary>
-    private IEnumerator RepoolParticle()
+    private IEnumerator BreakInCo()
     {
         Transform t = PoolController.GetFromPool(SpawnParticle);
-        p = t.GetComponent<ParticleSystem>();
+        breakInParticles = t.GetComponent<ParticleSystem>();
         // The particle is placed at the window and faces the same way it does.
         t.position = window.position;
         t.forward = window.forward;
@@ -45,19 +45,19 @@ public class Spawner : MonoBehaviour
             }
             
             breakingHandle = ZObjectMethods.Play(breakInSound, transform);
-            p.Play();
+            breakInParticles.Play();
             yield return new WaitForSeconds(UnityEngine.Random.Range(0.7f, 1.2f));
         }
 
     }
 
     /// <summary>
-    /// Uses the particle system fetched in RepoolParticle, so OpenWindow must have run first.
+    /// Uses the particle system fetched in BreakInCo, so OpenWindow must have run first.
     /// </summary>
     public void FinalSpawn()
     {
         ZObjectMethods.Play(breakInSound, transform);    
-        p.Play();
+        breakInParticles.Play();
     }
 
     private void OnDrawGizmosSelected()

@@ -138,7 +138,7 @@ public class Thief : MonoBehaviour
     public Vector3 currentVelocity;
     private Vector3 lastPosition;
     private Vector3 lastRotation;
-    int myThreat;
+    int threatSlot;
     public GameObject BloodFX;
     public ParticleSystem ChilledParticle;
     ZHandle lootHandle;
@@ -165,9 +165,9 @@ public class Thief : MonoBehaviour
 
         NPCManager.ThiefThreat.Add(0);
 
-        // myThreat is the list count after adding, so it is one-based; every index into
-        // NPCManager.ThiefThreat uses myThreat - 1.
-        myThreat = NPCManager.ThiefThreat.Count;
+        // threatSlot is the list count after adding, so it is one-based; every index into
+        // NPCManager.ThiefThreat uses threatSlot - 1.
+        threatSlot = NPCManager.ThiefThreat.Count;
 
         DefaultConeColor = VisionVis.material.GetColor("_Color");
         SeenConeColor.a = DefaultConeColor.a * 0.7f;
@@ -525,7 +525,7 @@ public class Thief : MonoBehaviour
         playerHidden = Player.Instance.isHiding;
         // Reports 1 only while fully alert and able to act; a knocked down or stunned thief counts
         // as no threat even in the alert state.
-        NPCManager.ThiefThreat[myThreat - 1] = _state == State.fullyAlert ? deafBlind ? 0 : 1 : 0;
+        NPCManager.ThiefThreat[threatSlot - 1] = _state == State.fullyAlert ? deafBlind ? 0 : 1 : 0;
         // Running beats carrying, and carrying beats walking. The overrides below are applied in
         // order, so the last matching rule wins.
         Agent.speed = _state == State.fullyAlert ? runSpeed : LootCollected && LootHeld ? carrySpeed : walkSpeed;
@@ -562,11 +562,11 @@ public class Thief : MonoBehaviour
         currentVelocity.x = transform.localEulerAngles.y - lastRotation.y;
         currentVelocity.z = Mathf.Clamp01(Agent.velocity.magnitude);
 
-        float scal = _state == State.fullyAlert ? 2 : 1;
+        float moveScale = _state == State.fullyAlert ? 2 : 1;
 
         Anims.SetFloat("moveZ",
-                       scal * currentVelocity.z);
-        Anims.SetFloat("moveX", scal * currentVelocity.x);
+                       moveScale * currentVelocity.z);
+        Anims.SetFloat("moveX", moveScale * currentVelocity.x);
         Anims.SetLayerWeight(1, LootHeld ? 1 : 0);
 
         // Target priority rises through the checks below: patrol target, then search location,
@@ -976,9 +976,9 @@ public class Thief : MonoBehaviour
         Health -= damage;
         // Integer division gives one blood drop per 5 damage; for example, 20 damage gives 4
         // drops. Negative damage gives none.
-        var gibLength = damage / 5;
+        var bloodDropCount = damage / 5;
 
-        for (int i = 0; i < gibLength; i++)
+        for (int i = 0; i < bloodDropCount; i++)
         {
             var gib = PoolController.GetFromPool(blood).GetComponent<Rigidbody>();
             gib.transform.position = GibRoot.position + new Vector3(
@@ -1084,11 +1084,11 @@ public class Thief : MonoBehaviour
     }
     void RagdollPositionFix()
     {
-        GibRoot.transform.parent = null;
+        GibRoot.parent = null;
         // GibRoot is unparented first, so its localPosition is in world space here.
         transform.position = GibRoot.localPosition;
-        GibRoot.transform.parent = Anims.transform;
-        GibRoot.transform.localPosition = Vector3.zero;
+        GibRoot.parent = Anims.transform;
+        GibRoot.localPosition = Vector3.zero;
     }
 
     void RagdollToggle(float forcePower, Vector3 direction, bool kinematic, bool extend = false)
@@ -1264,7 +1264,7 @@ public class Thief : MonoBehaviour
         StartCoroutine(StopAndSearchSourceOfSound());
     }
 
-    IEnumerator HitDelay(bool add)
+    IEnumerator HitDelay(bool kinematic)
     {
         // JustHit blocks overlapping calls and also makes OnCollisionEnter ignore hits for 0.2 s
         // after a ragdoll toggle.
@@ -1276,7 +1276,7 @@ public class Thief : MonoBehaviour
         foreach (var hitbox in HitBoxes)
         {
             if (hitbox != null)
-                hitbox.enabled = !add;
+                hitbox.enabled = !kinematic;
         }
         JustHit = false;
     }
@@ -1311,12 +1311,12 @@ public class Thief : MonoBehaviour
     public void Explode(Vector3 dir, bool wasPlayer, Vector3 origin)
     {
         // The dead flag makes this run only once, even if several hits arrive in the same frame.
-        if (this.dead)
+        if (dead)
             return;
 
         dead = true;
 
-        NPCManager.ThiefThreat[myThreat - 1] = 0;
+        NPCManager.ThiefThreat[threatSlot - 1] = 0;
         if (wasPlayer)
         {
             if (Player.Instance.CurrentMoveState == Player.MovementState.Ramming)

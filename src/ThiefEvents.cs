@@ -50,8 +50,8 @@ public class ThiefEvents : MonoBehaviour
         mudPrint.position = new Vector3(mudPrint.position.x, 0.044f, mudPrint.position.z);
         mudPrint.rotation = transform.parent.rotation;
         // Parents the print to the game system so it survives this thief being destroyed.
-        mudPrint.transform.parent = GameSystem.Instance.transform;
-        mudPrint.transform.localScale = mudPrint.transform.localScale * Random.Range(0.95f, 1.05f);
+        mudPrint.parent = GameSystem.Instance.transform;
+        mudPrint.localScale = mudPrint.localScale * Random.Range(0.95f, 1.05f);
         footstepSound.Play(side > 0 ? leftFoot.position : rightFoot.position);
         spacing = 0.0f;
         mudSpawned++;
