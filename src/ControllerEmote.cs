@@ -64,7 +64,7 @@ public class ControllerEmote : MonoBehaviour
 
             if(HideExtraForRam != null)
             {
-                HideExtraForRam.gameObject.SetActive(true);
+                HideExtraForRam.SetActive(true);
             }
         }
         else
@@ -78,7 +78,7 @@ public class ControllerEmote : MonoBehaviour
 
             if(HideExtraForRam != null)
             {
-                HideExtraForRam.gameObject.SetActive(false);
+                HideExtraForRam.SetActive(false);
             }
 
             if(_keyboardTextOverride != null && !string.IsNullOrEmpty(ActionName))

@@ -94,7 +94,7 @@ public class ControllerEmoteLookup : MonoBehaviour
     /// Connect and disconnect both re-detect the type, then refresh visible emotes and the movement
     /// tutorial so their icons match.
     /// </summary>
-    void ControllerChanged(ControllerStatusChangedEventArgs obj)
+    void ControllerChanged(ControllerStatusChangedEventArgs args)
     {
         InitialiseController();
         ControllerEmote.RefreshAll();

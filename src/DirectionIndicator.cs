@@ -68,8 +68,6 @@ public class DirectionIndicator : MonoBehaviour
         // Example: forward (0,0,1) from the origin and a hit at (0.3,0,4) gives distance 4 and
         // point (0,0,4).
         var distance = Vector3.Dot(transform.forward, hitPoint - transform.position);
-        var pos = transform.position + (transform.forward * distance);
-
-        return pos;
+        return transform.position + (transform.forward * distance);
     }
 }

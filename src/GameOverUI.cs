@@ -113,7 +113,7 @@ public class GameOverUI : MonoBehaviour
         // Keeps the best score for this level; a loss scores 0.
         string bestKey = "BestRank_Level" + GameUI.CurrentLevel;
         PunkPlayerPrefs.SetInt(bestKey, Mathf.Max(PunkPlayerPrefs.GetInt(bestKey), levelWon ? _score : 0));
-        Debug.Log(string.Format("Save score {0}: {1}", "BestRank_Level" + GameUI.CurrentLevel, _score));
+        Debug.Log(string.Format("Save score {0}: {1}", bestKey, _score));
 
         // Set here and again once the score display ends, because ToggleButtons changes button
         // visibility in between.
@@ -143,7 +143,7 @@ public class GameOverUI : MonoBehaviour
         int percentageCleanliness = Mathf.CeilToInt(GameSystem.Instance.CleanedPercentage);
 
         // The text lines are built before the cleanliness buffer is applied, so the player sees
-        // the raw percentage while the score uses the rounded-up one.
+        // the cleaned percentage while the score uses the buffered one.
         _scoreStrings.Clear();
         _scoreStrings.Add(string.Format(LocalizationManager.GetTranslation("GAME_INTRUDERS_NEUTRALISED"),
             numKilled, GameSystem.Instance.InitialThieves) + "\n");

@@ -102,9 +102,9 @@ public class GameUI : MonoBehaviour
             return;
         }
         Destroy(gameObject);
-        Destroy(_mainMenuVisuals.gameObject);
-        Destroy(_gameOverSuccessVisuals.gameObject);
-        Destroy(_gameOverFailVisuals.gameObject);
+        Destroy(_mainMenuVisuals);
+        Destroy(_gameOverSuccessVisuals);
+        Destroy(_gameOverFailVisuals);
     }
 
     private void Awake()
@@ -125,7 +125,7 @@ public class GameUI : MonoBehaviour
         _mainMenu.gameObject.SetActive(false);
         _inGameMenu.gameObject.SetActive(false);
         _gameOverMenu.gameObject.SetActive(false);
-        _cinematicMenu.gameObject.SetActive(false);
+        _cinematicMenu.SetActive(false);
         _galleryMenu.gameObject.SetActive(false);
         GifUIContainer.SetActive(false);
 
@@ -271,7 +271,7 @@ public class GameUI : MonoBehaviour
 
             case MenuDisplay.Loading:
                 SetMenuControllerMap(true);
-                _loadingMenu.gameObject.SetActive(show);
+                _loadingMenu.SetActive(show);
                 break;
 
             case MenuDisplay.InGame:
@@ -294,7 +294,7 @@ public class GameUI : MonoBehaviour
 
             case MenuDisplay.Cinematic:
                 SetMenuControllerMap(true);
-                _cinematicMenu.gameObject.SetActive(show);
+                _cinematicMenu.SetActive(show);
                 break;
         }
     }
@@ -422,7 +422,7 @@ public class GameUI : MonoBehaviour
             }
         }
 
-        _cinematicMenu.gameObject.SetActive(false);
+        _cinematicMenu.SetActive(false);
         _video.Stop();
         ChangeMenu(MenuDisplay.Loading);    
         LoadMainLevel();

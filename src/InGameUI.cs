@@ -512,9 +512,9 @@ public class InGameUI : MonoBehaviour
         }
 
         int gifLength = PauseMenuUI.Instance.GifLength;
-        string text1 = LocalizationManager.GetTranslation("GAME_ACTION_RECORD_GIF");
-        string text2 = LocalizationManager.GetTranslation("GAME_ACTION_GIF_DURATION");
-        GifLabel.text = string.Format(text1 + "\n" + text2, gifLength);
+        string recordText = LocalizationManager.GetTranslation("GAME_ACTION_RECORD_GIF");
+        string durationText = LocalizationManager.GetTranslation("GAME_ACTION_GIF_DURATION");
+        GifLabel.text = string.Format(recordText + "\n" + durationText, gifLength);
         GifLabel.enabled = gifLength != 0;
     }
 }

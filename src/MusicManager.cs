@@ -88,9 +88,9 @@ public class MusicManager : MonoBehaviour {
     /// The parameter is the wait before returning to the base snapshot, whose own transition is
     /// fixed at 0.15 seconds.
     /// </summary>
-    IEnumerator ReturnToNormal(float transition)
+    IEnumerator ReturnToNormal(float waitTime)
     {
-        yield return new WaitForSeconds(transition);
+        yield return new WaitForSeconds(waitTime);
         baseSnap.TransitionTo(0.15f);
     }
 
@@ -167,9 +167,9 @@ public class MusicManager : MonoBehaviour {
 
         ChaseCount = 0;
         // Any nonzero threat entry turns on the chase layer.
-        foreach (var bag in NPCManager.ThiefThreat)
+        foreach (var threat in NPCManager.ThiefThreat)
         {
-            ChaseCount += bag;
+            ChaseCount += threat;
         }
 
         chaseGoal = ChaseCount > 0 ? 1 : 0;

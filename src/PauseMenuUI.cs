@@ -412,8 +412,7 @@ public class PauseMenuUI : MonoBehaviour {
         else if (_quality > 2) _quality = 0;
         QualitySettings.SetQualityLevel(_quality);
         if (QualitySettings.names.Length > _quality) {
-            string levelName = QualitySettings.names[_quality];
-            QualityValue.text = levelName;
+            QualityValue.text = QualitySettings.names[_quality];
         }
     }
 
@@ -478,10 +477,10 @@ public class PauseMenuUI : MonoBehaviour {
         var enableGIF = _gifValue != 0;
 
         if (InGameUI.Instance != null) {
-            string text1 = LocalizationManager.GetTranslation("GAME_ACTION_RECORD_GIF");
-            string text2 = LocalizationManager.GetTranslation("GAME_ACTION_GIF_DURATION");
+            string recordText = LocalizationManager.GetTranslation("GAME_ACTION_RECORD_GIF");
+            string durationText = LocalizationManager.GetTranslation("GAME_ACTION_GIF_DURATION");
             // Both translated strings are joined first, so either one can use {0} for the length.
-            InGameUI.Instance.GifLabel.text = string.Format(text1 + "\n" + text2, _gifValue);
+            InGameUI.Instance.GifLabel.text = string.Format(recordText + "\n" + durationText, _gifValue);
             InGameUI.Instance.GifLabel.enabled = enableGIF;
         }
 

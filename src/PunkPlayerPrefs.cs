@@ -1,4 +1,3 @@
-using System.Runtime.InteropServices.ComTypes;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
@@ -328,7 +327,6 @@ public static class PunkPlayerPrefs
             hasher = MD5.Create();
         // Takes the first four digest bytes in machine byte order, the same order the file uses
         // for keys.
-        var val = BitConverter.ToInt32(hasher.ComputeHash(Encoding.UTF8.GetBytes(key)), 0);
-        return val;
+        return BitConverter.ToInt32(hasher.ComputeHash(Encoding.UTF8.GetBytes(key)), 0);
     }
 }

@@ -96,7 +96,7 @@ public class RoombaEyes : MonoBehaviour
             }
 
         currentVal = Mathf.Lerp(currentVal, _Index, Time.deltaTime * 6f);
-        mat.SetFloat("_Index", (float)_Index);
+        mat.SetFloat("_Index", _Index);
 
         // Index 8 goes only to the shader. Colours are left unchanged while blinking, so
         // colorParings is read at indices 0 to 7 only.

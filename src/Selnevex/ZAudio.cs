@@ -61,17 +61,17 @@ namespace Selnevex
 			// no settings the value is 0 dB, which gives full volume 1.
 			get
 			{
-				float _v = 0;
+				float decibels = 0;
 				if(AudioSettings != null)
 				{
-					_v = AudioSettings.Volume.maxValue;
+					decibels = AudioSettings.Volume.maxValue;
 					if(AudioSettings.Volume.minValue != AudioSettings.Volume.maxValue)
 					{
-						_v = UnityEngine.Random.Range(AudioSettings.Volume.minValue, AudioSettings.Volume.maxValue);
+						decibels = UnityEngine.Random.Range(AudioSettings.Volume.minValue, AudioSettings.Volume.maxValue);
 					}
 				}
 
-				return ZUtils.DecibelToLinear(_v);
+				return ZUtils.DecibelToLinear(decibels);
 			}
 		}
 
@@ -81,16 +81,16 @@ namespace Selnevex
 			// gives pitch 2.
 			get
 			{
-				float _v = 0;
+				float semitones = 0;
 				if(AudioSettings != null)
 				{
-					_v = AudioSettings.Pitch.maxValue;
+					semitones = AudioSettings.Pitch.maxValue;
 					if(AudioSettings.Pitch.minValue != AudioSettings.Pitch.maxValue)
 					{
-						_v = UnityEngine.Random.Range(AudioSettings.Pitch.minValue, AudioSettings.Pitch.maxValue);
+						semitones = UnityEngine.Random.Range(AudioSettings.Pitch.minValue, AudioSettings.Pitch.maxValue);
 					}
 				}
-				return ZUtils.SemitoneToPitch(_v);
+				return ZUtils.SemitoneToPitch(semitones);
 			}
 		}
 	}

@@ -10,8 +10,8 @@ namespace Selnevex
         /// Runs the logic on the provided ZObject
         ///
         ///   input= ZObject to run.
-        ///   volumeFactor= Volume factor to consider when playing ZMusic.
-        ///   pitchFactor= Pitch factor to consider when playing ZMusic.
+        ///   volumeFactor= Volume factor to consider when playing ZAudio (ignored for ZMusic).
+        ///   pitchFactor= Pitch factor to consider when playing ZAudio (ignored for ZMusic).
         ///   ZSource= ZSource that will be playing the provided ZObject.
         ///
 

@@ -23,8 +23,8 @@ namespace Selnevex
 		/// <summary>
 		/// Shared by every music source, so the last Sync call decides where any of them resumes.
 		/// </summary>
-		static float syncPos;
-		static float unsyncedPos;
+		static float timeToNextBar;
+		static float lastSyncedPos;
 		public void UnPause(bool sync = false)
 		{
 			// Bar waits until the next four-beat boundary, Match resumes at the position last
@@ -37,10 +37,10 @@ namespace Selnevex
 						UnPause2D(0);
 						break;
 					case ZSyncType.Bar:
-						UnPauseDelayed2D(0, syncPos);
+						UnPauseDelayed2D(0, timeToNextBar);
 						break;
 					case ZSyncType.Match:
-						UnPause2D(unsyncedPos);
+						UnPause2D(lastSyncedPos);
 					break;
 				}
 			}
@@ -119,7 +119,7 @@ namespace Selnevex
 				Object.DontDestroyOnLoad(musicSourceTemplate);
 			}
 
-			GameObject clone = Object.Instantiate(musicSourceTemplate) as GameObject;
+			GameObject clone = Object.Instantiate(musicSourceTemplate);
 			clone.transform.parent = ZManager.Transform;
 
 			ZMusicSource source = new ZMusicSource();
@@ -133,13 +133,13 @@ namespace Selnevex
 
 		public override void Sync(float currentTime)
 		{
-			unsyncedPos = currentTime;
+			lastSyncedPos = currentTime;
 			// One bar is taken as four beats. At 120 BPM that is 0.5 s times 4 = 2 s, so a time of
-			// 5 s sits 1 s into the bar and syncPos becomes 1 s. A BPM of zero or less gives a bar
-			// of 0, and the modulo then yields NaN.
-			float BeatTime = ZUtils.BpmToSeconds((AudioObject as ZMusic).BPM) * 4f;
-			float posRelativeTime = currentTime % BeatTime;
-			syncPos = BeatTime - posRelativeTime;
+			// 5 s sits 1 s into the bar and timeToNextBar becomes 1 s. A BPM of zero or less gives a
+			// bar of 0, and the modulo then yields NaN.
+			float barLength = ZUtils.BpmToSeconds((AudioObject as ZMusic).BPM) * 4f;
+			float timeIntoBar = currentTime % barLength;
+			timeToNextBar = barLength - timeIntoBar;
 		}
 	}
 }

@@ -218,7 +218,7 @@ namespace Selnevex
 				Object.DontDestroyOnLoad(sourceTemplate);
 			}
 
-			GameObject clone = Object.Instantiate(sourceTemplate) as GameObject;
+			GameObject clone = Object.Instantiate(sourceTemplate);
 			clone.transform.parent = ZManager.Transform;
 
 			ZSource source = new ZSource();

@@ -273,7 +273,7 @@ namespace Selnevex
 
             // Go to sleep
             Source.enabled = false;
-            base.enabled   = false;
+            enabled        = false;
             startedPlaying = false;
         }
 
@@ -286,7 +286,7 @@ namespace Selnevex
             // The AudioSource and this component are switched on before Play, because Init leaves
             // both off.
             Source.enabled = true;
-            base.enabled   = true;
+            enabled        = true;
 
             Source.Play();
             startedPlaying = true;
@@ -299,7 +299,7 @@ namespace Selnevex
         public void Play(float seekTo)
         {
             Source.enabled = true;
-            base.enabled   = true;
+            enabled        = true;
 
             // The seek time is set before Play so playback starts at that point.
             Source.time = seekTo;
@@ -314,7 +314,7 @@ namespace Selnevex
         public void Play2D(float seekTo)
         {
             Source.enabled = true;
-            base.enabled   = true;
+            enabled        = true;
 
             Source.time         = seekTo;
             // Forces 2D playback; the blend stays 0 until something sets it again.
@@ -330,7 +330,7 @@ namespace Selnevex
         public void PlayDelayed(float seekTo, float time)
         {
             Source.enabled = true;
-            base.enabled   = true;
+            enabled        = true;
 
             Source.time = seekTo;
             Source.PlayDelayed(time);
@@ -344,7 +344,7 @@ namespace Selnevex
         public void PlayDelayed2D(float seekTo, float time)
         {
             Source.enabled = true;
-            base.enabled   = true;
+            enabled        = true;
 
             Source.time         = seekTo;
             Source.spatialBlend = 0;

@@ -136,11 +136,11 @@ namespace Selnevex
 			{
 				// A depth of 2 points to the caller of the method that called this one.
 				StackFrame frame = new StackTrace(true).GetFrame(stack);
-				MethodBase methodName = frame.GetMethod();
+				MethodBase method = frame.GetMethod();
 				UnityEngine.Debug.Log(
 					(
 						"<color=teal>Called Play On Null " + source + " from "
-						+ methodName.DeclaringType + "." + methodName.Name
+						+ method.DeclaringType + "." + method.Name
 						+ " : Line" + frame.GetFileLineNumber() + ", "
 						+ frame.GetFileColumnNumber() + ".</color>"
 					)
