@@ -123,7 +123,7 @@ namespace Example
             station.transform.rotation = Quaternion.Euler(0, 90, 0);
             Add<ChargingStation>(station).rend = station.GetComponent<MeshRenderer>();
 
-            // The house's looks (J3): wall and frame colours, the colour palette, pictures with their UV offsets, a bobbing lamp.
+            // The house's looks: wall and frame colours, the colour palette, pictures with their UV offsets, a bobbing lamp.
             var frames = Mat("PictureFrame");
             var looks = Add<ColorManager>(Obj("Looks", house));
             looks.materialList = new[] { core, frames };
@@ -276,7 +276,7 @@ namespace Example
             player.CleanUpFX = Fx("CleanUpFX", t);
         }
 
-        /// <summary>One of each hackable device of jobs E3-E14, on layer 14 with a trigger as its hack helper, each
+        /// <summary>One of each hackable trap device, on layer 14 with a trigger as its hack helper, each
         /// with its hurt part where thieves walk (room nodes).</summary>
         static void MainLevelDevices()
         {
@@ -431,7 +431,7 @@ namespace Example
             barrel.Filter = barrel.GetComponent<MeshFilter>();
             barrel.ExplodedReplacementMesh = new Mesh { name = "ExplodedBarrel" };
 
-            // Each room's devices share a hue shift (J3).
+            // Each room's devices share a hue shift.
             ColorPaletteInstancing.RoomGroup Hue(float shift, params Component[] room) => new() { hueShift = shift, Rooms = System.Array.ConvertAll(room, c => c.gameObject) };
             Add<ColorPaletteInstancing>(devices.gameObject).groups = new[] { Hue(0.1f, fridge, coffee), Hue(0.3f, fan, fireplace, radio, barrel), Hue(0.6f, aircon), Hue(0.8f, washer, shower, sprinkler) };
         }

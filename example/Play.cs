@@ -264,7 +264,7 @@ namespace Example
         static string PoolKeys => $"parked {PoolParking.childCount} under {Engine.GetField<LimitedPoolGroup<UnityEngine.Transform>>(typeof(PoolController), "GenericPools").Pools.Keys.Count(k => k != null)} prefabs";
 
         /// <summary>Left alone, the thieves take every valuable; the game-over screen's Replay reloads the level anew, and
-        /// its effects come from the pools the first round filled (I1).</summary>
+        /// its effects come from the pools the first round filled.</summary>
         public static bool LoseAndReplay()
         {
             if (!StartLevel(2)) return false;
@@ -291,7 +291,7 @@ namespace Example
         /// <summary>
         /// Started straight into the level scene, GameSystem brings in the patrols and the UI scene itself. Those load
         /// on the next frame, after the level's Start calls have looked for the UI and not found it, so this start
-        /// reports errors, as the game does (jobs.md A5).
+        /// reports errors, as the game does.
         /// </summary>
         public static bool StraightIntoLevel()
         {

@@ -1,4 +1,4 @@
-// Play-throughs of the achievements (job H7): unlocks and progress reach Steam through the game's AchievementManager.
+// Play-throughs of the achievements: unlocks and progress reach Steam through the game's AchievementManager.
 using System.Linq;
 using Stubs;
 using UnityEngine;
@@ -46,7 +46,7 @@ namespace Example
         }
 
         /// <summary>
-        /// H7: the first thief eaten unlocks FirstBlood; FiftyKills progress adds up, is saved, reaches Steam at most
+        /// The first thief eaten unlocks FirstBlood; FiftyKills progress adds up, is saved, reaches Steam at most
         /// once per 10 s and unlocks at 50; then nothing more is taken; clearing one and all reach Steam.
         /// </summary>
         public static bool Achievements()

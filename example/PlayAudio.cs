@@ -1,4 +1,4 @@
-// Play-throughs of the audio (jobs G1-G3): pooled sounds and their handles, the music layers and stings, UI and impact sounds.
+// Play-throughs of the audio: pooled sounds and their handles, the music layers and stings, UI and impact sounds.
 using System.Linq;
 using Selnevex;
 using Stubs;
@@ -9,7 +9,7 @@ namespace Example
     public static partial class Play
     {
         /// <summary>
-        /// G1: sounds played through the Selnevex calls the game's scripts make, on the main menu's sound system: a
+        /// Sounds played through the Selnevex calls the game's scripts make, on the main menu's sound system: a
         /// footstep set in sequence, a glass set at random with a dB and semitone range, a looping hum on an object
         /// with its handle turned down and stopped, a 2D and a delayed sound; then the time scale slowed and stopped.
         /// </summary>
@@ -92,7 +92,7 @@ namespace Example
         }
 
         /// <summary>
-        /// G2: the music layers from the start: the menu song fades in as the menu scene loads; Start (the intro video
+        /// The music layers from the start: the menu song fades in as the menu scene loads; Start (the intro video
         /// skipped) brings the level and its gameplay layer; a thief on full alert brings the chase layer, a full
         /// charge the charge sting and the roombo layer, a kill the kill snapshot, and the last cleaning phase the
         /// cleaning layer, its ending sting and the win layer.
@@ -182,7 +182,7 @@ namespace Example
         }
 
         /// <summary>
-        /// G2, the death sting: in the level the vacuum takes three hits (what a thief's blows call); the death zoom
+        /// The death sting: in the level the vacuum takes three hits (what a thief's blows call); the death zoom
         /// hands over to the music manager, which plays the death sting, silences the layers and brings the menu song
         /// back for the game-over screen.
         /// </summary>
@@ -219,7 +219,7 @@ namespace Example
         static float CleaningVolume => Engine.GetField<ZHandle>(MusicManager.Instance, "cleaningHandle").Volume;
 
         /// <summary>
-        /// G3: on the main menu, whose buttons carry the game's UIAudio (hover and click sounds), the pointer moves
+        /// On the main menu, whose buttons carry the game's UIAudio (hover and click sounds), the pointer moves
         /// onto Settings and clicks it. Then a vase with PhysicsSounds is thrown at a wall four times: hard,
         /// again within the second, softly, and hard once more.
         /// </summary>

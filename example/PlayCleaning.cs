@@ -1,4 +1,4 @@
-// Play-throughs of cleaning and the end of a round (jobs F1-F4): dirt, blood coverage, the final cleaning phase, and
+// Play-throughs of cleaning and the end of a round: dirt, blood coverage, the final cleaning phase, and
 // the game-over screen with its score, rank and saved progress.
 using System;
 using System.Collections.Generic;
@@ -63,7 +63,7 @@ namespace Example
             return arrived;
         }
 
-        /// <summary>F1: the vacuum drives onto the mud print nearest to it; the print's trigger reports the contact.</summary>
+        /// <summary>The vacuum drives onto the mud print nearest to it; the print's trigger reports the contact.</summary>
         public static Dirt CleanNearestMud()
         {
             var vacuum = Player.Instance.transform.position;
@@ -91,7 +91,7 @@ namespace Example
             return thief.dead;
         }
 
-        /// <summary>F1-F3: thieves of the round knocked out and eaten once all are in; true once the final phase runs.</summary>
+        /// <summary>Thieves of the round knocked out and eaten once all are in; true once the final phase runs.</summary>
         public static bool StopAllThieves()
         {
             var game = GameSystem.Instance;
@@ -108,7 +108,7 @@ namespace Example
         static string HudText(string field) => Engine.GetField<UnityEngine.UI.Text>(Engine.Live<InGameUI>()[0], field).text;
 
         /// <summary>
-        /// F1-F4, won: the vacuum cleans a mud print, both thieves of level 1 are knocked out and eaten, the final
+        /// Won: the vacuum cleans a mud print, both thieves of level 1 are knocked out and eaten, the final
         /// cleaning phase starts; the vacuum, sprinting, collects the gibs and mud and drives over the blood stains
         /// until the phase ends; the game-over screen shows the score, and the progress is read back from the file.
         /// </summary>
@@ -131,7 +131,7 @@ namespace Example
         }
 
         /// <summary>
-        /// F1-F3 in the final phase: the vacuum sprints to the nearest gib, mud print or blood stain, again and again,
+        /// In the final phase: the vacuum sprints to the nearest gib, mud print or blood stain, again and again,
         /// until the round is over; the HUD's cleaned percentage and countdown are printed every 3 s.
         /// </summary>
         public static void CleanUp()
@@ -152,7 +152,7 @@ namespace Example
             }
         }
 
-        /// <summary>F3/F4, lost: nobody stops the two thieves of level 1; they carry off all four valuables.</summary>
+        /// <summary>Lost: nobody stops the two thieves of level 1; they carry off all four valuables.</summary>
         public static bool ValuablesLost()
         {
             if (!StartCleaningRound()) return false;
@@ -174,7 +174,7 @@ namespace Example
             PunkPlayerPrefs.LoadPunkPlayerPrefs();
         }
 
-        /// <summary>F4: the lines as they appear, a key pressed after the second to skip the rest, the rank, the buttons, the prefs file.</summary>
+        /// <summary>The lines as they appear, a key pressed after the second to skip the rest, the rank, the buttons, the prefs file.</summary>
         static bool GameOverScreen(bool won)
         {
             bool shown = Engine.RunUntil(() => RoundOver, 5f);

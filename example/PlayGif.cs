@@ -1,4 +1,4 @@
-// Play-throughs of the GIF recorder (H8): in a level, G saves the last seconds of play as a GIF; with GIF length 0 it does nothing.
+// Play-throughs of the GIF recorder: in a level, G saves the last seconds of play as a GIF; with GIF length 0 it does nothing.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Play-throughs of the player and the traps (jobs D1-D8, E1-E16): the vacuum driven with its Rewired actions in a level.
+// Play-throughs of the player and the traps: the vacuum driven with its Rewired actions in a level.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -128,7 +128,7 @@ namespace Example
             return hacked ? thief : null;
         }
 
-        /// <summary>E5: the loose blades fall; the physics reports their contact with the thief below.</summary>
+        /// <summary>The loose blades fall; the physics reports their contact with the thief below.</summary>
         public static void DropFanOn(CeilingFan fan, Thief thief)
         {
             Run(2f, () => !fan.Fan.isKinematic);
@@ -147,7 +147,7 @@ namespace Example
             return thief == null;
         }
 
-        /// <summary>F2, D5: the vacuum drives over the blood stains the blood camera painted; the coverage read back falls,
+        /// <summary>The vacuum drives over the blood stains the blood camera painted; the coverage read back falls,
         /// and its fall gives energy.</summary>
         public static bool CleanBlood()
         {
@@ -163,7 +163,7 @@ namespace Example
             return painted > 0 && clean < 100f && stains.Count == 0 && BloodMaster.Instance.PercentClean == 100f && Vacuum._energyPercentage > energy;
         }
 
-        /// <summary>D4: Charge primes the ram, the vacuum aims, Charge again fires it with the target a clear run ahead.</summary>
+        /// <summary>Charge primes the ram, the vacuum aims, Charge again fires it with the target a clear run ahead.</summary>
         static void FireRam(Func<Vector3> target)
         {
             Func<float> dist = () => Flat(target(), Vacuum.transform.position);
@@ -188,7 +188,7 @@ namespace Example
             Say($"Charge again, the ram: thief {Of(thief)}; {PlayerState()}");
         }
 
-        /// <summary>D4: a ram at full energy fired south through the bathroom, at nothing: true if it ends at the outer wall.</summary>
+        /// <summary>A ram at full energy fired south through the bathroom, at nothing: true if it ends at the outer wall.</summary>
         public static bool RamTheWall()
         {
             DriveTo(new Vector3(8.5f, 0, -1f), 0.2f);
@@ -200,7 +200,7 @@ namespace Example
             return rammed && Vacuum.CurrentMoveState == Player.MovementState.Idle && Vacuum.transform.position.z > -10.5f;
         }
 
-        /// <summary>D3: drives up to the soap bar and sucks it up. Whatever lies in front is hit first: a slippery patch is
+        /// <summary>Drives up to the soap bar and sucks it up. Whatever lies in front is hit first: a slippery patch is
         /// sucked up (then held out and dropped away from the soap), a mud print takes the cast; the vacuum then backs off and
         /// comes from another side.</summary>
         public static void SuckUpSoap(SoapBar soap)
@@ -225,7 +225,7 @@ namespace Example
             }
         }
 
-        /// <summary>D5: the debug build's P key (the game's own) tops the energy up.</summary>
+        /// <summary>The debug build's P key (the game's own) tops the energy up.</summary>
         public static void FullEnergy()
         {
             Engine.DebugBuild = true;
@@ -235,7 +235,7 @@ namespace Example
             Say($"The debug build's P key: {PlayerState()}; ram prompt shown {Shown("_ramLabel")}, roombo music {MusicManager.Instance.FullRoombo}");
         }
 
-        /// <summary>D6: drives under the sofa; true if hiding there.</summary>
+        /// <summary>Drives under the sofa; true if hiding there.</summary>
         public static bool Hide()
         {
             DriveTo(Engine.Live<HideTrigger>().First(h => h.transform.parent.name == "Sofa").transform.position, 0.2f);
@@ -244,7 +244,7 @@ namespace Example
             return Vacuum.isHiding;
         }
 
-        /// <summary>D8: drives onto the charging station, faces along it and waits 2.5 s.</summary>
+        /// <summary>Drives onto the charging station, faces along it and waits 2.5 s.</summary>
         public static void Dock()
         {
             var station = Engine.Live<ChargingStation>().First();
@@ -286,9 +286,9 @@ namespace Example
             return Vacuum.health < health;
         }
 
-        /// <summary>The round on level 3: drive (D1), suck up the soap; the fan (its blades then blink out) and fireplace
-        /// catch a thief, each hurting it once; the vacuum cleans its blood off the floor for energy (F2, D5); kicked (D7), hide (D6), recharge (D8); a honk
-        /// (D2) brings a thief: distraction, the soap thrown at it (D3), the ram (D4) fells it, and it is eaten (D5).</summary>
+        /// <summary>The round on level 3: drive, suck up the soap; the fan (its blades then blink out) and fireplace
+        /// catch a thief, each hurting it once; the vacuum cleans its blood off the floor for energy; kicked, hide,
+        /// recharge; a honk brings a thief: distraction, the soap thrown at it, the ram fells it, and it is eaten.</summary>
         public static bool PlayerRound()
         {
             bool started = IntoPlayerLevel(3);
@@ -352,7 +352,7 @@ namespace Example
             return started && drove && held && honked && blood && rammed && ate && trapped && kicked && hid && Vacuum.health > hurt && Engine.ExceptionCount == 0;
         }
 
-        /// <summary>D4, D7 on level 2: a ram at nothing ends at the outer wall; three kicks; the death zoom, the vacuum's end, the death sting, the lost round. (Then
+        /// <summary>On level 2: a ram at nothing ends at the outer wall; three kicks; the death zoom, the vacuum's end, the death sting, the lost round. (Then
         /// BloodMaster and Thief updates throw each frame on the missing Player.Instance, as written.)</summary>
         public static bool PlayerDeath()
         {
@@ -395,7 +395,7 @@ namespace Example
             return all && dry && Engine.ExceptionCount == 0;
         }
 
-        /// <summary>E7, E8, E3, E4 on level 3: the fridge freezes the kitchen's thief, the coffee machine steams it, honks bring
+        /// <summary>On level 3: the fridge freezes the kitchen's thief, the coffee machine steams it, honks bring
         /// it through the swinging door, the window pane is launched at it; the door, hacked again, closes and reopens.</summary>
         public static bool KitchenTraps()
         {
@@ -418,19 +418,19 @@ namespace Example
                 && Mathf.Abs(Mathf.DeltaAngle(leaf.localEulerAngles.y, open)) < 0.5f && !door.HasUsesLeft && Engine.ExceptionCount == 0;
         }
 
-        /// <summary>E10, E11 on level 2: in the bathroom the washing machine floods a thief, the shower captures and steams it.</summary>
+        /// <summary>On level 2: in the bathroom the washing machine floods a thief, the shower captures and steams it.</summary>
         public static bool BathroomTraps() => Traps(2,
             new TrapCase(new Vector3(5f, 0, -5f), Device<WashingMachine>, () => LevelLayout.Node(3, 0), 1f),
             new TrapCase(new Vector3(5f, 0, -5f), Device<Shower>, () => LevelLayout.Node(3, 1), 1f, 6f));
 
-        /// <summary>E12, E6, E14 on level 2: the sprinkler's puddle (laid out of earshot) trips the bathroom's thief, the air
+        /// <summary>On level 2: the sprinkler's puddle (laid out of earshot) trips the bathroom's thief, the air
         /// conditioner's frost slows the bedroom's, the explosive blows the lounge's away.</summary>
         public static bool MoreTraps() => Traps(2,
             new TrapCase(new Vector3(5f, 0, -4f), Device<Sprinkler>, () => LevelLayout.Spawn(3), 2f, 0.5f),
             new TrapCase(new Vector3(-5f, 0, -5f), Device<AirConditioner>, () => LevelLayout.Node(2, 0), 1f),
             new TrapCase(new Vector3(4f, 0, 3f), Device<Explosive>, () => Device<Explosive>().transform.position, 4f, 2f));
 
-        /// <summary>D3, E16 on level 3: the soap bar, held out and dropped in the bedroom thief's way, falls to the floor and
+        /// <summary>On level 3: the soap bar, held out and dropped in the bedroom thief's way, falls to the floor and
         /// leaves a slippery patch beside it; the knife, dropped, falls to the floor and is sucked up again; shot at a thief it
         /// sticks and fells it; the bedroom's thief walks over the patch, slips and goes down; the soap bar held out and bumped
         /// into the wall leaves a patch each time, four in all, and is used up.</summary>
@@ -495,7 +495,7 @@ namespace Example
             return started && lying < 0.05f && dropped < 0.05f && SoapPatchBodies.All(p => p.transform.position.y < 0.05f) && again && stuck && slipped && squirts == 4 && soap == null && Vacuum.EatenObject == null && Engine.ExceptionCount == 0;
         }
 
-        /// <summary>E15 on level 3: the vase, sucked up and shot at a thief, passes its impulse on to the bench in its way
+        /// <summary>On level 3: the vase, sucked up and shot at a thief, passes its impulse on to the bench in its way
         /// (both ImpactObjects: the bench is held for the hit-stop time, then pushed) and breaks on the thief, which it
         /// knocks down, into shards that fade.</summary>
         public static bool VaseAndBench()
@@ -530,7 +530,7 @@ namespace Example
         static int SoapPatches => SoapPatchBodies.Count();
         static string PatchSpots => string.Join(", ", SoapPatchBodies.Select(b => b.transform.position));
 
-        /// <summary>E1, E2 on level 3: hack mode on and off; the pointer on the fireplace and ConfirmHack use it; with a pad the
+        /// <summary>On level 3: hack mode on and off; the pointer on the fireplace and ConfirmHack use it; with a pad the
         /// right stick turns the hack wheel (InGameUI drives FollowCamera.UpdateHackWheel) onto the explosive.</summary>
         public static bool HackMode()
         {

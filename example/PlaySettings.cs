@@ -1,4 +1,4 @@
-// Play-throughs of the pause menu, the settings, the keyboard layouts, the controller glyphs, the languages and the prefs file (H1-H6).
+// Play-throughs of the pause menu, the settings, the keyboard layouts, the controller glyphs, the languages and the prefs file.
 using System.Linq;
 using Stubs;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Play-throughs of the thieves (jobs B3, C1-C9) in a level started from the menu; the level's engine part (LevelHost)
+// Play-throughs of the thieves in a level started from the menu; the level's engine part (LevelHost)
 // sends the clips' animation events (FootStep while a thief walks, Damage during a kick).
 using System;
 using System.Collections.Generic;
@@ -119,8 +119,8 @@ namespace Example
 
     public static partial class Play
     {
-        /// <summary>Level 1: a camera pops up (B3); a thrown knife downs a thief (C6), which is eaten (C8); a honk
-        /// lures the other (C4), left to loot (C1), leaving mud (C9).</summary>
+        /// <summary>Level 1: a camera pops up; a thrown knife downs a thief, which is eaten; a honk
+        /// lures the other, left to loot, leaving mud.</summary>
         public static bool ThiefRound()
         {
             if (!K.StartLevel(1, 1)) return false;
@@ -132,7 +132,7 @@ namespace Example
             cam = sys.CurrentlyActiveCamera;
             float on = Time.time;
             K.Run(6f, () => !cam.enabled);
-            K.Job("B3", popped && !cam.enabled && Time.time - on > 4.9f, $"{nearest.name} on at the first spawn; the last feed off after {Time.time - on:0.0} s");
+            K.Job("camera pops up", popped && !cam.enabled && Time.time - on > 4.9f, $"{nearest.name} on at the first spawn; the last feed off after {Time.time - on:0.0} s");
 
             var vacuum = K.Vacuum;
             var lured = K.Nearest();
@@ -147,14 +147,14 @@ namespace Example
             K.Press("Shoot");
             bool ragdoll = K.Run(3f, () => other.knockedDown) && !other.Anims.enabled && other.cols.All(c => c.enabled) && other.rigids.All(r => !r.isKinematic);
             bool nearDeath = K.Run(1f, () => NPCManager.knockedOutNPCs.Contains(other));
-            K.Job("C6", ragdoll, $"the knife downed {K.Name(other)}: ragdoll on, animator off, health {other.Health:0}");
+            K.Job("knocked down", ragdoll, $"the knife downed {K.Name(other)}: ragdoll on, animator off, health {other.Health:0}");
 
             var limb = other.HitBoxes.First(b => b != null && b.name == "Spine");
             float energy = vacuum._energyPercentage;
             int dirt = sys.DirtOverallAmt;
             K.Drive(() => limb.transform.position, 0.1f, sprint: true);
             bool eaten = K.Run(4f, () => other == null);
-            K.Job("C8", nearDeath && eaten && NPCManager.knockedOutNPCs.Count == 0 && vacuum._energyPercentage >= energy + 0.349f && sys.DirtOverallAmt > dirt,
+            K.Job("eaten", nearDeath && eaten && NPCManager.knockedOutNPCs.Count == 0 && vacuum._energyPercentage >= energy + 0.349f && sys.DirtOverallAmt > dirt,
                 $"eaten on a touch: energy {energy:0.00} -> {vacuum._energyPercentage:0.00}, dirt +{sys.DirtOverallAmt - dirt}");
 
             // Honk 3 units from the thief, then slip off sideways, out of sight.
@@ -169,21 +169,21 @@ namespace Example
             K.Drive(() => spot + Vector3.Cross(Vector3.up, spot - at).normalized * 5.5f, 0.3f);
             K.Run(15f, () => K.States(lured).Skip(mark).Contains(S.neutral));
             var states = K.States(lured).Skip(mark).Take(3).ToList();
-            K.Job("C4", heard && states.SequenceEqual(new[] { S.searching, S.lookingForRoomba, S.neutral }),
+            K.Job("hears a sound", heard && states.SequenceEqual(new[] { S.searching, S.lookingForRoomba, S.neutral }),
                 string.Join(" -> ", states));
 
             K.Run(40f, () => lured.LootHeld);
             K.Run(0.5f);
             string icons = K.LootIcons();
-            K.Job("C1", lured.LootHeld && lured.route.LootCollected && lured.Agent.speed == 0.6f && lured.PatrolTarget == lured.route.Spawn && sys.CurrentlyActiveCamera.enabled
+            K.Job("takes the loot", lured.LootHeld && lured.route.LootCollected && lured.Agent.speed == 0.6f && lured.PatrolTarget == lured.route.Spawn && sys.CurrentlyActiveCamera.enabled
                 && icons.Split(' ').Count(i => i == "LootCarried") == 1 && icons.EndsWith("LootSafe"),
                 $"{K.Name(lured)} took the {lured.route.RoomKey} loot ({sys.CurrentlyActiveCamera.name} on), carries it at {lured.Agent.speed}; HUD loot: {icons}");
             int prints = lured.Anims.GetComponent<ThiefEvents>().mudSpawned;
-            K.Job("C9", prints > 0 && sys.DirtOverallAmt > 3, $"{K.Name(lured)} left {prints} mud prints; dirt {sys.DirtAmt}, overall {sys.DirtOverallAmt}");
+            K.Job("mud prints", prints > 0 && sys.DirtOverallAmt > 3, $"{K.Name(lured)} left {prints} mud prints; dirt {sys.DirtAmt}, overall {sys.DirtOverallAmt}");
             return K.Done();
         }
 
-        /// <summary>C3, C5: seen sprinting, the vacuum is chased and kicked.</summary>
+        /// <summary>Seen sprinting, the vacuum is chased and kicked.</summary>
         public static bool ThiefChase()
         {
             if (!K.StartLevel(1, 2)) return false;
@@ -194,15 +194,15 @@ namespace Example
             K.Drive(() => thief.transform.position + thief.Head.forward * 1.5f, 0.3f, sprint: true);
             bool alert = K.Run(5f, () => thief._state == S.fullyAlert);
             var meter = thief.SuspicionMeter;
-            K.Job("C3", before == 0 && alert && thief.playerIsThreat && thief.ThreatIcon.enabled && meter.fillAmount == 1f && meter.color.Equals(Color.red) && NPCManager.ThiefThreat.Contains(1),
+            K.Job("sees the vacuum", before == 0 && alert && thief.playerIsThreat && thief.ThreatIcon.enabled && meter.fillAmount == 1f && meter.color.Equals(Color.red) && NPCManager.ThiefThreat.Contains(1),
                 $"suspicion {before:0} -> {thief.Suspicion:0}, threats [{string.Join(",", NPCManager.ThiefThreat)}]");
             int health = vacuum.health;
             bool hit = K.Run(6f, () => vacuum.health < health);
-            K.Job("C5", hit && thief.attacking, $"kicked: vacuum health {health} -> {vacuum.health}");
+            K.Job("chases and kicks", hit && thief.attacking, $"kicked: vacuum health {health} -> {vacuum.health}");
             return K.Done();
         }
 
-        /// <summary>C2 (and C1's dropped loot): level 2, three thieves, three rooms; one blown over (Thief.BlowAway, as the
+        /// <summary>Level 2, three thieves, three rooms; one blown over (Thief.BlowAway, as the
         /// explosive calls it) drops its loot and takes it again; all escape and the round is lost.</summary>
         public static bool ThiefEscape()
         {
@@ -214,7 +214,7 @@ namespace Example
             thief.BlowAway(Vector3.right);
             bool dropped = K.Run(1f, () => !thief.LootHeld && thief.LootCollected && thief.route.LootObj == thief.LootCol.transform && !thief.LootRigid.isKinematic);
             bool again = K.Run(15f, () => thief.LootHeld);
-            K.Job("C1", dropped && again, $"{K.Name(thief)} dropped the loot and took it again");
+            K.Job("takes the loot", dropped && again, $"{K.Name(thief)} dropped the loot and took it again");
             var taken = new List<int>();
             string icons = null;
             K.Run(90f, () =>
@@ -223,13 +223,13 @@ namespace Example
                 if (!sys.GameOver) icons = K.LootIcons();
                 return sys.GameOver;
             });
-            K.Job("C2", sys.NumThievesEscaped == 3 && sys.ValuablesTaken == sys.ValuablesInitial && sys.GameOver && !sys.IsFinalCleaningPhase && NPCManager.liveNPCs.Count == 0
+            K.Job("escapes with the loot", sys.NumThievesEscaped == 3 && sys.ValuablesTaken == sys.ValuablesInitial && sys.GameOver && !sys.IsFinalCleaningPhase && NPCManager.liveNPCs.Count == 0
                 && icons.StartsWith("LootTaken") && !icons.Contains("LootSafe"),
                 $"escapes at [{string.Join(", ", taken)}] of {sys.ValuablesInitial} taken: {GameUI.Instance.CurrentMenuDisplay}; HUD loot before the last escape: {icons}");
             return K.Done();
         }
 
-        /// <summary>C6, C7: a bump trips a thief; each trap's call (as the traps make it); the vacuum rams it, and it stands up where it fell, inside the house, and kicks the vacuum again.</summary>
+        /// <summary>A bump trips a thief; each trap's call (as the traps make it); the vacuum rams it, and it stands up where it fell, inside the house, and kicks the vacuum again.</summary>
         public static bool ThiefTraps()
         {
             if (!K.StartLevel(1, 2)) return false;
@@ -259,7 +259,7 @@ namespace Example
             Trap("up after 5 s", null, 7f, () => !thief.knockedDown, 5f);
             Trap("BlowAway", () => thief.BlowAway(Vector3.left * 5f), 0.1f, () => thief.knockedDown);
             Trap("up", null, 7f, () => !thief.knockedDown);
-            K.Job("C7", seen.All(x => x.EndsWith("ok")), string.Join("; ", seen));
+            K.Job("trap effects", seen.All(x => x.EndsWith("ok")), string.Join("; ", seen));
 
             var other = NPCManager.liveNPCs.First(t => t != thief);
             // Up where its hips lay, it walks back down onto the floor, where the vacuum can ram it.
@@ -292,7 +292,7 @@ namespace Example
             float limbs = thief.GetComponentsInChildren<Collider>().Max(c => Vector3.Distance(c.transform.position, stood));
             bool inside = Mathf.Abs(stood.x) < 10f && Mathf.Abs(stood.z) < 10f && K.Flat(stood - hitAt).magnitude < 3f && stood.y < 0.05f && limbs < 2f;
             bool kicks = up && Play.GetKicked(thief);
-            K.Job("C6", trip && knocked && spilt == damage / 5 && up && anims.enabled && thief.Agent.enabled && upAfter > 5f && inside && kicks,
+            K.Job("knocked down", trip && knocked && spilt == damage / 5 && up && anims.enabled && thief.Agent.enabled && upAfter > 5f && inside && kicks,
                 $"trip; ram: health {health:0} -> {hurt:0}, {spilt} blood drops, other alerted, up after {upAfter:0.0} s, "
                 + $"{K.Flat(stood - hitAt).magnitude:0.0} m from the hit at ({stood.x:0.0}, {stood.y:0.00}, {stood.z:0.0}), limbs within {limbs:0.0} m; kicks the vacuum again {kicks}");
             return K.Done();

@@ -1,4 +1,4 @@
-// Play-throughs of pooling, the cameras and the looks (jobs I1, J1-J3): what the game set on the stand-in's transforms,
+// Play-throughs of pooling, the cameras and the looks: what the game set on the stand-in's transforms,
 // materials, property blocks, lights, lines and shader globals while a player plays.
 using System.Linq;
 using Stubs;
@@ -16,7 +16,7 @@ namespace Example
 
         public static Transform PoolParking => Engine.GetField<PoolController>(typeof(PoolController), "_instance").transform;
 
-        /// <summary>I1 on level 2: break-in effects taken from the pool and returned by their Repooler; a hack effect
+        /// <summary>On level 2: break-in effects taken from the pool and returned by their Repooler; a hack effect
         /// returned and handed out again, playing again as it is switched on; the window's shards removed after their time; a limited pool (which nothing
         /// in the game uses, so called here) caps at two; the return to the menu puts back what is still out.</summary>
         public static bool PoolReuse()
@@ -95,7 +95,7 @@ namespace Example
                 + $"listener {V(cam.AudioList.transform.position - Vacuum.transform.position)} from the vacuum; vignette {CamVignette.intensity.value:0.00}, low-pass {LowPass():0} Hz";
         }
 
-        /// <summary>J1 on level 2: the camera follows the vacuum at its angle and zoom, shakes when a device is hacked,
+        /// <summary>On level 2: the camera follows the vacuum at its angle and zoom, shakes when a device is hacked,
         /// closes in with a vignette and a muffled mix while hiding, and zooms in slowly on the vacuum's death.</summary>
         public static bool CameraFollow()
         {
@@ -151,7 +151,7 @@ namespace Example
             return started && follows && shook && hid && zoomed && errors == 0;
         }
 
-        /// <summary>J1 in the final cleaning phase of level 1: the camera cross-fades from the master look to the cleaning look.</summary>
+        /// <summary>In the final cleaning phase of level 1: the camera cross-fades from the master look to the cleaning look.</summary>
         public static bool CameraCleaningLook()
         {
             if (!StartCleaningRound()) return false;
@@ -180,7 +180,7 @@ namespace Example
             return $"vacuum-cam on {t.gameObject.activeSelf} at {V(t.localPosition)}, pitch {t.localEulerAngles.x:0.0}, FOV {d.cam.fieldOfView:0.0}; under furniture {d.UnderStuff}, wall behind {d.WallBehind}";
         }
 
-        /// <summary>J2 on level 2, a debug build: V switches to the vacuum-cam; under the sofa it lowers and narrows, with
+        /// <summary>On level 2, a debug build: V switches to the vacuum-cam; under the sofa it lowers and narrows, with
         /// the bookcase behind it it widens.</summary>
         public static bool VacuumCam()
         {
@@ -222,7 +222,7 @@ namespace Example
             return $"bandana shown {b.GetComponent<Renderer>().enabled}, powered {b._bandana.GetFloat("_Powered"):0.00}, spawn effect playing {b.spawnFX.isPlaying} at z {b.spawnFX.transform.localPosition.z:0.00}";
         }
 
-        /// <summary>V1 on level 2: the eyes, bandana, aim line and hack overlay as the vacuum idles, hides, holds the soap
+        /// <summary>On level 2: the eyes, bandana, aim line and hack overlay as the vacuum idles, hides, holds the soap
         /// out, tops up, aims a ram, spins, hacks and is kicked.</summary>
         public static bool RobotLooks()
         {
@@ -289,7 +289,7 @@ namespace Example
             return started && ok && Engine.ExceptionCount == 0;
         }
 
-        /// <summary>V2 on level 2: each thief's body, extras, meters, sight cone and its depth view, path line; the loot meshes.</summary>
+        /// <summary>On level 2: each thief's body, extras, meters, sight cone and its depth view, path line; the loot meshes.</summary>
         public static bool ThiefLooks()
         {
             bool started = StartLevel(2);
@@ -322,7 +322,7 @@ namespace Example
             return ok && loot.All(n => n != null && n.StartsWith("Loot")) && Engine.ExceptionCount == 0;
         }
 
-        /// <summary>V3 on level 2: the house's colours and palette, the rooms' hue shifts (also in a device's highlight), the
+        /// <summary>On level 2: the house's colours and palette, the rooms' hue shifts (also in a device's highlight), the
         /// pictures' UV offsets, the bobbing lamp.</summary>
         public static bool HouseLooks()
         {
@@ -363,7 +363,7 @@ namespace Example
                 && heights.Distinct().Count() > 2 && Engine.ExceptionCount == 0;
         }
 
-        /// <summary>V4 in the main menu: the controls hint's labels; a button's caption recoloured while the pointer is on it.</summary>
+        /// <summary>In the main menu: the controls hint's labels; a button's caption recoloured while the pointer is on it.</summary>
         public static bool MenuLooks()
         {
             if (!BootToMainMenu()) return false;

@@ -1,4 +1,4 @@
-// Achievements (job H7): unlocks and progress reach the Steam stand-in through the game's AchievementManager.
+// Achievements: unlocks and progress reach the Steam stand-in through the game's AchievementManager.
 using System.Collections.Generic;
 using System.Linq;
 using Example;

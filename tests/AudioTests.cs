@@ -1,4 +1,4 @@
-// Audio: pooled sounds and handles, music layers and stings, UI and impact sounds (jobs G1-G3).
+// Audio: pooled sounds and handles, music layers and stings, UI and impact sounds.
 using System.Linq;
 using Example;
 using Selnevex;

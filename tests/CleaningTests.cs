@@ -1,4 +1,4 @@
-// Cleaning and the end of a round (jobs F1-F4): dirt, blood coverage, the final cleaning phase, the game-over screen.
+// Cleaning and the end of a round: dirt, blood coverage, the final cleaning phase, the game-over screen.
 using System.Linq;
 using Example;
 using Stubs;

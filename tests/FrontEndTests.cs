@@ -1,4 +1,4 @@
-// The front end: splash, main menu, level flow (jobs A1-A7).
+// The front end: splash, main menu, level flow.
 using Example;
 using Stubs;
 using Xunit;

@@ -1,4 +1,4 @@
-// Recording and saving a GIF of recent play (job H8).
+// Recording and saving a GIF of recent play.
 using System.IO;
 using System.Linq;
 using Example;

@@ -1,4 +1,4 @@
-// The player and the traps (jobs D1-D8, E1-E16): the vacuum driven with its Rewired actions in a level of the start program.
+// The player and the traps: the vacuum driven with its Rewired actions in a level of the start program.
 using System.Linq;
 using Example;
 using Stubs;

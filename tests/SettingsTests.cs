@@ -1,4 +1,4 @@
-// Pause menu, settings, keyboard layouts, controller glyphs, languages and the prefs file (jobs H1-H6).
+// Pause menu, settings, keyboard layouts, controller glyphs, languages and the prefs file.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Thieves: camera pop-ups, patrol and loot, escape, sight, hearing, chase, knockdown, trap effects, death, footprints (B3, C1-C9).
+// Thieves: camera pop-ups, patrol and loot, escape, sight, hearing, chase, knockdown, trap effects, death, footprints.
 using System.Linq;
 using Example;
 using Stubs;
@@ -18,7 +18,7 @@ namespace Game.Tests
         public void ARoundLuresKnocksDownEatsAndLeavesOneToLoot()
         {
             Assert.True(Play.ThiefRound());
-            Saw("B3", "C1", "C4", "C6", "C8", "C9");
+            Saw("camera pops up", "takes the loot", "hears a sound", "knocked down", "eaten", "mud prints");
             var left = Assert.Single(NPCManager.liveNPCs);
             Assert.Empty(NPCManager.knockedOutNPCs);
             Assert.True(left.LootHeld);
@@ -29,7 +29,7 @@ namespace Game.Tests
         public void AVacuumSeenSprintingIsChasedAndKicked()
         {
             Assert.True(Play.ThiefChase());
-            Saw("C3", "C5");
+            Saw("sees the vacuum", "chases and kicks");
             Assert.Equal(2, Player.Instance.health);
         }
 
@@ -37,7 +37,7 @@ namespace Game.Tests
         public void ThievesCarryTheLootOutAndTheRoundIsLostWhenAllIsGone()
         {
             Assert.True(Play.ThiefEscape());
-            Saw("C1", "C2");
+            Saw("takes the loot", "escapes with the loot");
             Assert.Equal(GameUI.MenuDisplay.GameOver, GameUI.Instance.CurrentMenuDisplay);
         }
 
@@ -45,7 +45,7 @@ namespace Game.Tests
         public void BumpsTripHardHitsKnockDownAndTrapsStunSlowAndSlip()
         {
             Assert.True(Play.ThiefTraps());
-            Saw("C6", "C7");
+            Saw("knocked down", "trap effects");
             // 20 each: the slip, the blow-away and the ram.
             Assert.Equal(40f, NPCManager.liveNPCs.Min(t => t.Health));
         }

@@ -1,4 +1,4 @@
-// Pooling, the cameras and the looks (I1, J1-J3): the values the game set while the start program's play-throughs ran.
+// Pooling, the cameras and the looks: the values the game set while the start program's play-throughs ran.
 using System.Linq;
 using Example;
 using Stubs;
